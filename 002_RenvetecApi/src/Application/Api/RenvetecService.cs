@@ -1,0 +1,593 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Microsoft.Practices.ServiceLocation;
+using ServiceStack;
+using ServiceStack.Logging;
+using Renvetec.Api.Common;
+using Renvetec.Api.Common.Requests;
+using Renvetec.Api.Common.Results;
+using Renvetec.Api.Handlers;
+using Renvetec.BusinessLayer;
+using Renvetec.BusinessLayer.RewriteUrlEngine;
+using Renvetec.BusinessLayer.Tasks;
+using Renvetec.Common;
+using Renvetec.Common.Cloud;
+using Renvetec.Common.Database;
+using Renvetec.DataAccessLayer.Repositories;
+using Renvetec.Framework;
+using Renvetec.Security.Licence;
+namespace Renvetec.Api
+{
+    public partial class RenvetecService : Service, IRenvetecService
+    {
+        private async Task<LicenceManager> GetLicenceAsync(Guid authKey, string email)
+        {
+            LicenceManager licenceManager = new LicenceManager();
+
+            try
+            {
+                LicenceRequest licenceRequest = new LicenceRequest
+                {
+                    AuthKey = authKey,
+                    ApiKey = ApiKeys.LocalServer,
+                    Email = email
+                };
+
+                var securityHelper = ServiceLocator.Current.GetInstance<ISecurityHelper>();
+                var licenceResult = await securityHelper.GetLicenceAsync(licenceRequest);
+
+                licenceManager.Load(licenceResult.Licence, email);
+            }
+            catch (Exception ex)
+            {
+                var log = ServiceLocator.Current.GetInstance<ILog>();
+                log.Error("Unable to load licence file", ex);
+            }
+
+            return licenceManager;
+        }
+
+        public SetSettingsResult Any(SetSettingsRequest setSettingsRequest)
+        {
+            SetSettingsResult setSettingsResult = new SetSettingsResult();
+            try
+            {
+                foreach (Renvetec.Api.Common.Folder folder in setSettingsRequest.Settings.Folders)
+                {
+                    folder.Path = folder.Path.Normalize();
+                } //get rid of the "decomposed" normalized forms of diacritic characters
+
+                setSettingsResult.ErrorCode = ApiKeyHelper.CheckApiKey(setSettingsRequest.ApiKey, ApiKeys.CloudServer, ApiKeys.Unity);
+                if (setSettingsResult.ErrorCode != ErrorCode.None)
+                {
+                    return setSettingsResult;
+                }
+
+                UserPaths userPaths = new UserPaths(setSettingsRequest.AuthKey, setSettingsRequest.Collection);
+                using (Repository repository = new Repository(userPaths))
+                {
+                    if (setSettingsRequest.Settings.Language != null)
+                    {
+                        repository.SettingsRepository.SetDictValue<string>(DatabaseParameters.Language, setSettingsRequest.Settings.Language);
+                    }
+
+                    if (setSettingsRequest.Settings.InterfaceLanguage != null)
+                    {
+                        repository.SettingsRepository.SetDictValue<string>(DatabaseParameters.InterfaceLanguage, setSettingsRequest.Settings.InterfaceLanguage);
+                    }
+
+                    if (setSettingsRequest.Settings.Theme != null)
+                    {
+                        repository.SettingsRepository.SetDictValue<string>(DatabaseParameters.Theme, setSettingsRequest.Settings.Theme);
+                    } 
+
+                    repository.SettingsRepository.SetDictValue<int>(DatabaseParameters.RecentsRange, setSettingsRequest.Settings.Recents);
+
+                    repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.WatchFoldersChanges, setSettingsRequest.Settings.WatchFoldersChanges);
+
+                    repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.HeaderOnMovie, setSettingsRequest.Settings.HeaderOnMovie);
+                    repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.HasAReflection, setSettingsRequest.Settings.HasAReflection);
+                    repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.IsNewAllModuleActivated, setSettingsRequest.Settings.IsNewAllModuleActivated);
+
+                    repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.ScanAtLauch, setSettingsRequest.Settings.ScanAtLauch);
+                    repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.AutoScan, setSettingsRequest.Settings.AutoScan);
+                    repository.SettingsRepository.SetDictValue<int>(DatabaseParameters.AutoScanTimeSpan, setSettingsRequest.Settings.AutoScanTimeSpan);
+                    repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.AddToSaga, setSettingsRequest.Settings.AddToSagaOnScrap);
+                    repository.SettingsRepository.SetDictValue<string>(DatabaseParameters.ParentalControlCode, setSettingsRequest.Settings.ParentalControlCode);
+
+                    if (setSettingsRequest.Settings.MovieInfoScraper != null)
+                    {
+                        repository.SettingsRepository.SetDictValue<string>(DatabaseParameters.MovieInfoScraper, setSettingsRequest.Settings.MovieInfoScraper);
+                    } 
+                    
+                    if (setSettingsRequest.Settings.MoviePictureScraper != null)
+                    {
+                        repository.SettingsRepository.SetDictValue<string>(DatabaseParameters.MoviePictureScraper, setSettingsRequest.Settings.MoviePictureScraper);
+                    }
+
+                    if (setSettingsRequest.Settings.TvShowInfoScraper != null)
+                    {
+                        repository.SettingsRepository.SetDictValue<string>(DatabaseParameters.TvShowInfoScraper, setSettingsRequest.Settings.TvShowInfoScraper);
+                    } 
+                    
+                    if (setSettingsRequest.Settings.TvShowPictureScraper != null)
+                    {
+                        repository.SettingsRepository.SetDictValue<string>(DatabaseParameters.TvShowPictureScraper, setSettingsRequest.Settings.TvShowPictureScraper);
+                    }
+
+                    repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.IsExcludeAtFirstFind, setSettingsRequest.Settings.IsExcludeAtFirstFind); 
+                    repository.SettingsRepository.SetDictValue<string>(DatabaseParameters.ExcludedWords, setSettingsRequest.Settings.ExcludedWords);
+
+                    repository.SettingsRepository.SetDictValue<string>(DatabaseParameters.ArticlesFilters, setSettingsRequest.Settings.ArticlesFilters);
+
+                    repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.IsVariableStream, setSettingsRequest.Settings.IsVariableStream);
+                    repository.SettingsRepository.SetDictValue<string>(DatabaseParameters.StreamQuality, setSettingsRequest.Settings.StreamQuality);
+
+                    repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.AutoTagAllowedForChildrenInGroups, setSettingsRequest.Settings.AutoTagAllowedForChildrenInGroups);
+
+                    if (setSettingsRequest.Settings.MarkPreviousEpisodes != null)
+                    {
+                        repository.SettingsRepository.SetDictValue<string>(DatabaseParameters.MarkPreviousEpisodes, setSettingsRequest.Settings.MarkPreviousEpisodes);
+                    }
+                    repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.SeenStateAuto, setSettingsRequest.Settings.SeenStateAuto);
+
+                    repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.NextEpisode, setSettingsRequest.Settings.NextEpisode);
+
+                    repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.PlaySoundOnPoster, setSettingsRequest.Settings.SoundOnPoster);
+                    repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.PlaySoundOnSynopsis, setSettingsRequest.Settings.SoundOnSynopsis);
+                    repository.SettingsRepository.SetDictValue<string>(DatabaseParameters.SoundVolume, setSettingsRequest.Settings.SoundVolume);
+                    repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.SountrackIconVisible, setSettingsRequest.Settings.SountrackIconVisible);
+                    repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.SoundtrackTos, setSettingsRequest.Settings.SoundtrackTos);
+
+                    repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.RenameFileOnNasWhenScan, setSettingsRequest.Settings.RenameFileOnNasWhenScan);
+
+                    repository.SettingsRepository.SetDictValue<string>(DatabaseParameters.SubtitlePrimaryLanguage, setSettingsRequest.Settings.SubtitlePrimaryLanguage);
+                    repository.SettingsRepository.SetDictValue<string>(DatabaseParameters.SubtitleSecondaryLanguage, setSettingsRequest.Settings.SubtitleSecondaryLanguage);
+
+                    repository.SettingsRepository.SetFolders(setSettingsRequest.Settings.Folders.Select(k => new Renvetec.Models.Folder
+                    {
+                        Id = Guid.NewGuid(),
+                        Path = k.Path,
+                        Type = k.Type.To<Renvetec.Models.Common.FolderType>(),
+                        Host = k.Host,
+                        Domain = k.Domain,
+                        UserName = k.UserName,
+                        UserPassword = k.UserCryptedPassword,
+                        StorageId = k.StorageId,
+                        VolumeLabel = k.VolumeLabel,
+                    }).ToArray());
+
+                    repository.SettingsRepository.SetDictValue<string>(DatabaseParameters.MainMenuVariation, setSettingsRequest.Settings.MainMenuVariation);
+
+                    repository.SettingsRepository.SetDictValue<string>(DatabaseParameters.BluRayMenuLaunchBehaviour, setSettingsRequest.Settings.BluRayMenuLaunchBehaviour);
+                    repository.SettingsRepository.SetDictValue<int>(DatabaseParameters.TimeBetweenEpisodes, setSettingsRequest.Settings.TimeBetweenEpisodes);
+
+                    repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.IsRenameAsked, setSettingsRequest.Settings.IsRenameAsked);
+
+                    repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.IsAnimatedBackgroundEnabledByDefault, setSettingsRequest.Settings.IsAnimatedBackgroundEnabledByDefault);
+
+                    repository.SaveChanges();
+                }
+            }
+            catch (Exception exception)
+            {
+                ILog log = ServiceLocator.Current.GetInstance<ILog>();
+                log.Error("Unexpected Error", exception);
+                setSettingsResult.ErrorCode = ErrorCode.UnknownError;
+            }
+            return setSettingsResult;
+        }
+
+        public async Task<SettingsResult> Any(SettingsRequest settingsRequest)
+        {
+            SettingsResult settingsResult = new SettingsResult();
+
+            try
+            {
+                settingsResult.ErrorCode = ApiKeyHelper.CheckApiKey(settingsRequest.ApiKey, ApiKeys.Unity);
+                if (settingsResult.ErrorCode != ErrorCode.None)
+                {
+                    return settingsResult;
+                }
+
+                UserPaths userPaths = new UserPaths(settingsRequest.AuthKey, settingsRequest.Collection);
+                using (Repository repository = new Repository(userPaths))
+                {
+                    Renvetec.Api.Common.Folder[] folders = repository.SettingsRepository.GetFolders().Select(folder => new Api.Common.Folder
+                    {
+                        Type = folder.Type.To<Api.Common.FolderType>(),
+                        Path = folder.Path,
+                        Host = folder.Host,
+                        Domain = folder.Domain,
+                        UserName = folder.UserName,
+                        UserCryptedPassword = folder.UserPassword,
+                        StorageId = folder.StorageId,
+                        VolumeLabel = folder.VolumeLabel
+                    }).ToArray();
+
+                    Renvetec.DataAccessLayer.DataAccessObjects.Settings settings = repository.SettingsRepository.GetSettings();
+
+                    settingsResult.Settings = new Api.Common.Settings
+                    {
+                        Theme = settings.Theme,
+                        Language = settings.Language,
+                        InterfaceLanguage = settings.InterfaceLanguage,
+
+                        Recents = settings.Recents,
+
+                        Folders = folders,
+                        WatchFoldersChanges = settings.WatchFoldersChanges,
+
+                        ScanAtLauch = settings.ScanAtLauch,
+
+                        HasAReflection = settings.HasAReflection,
+                        HeaderOnMovie = settings.HeaderOnMovie,
+
+                        AutoScan = settings.AutoScan,
+                        AutoScanTimeSpan = settings.AutoScanTimeSpan,
+
+                        MovieInfoScraper = settings.MovieInfoScraper,
+                        MoviePictureScraper = settings.MoviePictureScraper,
+                        TvShowInfoScraper = settings.TvShowInfoScraper,
+                        TvShowPictureScraper = settings.TvShowPictureScraper,
+                        ExcludedWords = settings.ExcludedWords,
+                        IsExcludeAtFirstFind = settings.IsExcludeAtFirstFind,
+                        Email = settings.Email,
+                        AddToSagaOnScrap = settings.AddToSagaOnScrap,
+
+                        IsVariableStream = settings.IsVariableStream,
+                        StreamQuality = settings.StreamQuality,
+                        ParentalControlCode = settings.ParentalControlCode,
+                        AutoTagAllowedForChildrenInGroups = settings.AutoTagAllowedForChildrenInGroups,
+
+                        MarkPreviousEpisodes = settings.MarkPreviousEpisodes,
+                        SeenStateAuto = settings.SeenStateAuto,
+
+                        ArticlesFilters = settings.ArticlesFilters,
+
+                        NextEpisode = settings.NextEpisode,
+
+                        MainMenuVariation = settings.MainMenuVariation,
+
+                        SoundOnPoster = settings.SoundOnPoster,
+                        SoundOnSynopsis = settings.SoundOnSynopsis,
+                        SoundVolume = settings.SoundVolume,
+                        SountrackIconVisible = settings.SountrackIconVisible,
+
+                        BluRayMenuLaunchBehaviour = settings.BluRayMenuLaunchBehaviour,
+
+                        SoundtrackTos = settings.SoundtrackTos,
+                        RenameFileOnNasWhenScan = settings.RenameFileOnNasWhenScan,
+
+                        SubtitlePrimaryLanguage = settings.SubtitlePrimaryLanguage,
+                        SubtitleSecondaryLanguage = settings.SubtitleSecondaryLanguage,
+
+                        TimeBetweenEpisodes = settings.TimeBetweenEpisodes,
+
+                        IsNewAllModuleActivated = settings.IsNewAllModuleActivated,
+                        IsRenameAsked = settings.IsRenameAsked,
+
+                        IsAnimatedBackgroundEnabledByDefault = settings.IsAnimatedBackgroundEnabledByDefault
+                    };
+                }
+
+                LicenceManager licenceManager = await GetLicenceAsync(settingsRequest.AuthKey, settingsResult.Settings.Email);
+
+                settingsResult.Settings.PurchaseList = licenceManager.GetProducts().ToArray();
+
+            }
+            catch (Exception exception)
+            {
+                ILog log = ServiceLocator.Current.GetInstance<ILog>();
+                log.Error("Unexpected Error", exception);
+                settingsResult.ErrorCode = ErrorCode.UnknownError;
+            }
+
+            return settingsResult;
+        }
+
+        public async Task<ShareFolderResult> Any(ShareFolderRequest shareFolderRequest)
+        {
+            ShareFolderResult shareFolderResult = new ShareFolderResult();
+
+            try
+            {
+                if (RenvetecController.ServerRuntimeType == Common.UdpMessage.ServerRuntimeType.STB)
+                {
+                    shareFolderResult.ErrorCode = Common.ErrorCode.FunctionNotSupported;
+                    return shareFolderResult;
+                }
+
+                shareFolderResult.ErrorCode = ApiKeyHelper.CheckApiKey(shareFolderRequest.ApiKey, ApiKeys.Unity);
+                if (shareFolderResult.ErrorCode != ErrorCode.None)
+                {
+                    return shareFolderResult;
+                }
+
+                NetworkRewriteUrlEngine shareUrlEngine = new NetworkRewriteUrlEngine(shareFolderRequest.Folder);
+                string uncPath = await shareUrlEngine.DoWorkShareFolder();
+                if (uncPath != null)
+                {
+                    shareFolderResult.ErrorCode = Common.ErrorCode.None;
+                    shareFolderResult.UncPath = uncPath;
+                    shareFolderResult.Host = GetHost(uncPath);
+                }
+                else
+                {
+                    shareFolderResult.ErrorCode = Common.ErrorCode.UnknownError;
+                }
+
+                return shareFolderResult;
+            }
+            catch (Exception exception)
+            {
+                ILog log = ServiceLocator.Current.GetInstance<ILog>();
+                log.Error("Unexpected Error", exception);
+                shareFolderResult.ErrorCode = ErrorCode.UnknownError;
+                return shareFolderResult;
+            }
+        }
+
+        private string GetHost(string uncPath)
+        {
+            if (uncPath == null)
+            {
+                return null;
+            }
+
+            string[] uncComponents = uncPath.Split(new char[] { '\\', '/' }, StringSplitOptions.RemoveEmptyEntries);
+
+            return uncComponents.FirstOrDefault();
+        }
+
+        public TaskListResult Any(TaskListRequest taskListRequest)
+        {
+            TaskListResult taskListResult = new TaskListResult();
+            try
+            {
+                taskListResult.ErrorCode = ApiKeyHelper.CheckApiKey(taskListRequest.ApiKey, ApiKeys.Unity);
+                if (taskListResult.ErrorCode != ErrorCode.None)
+                {
+                    return taskListResult;
+                }
+
+
+                ITaskManager taskManager = ServiceLocator.Current.GetInstance<ITaskManager>();
+                TaskItem[] allTaskItems = taskManager.GetTasks(taskListRequest.AuthKey, taskListRequest.Collection);
+                taskListResult.TaskArrays = allTaskItems.Select(k => new TaskItemInfo
+                {
+                    Id = k.Type,
+                    Info = k.Info,
+                    ValueActuel = k.CurrentValue,
+                    ValueMax = k.MaxValue,
+                    Canceled = k.HasToStop
+
+                }).ToArray();
+
+                return taskListResult;
+            }
+            catch (Exception exception)
+            {
+                LogFormater.LogMessage(LogType.Error, taskListRequest?.AuthKey.ToString(), taskListRequest?.Collection, exception, new System.Collections.Generic.List<string> { "Erreur dans TaskListRequest"});
+
+                taskListResult.ErrorCode = ErrorCode.UnknownError;
+                return null;
+            }
+        }
+ 
+        public ItemCategoriesResult Any(ItemCategoriesRequest mediaCategoriesRequest)
+        {
+            ItemCategoriesResult getCategoriesByMediaIdResult = new ItemCategoriesResult();
+            getCategoriesByMediaIdResult.ErrorCode = ErrorCode.UnknownError;
+
+            CategoriesRequestHandler categoryRequestHandler = new CategoriesRequestHandler();
+
+            try
+            {
+                getCategoriesByMediaIdResult.ErrorCode = ApiKeyHelper.CheckApiKey(mediaCategoriesRequest.ApiKey, ApiKeys.Unity);
+                if (getCategoriesByMediaIdResult.ErrorCode != ErrorCode.None)
+                {
+                    return getCategoriesByMediaIdResult;
+                }
+
+                return categoryRequestHandler.GetAssociatedCategoriesFromMedia(mediaCategoriesRequest);
+            }
+            catch (Exception exception)
+            {
+                ILog log = ServiceLocator.Current.GetInstance<ILog>();
+                log.Error("Unexpected Error", exception);
+                getCategoriesByMediaIdResult.ErrorCode = ErrorCode.UnknownError;
+                return getCategoriesByMediaIdResult;
+            }
+        }
+
+        public CategoriesResult Any(CategoriesRequest categoriesRequest)
+        {
+            CategoriesResult categoriesResult = new CategoriesResult();
+            CategoriesRequestHandler categoryRequestHandler = new CategoriesRequestHandler();
+
+            try
+            {
+                categoriesResult.ErrorCode = ApiKeyHelper.CheckApiKey(categoriesRequest.ApiKey, ApiKeys.Unity);
+                if (categoriesResult.ErrorCode != ErrorCode.None)
+                {
+                    return categoriesResult;
+                }
+
+                return categoryRequestHandler.Get(categoriesRequest, categoriesRequest.AuthKey);
+            }
+            catch (Exception exception)
+            {
+                ILog log = ServiceLocator.Current.GetInstance<ILog>();
+                log.Error("Unexpected Error", exception);
+                categoriesResult.ErrorCode = ErrorCode.UnknownError;
+                return categoriesResult;
+            }
+        }
+
+        public ModulesResult Any(ModulesRequest modulesRequest)
+        {
+            ModulesResult modulesResult = new ModulesResult();
+            ModuleRequestHandler moduleRequestHandler = new ModuleRequestHandler();
+
+            try
+            {
+                modulesResult.ErrorCode = ApiKeyHelper.CheckApiKey(modulesRequest.ApiKey, ApiKeys.Unity);
+                if (modulesResult.ErrorCode != ErrorCode.None)
+                {
+                    return modulesResult;
+                }
+
+                return moduleRequestHandler.GetModules(modulesRequest);
+            }
+            catch (Exception exception)
+            {
+                ILog log = ServiceLocator.Current.GetInstance<ILog>();
+                log.Error("Unexpected Error", exception);
+                modulesResult.ErrorCode = ErrorCode.UnknownError;
+                return modulesResult;
+            }
+        }
+
+        public SetModuleResult Any(SetModuleRequest setModuleRequest)
+        {
+            SetModuleResult clientEventResult = new SetModuleResult();
+            ModuleRequestHandler clientEventsRequestHandler = new ModuleRequestHandler();
+
+            try
+            {
+                clientEventResult.ErrorCode = ApiKeyHelper.CheckApiKey(setModuleRequest.ApiKey, ApiKeys.Unity);
+                if (clientEventResult.ErrorCode != ErrorCode.None)
+                {
+                    return clientEventResult;
+                }
+
+                clientEventsRequestHandler.SetModule(setModuleRequest, (SetModuleResult setModuleResult) =>
+                {
+                    clientEventResult = setModuleResult;
+                });
+
+                return clientEventResult;
+            }
+            catch (Exception exception)
+            {
+                ILog log = ServiceLocator.Current.GetInstance<ILog>();
+                log.Error("Unexpected Error", exception);
+                clientEventResult.ErrorCode = ErrorCode.UnknownError;
+                return clientEventResult;
+            }
+        }
+
+        public ModuleShowcaseResult Any(ModuleShowcaseRequest moduleShowcaseRequest)
+        {
+            ModuleShowcaseResult moduleShowcaseResult = new ModuleShowcaseResult();
+            ModuleRequestHandler moduleRequestHandler = new ModuleRequestHandler();
+
+            try
+            {
+                moduleShowcaseResult.ErrorCode = ApiKeyHelper.CheckApiKey(moduleShowcaseRequest.ApiKey, ApiKeys.Unity);
+                if (moduleShowcaseResult.ErrorCode != ErrorCode.None)
+                {
+                    return moduleShowcaseResult;
+                }
+
+                return moduleRequestHandler.GetShowcaseModule(moduleShowcaseRequest);
+            }
+            catch (Exception exception)
+            {
+                ILog log = ServiceLocator.Current.GetInstance<ILog>();
+                log.Error("Unexpected Error", exception);
+                moduleShowcaseResult.ErrorCode = ErrorCode.UnknownError;
+                return moduleShowcaseResult;
+            }
+        }
+
+        public SetModuleAsShowcaseResult Any(SetModuleAsShowcaseRequest setModuleAsShowcaseRequest)
+        {
+            SetModuleAsShowcaseResult clientEventResult = new SetModuleAsShowcaseResult();
+            ModuleRequestHandler clientEventsRequestHandler = new ModuleRequestHandler();
+
+            try
+            {
+                clientEventResult.ErrorCode = ApiKeyHelper.CheckApiKey(setModuleAsShowcaseRequest.ApiKey, ApiKeys.Unity);
+                if (clientEventResult.ErrorCode != ErrorCode.None)
+                {
+                    return clientEventResult;
+                }
+
+                clientEventsRequestHandler.SetModuleAsShowcase(setModuleAsShowcaseRequest, (SetModuleAsShowcaseResult setModuleAsShowcaseResult) =>
+                {
+                    clientEventResult = setModuleAsShowcaseResult;
+                });
+
+                return clientEventResult;
+            }
+            catch (Exception exception)
+            {
+                ILog log = ServiceLocator.Current.GetInstance<ILog>();
+                log.Error("Unexpected Error", exception);
+                clientEventResult.ErrorCode = ErrorCode.UnknownError;
+                return clientEventResult;
+            }
+        }
+
+        public ResetModulesResult Any(ResetModulesRequest resetModulesRequest)
+        {
+            ResetModulesResult clientEventResult = new ResetModulesResult();
+            ModuleRequestHandler clientEventsRequestHandler = new ModuleRequestHandler();
+
+            try
+            {
+                clientEventResult.ErrorCode = ApiKeyHelper.CheckApiKey(resetModulesRequest.ApiKey, ApiKeys.Unity);
+                if (clientEventResult.ErrorCode != ErrorCode.None)
+                {
+                    return clientEventResult;
+                }
+
+                clientEventsRequestHandler.ResetModules(resetModulesRequest, (ResetModulesResult resetModulesResult) =>
+                {
+                    clientEventResult = resetModulesResult;
+                });
+
+                return clientEventResult;
+            }
+            catch (Exception exception)
+            {
+                ILog log = ServiceLocator.Current.GetInstance<ILog>();
+                log.Error("Unexpected Error", exception);
+                clientEventResult.ErrorCode = ErrorCode.UnknownError;
+                return clientEventResult;
+            }
+        }
+
+        public ModulesPositionsResult Any(ModulesPositionsRequest modulesPositionsRequest)
+        {
+            ModulesPositionsResult clientEventResult = new ModulesPositionsResult();
+            ModuleRequestHandler clientEventsRequestHandler = new ModuleRequestHandler();
+
+            try
+            {
+                clientEventResult.ErrorCode = ApiKeyHelper.CheckApiKey(modulesPositionsRequest.ApiKey, ApiKeys.Unity);
+                if (clientEventResult.ErrorCode != ErrorCode.None)
+                {
+                    return clientEventResult;
+                }
+
+                clientEventsRequestHandler.UpdateModulesPositions(modulesPositionsRequest, (ModulesPositionsResult modulesPositionsResult) =>
+                {
+                    clientEventResult = modulesPositionsResult;
+                });
+
+                return clientEventResult;
+            }
+            catch (Exception exception)
+            {
+                ILog log = ServiceLocator.Current.GetInstance<ILog>();
+                log.Error("Unexpected Error", exception);
+                clientEventResult.ErrorCode = ErrorCode.UnknownError;
+                return clientEventResult;
+            }
+        }
+    }
+}

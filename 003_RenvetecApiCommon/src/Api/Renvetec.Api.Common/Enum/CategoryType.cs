@@ -1,0 +1,10 @@
+using Renvetec.Api.Common;
+
+namespace Renvetec.Api.Common
+{
+    public enum CategoryType
+    {
+        Video,
+        Custom = 2
+    }
+}

@@ -1,0 +1,11 @@
+namespace Renvetec.Api.Common
+{
+    public enum ConvertProcessStatusEnum
+    {
+        Waiting,
+        Converting,
+        CanceledByUser,
+        Success,
+        Failed
+    }
+}

@@ -1,0 +1,11 @@
+namespace Renvetec.Api.Common
+{
+	public enum ElementType
+	{
+		Setting,
+		Menu,
+		Person,
+		Item,
+		Category
+	}
+}

@@ -1,0 +1,14 @@
+namespace Renvetec.Api.Common
+{
+    public enum ItemType
+    {
+        Movie = 1,
+        TVShow = 2,
+        TVShowSeason = 3,
+        TVShowEpisode = 4,
+        CustomGroup = 5,
+        Custom = 6,
+        Playlist = 8,
+        Unknown = 9
+    }
+}

@@ -1,0 +1,9 @@
+namespace Renvetec.Api.Common
+{
+	public enum MediaType
+	{
+		Movie,
+		TVShowEpisode,
+		Custom
+	}
+}

@@ -1,0 +1,13 @@
+namespace Renvetec.Api.Common
+{
+    public enum MenuName
+    {
+        Videos,
+        Abc,
+        Movies,
+        TVShows,
+        RecentsVideo,
+        Categories,
+        Next,
+    }
+}

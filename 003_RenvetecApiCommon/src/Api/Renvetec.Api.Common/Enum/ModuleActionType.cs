@@ -1,0 +1,11 @@
+namespace Renvetec.Api.Common
+{
+    public enum ModuleActionType
+    {
+        StartMenu,
+        StartCategory,
+        LaunchExplorerApp,
+        LaunchMusicApp,
+        StartTrinnovMenu,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Renvetec.Api.Common
+{
+	public enum PlaylistType
+	{
+		Menu,
+		TVShowSeason
+	}
+}

@@ -1,0 +1,8 @@
+namespace Renvetec.Api.Common
+{
+    public enum QueryableCallType
+    {
+        Classic,
+        ItemWithTvShowNameAndBackgroundAsPoster
+    }
+}

@@ -1,0 +1,10 @@
+namespace Renvetec.Api.Common
+{
+    public enum ScrapTypeEnum
+    {
+        AutoScan,
+        ManualScrap,
+        ScrapToEmpty,
+        ScrapTvShow,
+    }
+}

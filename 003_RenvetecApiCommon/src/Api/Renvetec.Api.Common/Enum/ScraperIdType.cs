@@ -1,0 +1,10 @@
+namespace Renvetec.Api.Common
+{
+    public enum ScraperIdType
+    {
+        TMDB,
+        IMDB,
+        TheTVDB,
+        ZMediaDb
+    }
+}

@@ -1,0 +1,12 @@
+namespace Renvetec.Api.Common
+{
+    public enum ScraperName
+    {
+        Unknown,
+        Tmdb,
+        Imdb,
+        TheTvdb,
+        ZMediaDb,
+        ZPictureDb
+    }
+}

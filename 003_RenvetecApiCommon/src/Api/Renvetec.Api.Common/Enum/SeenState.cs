@@ -1,0 +1,10 @@
+namespace Renvetec.Api.Common
+{
+    public enum SeenState
+    {
+        Stateless,
+        Seen,
+        Ongoing,
+        Unseen
+    }
+}

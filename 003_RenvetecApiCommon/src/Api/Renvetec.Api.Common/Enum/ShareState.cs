@@ -1,0 +1,11 @@
+namespace Renvetec.Api.Common
+{
+    public enum ShareState
+    {
+        NotShared,
+        InvitationSent,
+        SharedWith,
+        SharedWithMe,
+        BothShared
+    }
+}

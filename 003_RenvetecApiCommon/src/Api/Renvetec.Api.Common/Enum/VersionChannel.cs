@@ -1,0 +1,9 @@
+namespace Renvetec.Api.Common
+{
+	public enum VersionChannel
+	{
+		Release,
+		Beta,
+		Alpha
+	}
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace Renvetec.Api.Common.Requests
+{
+    public interface IRequest
+    {
+        Guid ApiKey { get; set; }
+        Guid AuthKey { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Renvetec.Api.Common.Results
+{
+    public enum BrowseStorageMethod
+    {
+        FromGtk,
+        FromUnity
+    }
+}

@@ -1,0 +1,12 @@
+namespace Renvetec.Api.Common.Results
+{
+    public enum FolderInfoType
+    {
+        LocalDrives,
+        RenvetecShare,
+        Device,
+        Root,
+        Share,
+        Folder
+    }
+}

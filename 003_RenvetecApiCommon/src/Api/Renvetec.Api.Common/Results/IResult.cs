@@ -1,0 +1,7 @@
+namespace Renvetec.Api.Common.Results
+{
+    public interface IResult
+    {
+        ErrorCode ErrorCode { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Renvetec.Api.Common.Requests
+{
+	public enum ModuleRequestSubSet
+	{
+		ModuleMustBeAbleToBeInShowcase,
+		DisabledModules,
+		EnabledModules
+	}
+}

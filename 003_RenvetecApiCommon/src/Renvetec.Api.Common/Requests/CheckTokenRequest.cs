@@ -1,0 +1,28 @@
+using System;
+
+namespace Renvetec.Api.Common.Requests
+{
+    public class CheckTokenRequest : IRequest
+    {
+        #region IRequest Members
+
+        public Guid ApiKey
+        {
+            get;
+            set;
+        }
+
+        public Guid AuthKey
+        {
+            get;
+            set;
+        }
+        #endregion
+
+        public string Token
+        {
+            get;
+            set;
+        }
+    }
+}

@@ -1,0 +1,32 @@
+namespace Renvetec.Api.Common.Requests
+{
+    public class CsvCollectionRequest : IRequest
+    {
+        #region IRequest Members
+
+        public System.Guid ApiKey
+        {
+            get;
+            set;
+        }
+
+        public System.Guid AuthKey
+        {
+            get;
+            set;
+        }
+        #endregion
+
+        public string Collection
+        {
+            get;
+            set;
+        }
+
+        public string Attachment
+        {
+            get;
+            set;
+        }
+    }
+}

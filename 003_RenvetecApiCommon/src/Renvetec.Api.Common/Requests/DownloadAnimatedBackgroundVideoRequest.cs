@@ -1,0 +1,26 @@
+namespace Renvetec.Api.Common.Requests
+{
+    public class DownloadAnimatedBackgroundVideoRequest : IRequest
+    {
+
+        #region IRequest Members
+        public System.Guid ApiKey
+        {
+            get;
+            set;
+        }
+
+        public System.Guid AuthKey
+        {
+            get;
+            set;
+        }
+        #endregion
+
+        public string AnimatedBackgroundId
+        {
+            get;
+            set;
+        }
+    }
+}

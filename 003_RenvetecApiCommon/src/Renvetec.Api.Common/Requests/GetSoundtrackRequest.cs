@@ -1,0 +1,13 @@
+using System;
+
+namespace Renvetec.Api.Common.Requests
+{
+    public class GetSoundtrackRequest : IRequest
+    {
+        public Guid ApiKey { get; set; }
+        public Guid AuthKey { get; set; }
+        public string Collection { get; set; }
+        public string SoundtrackId { get; set; }
+        public bool IsDefaultSoundtrack { get;	 set; }
+    }
+}

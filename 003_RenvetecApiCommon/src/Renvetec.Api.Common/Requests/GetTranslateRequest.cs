@@ -1,0 +1,12 @@
+using System;
+
+namespace Renvetec.Api.Common.Requests
+{
+    public class GetTranslateRequest : IRequest
+    {
+        public Guid ApiKey { get; set; }
+        public Guid AuthKey { get; set; }
+        public string Language { get; set; }
+        public string Project { get; set; }
+    }
+}

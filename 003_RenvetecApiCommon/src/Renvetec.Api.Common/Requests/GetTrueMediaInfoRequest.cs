@@ -1,0 +1,23 @@
+using System;
+
+namespace Renvetec.Api.Common.Requests
+{
+    public class GetTrueMediaInfoRequest : IRequest
+    {
+        public Guid ApiKey
+        {
+            get;
+            set;
+        }
+
+        public Guid AuthKey
+        {
+            get;
+            set;
+        }
+
+        public string Collection { get; set; }
+
+        public Guid Id { get; set; }
+    }
+}

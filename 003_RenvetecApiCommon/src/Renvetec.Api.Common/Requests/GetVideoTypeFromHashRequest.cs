@@ -1,0 +1,27 @@
+using System;
+
+namespace Renvetec.Api.Common.Requests
+{
+    public class GetVideoTypeFromHashRequest : IRequest
+    {
+        public Guid ApiKey
+        {
+            get;
+            set;
+        }
+
+        public Guid AuthKey
+        {
+            get;
+            set;
+        }
+
+        public string Collection
+        {
+            get;
+            set;
+        }
+
+        public string Hash { get; set; }
+    }
+}

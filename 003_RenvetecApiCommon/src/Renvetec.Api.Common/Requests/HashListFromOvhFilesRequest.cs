@@ -1,0 +1,22 @@
+using System;
+
+namespace Renvetec.Api.Common.Requests
+{
+    public class HashListFromOvhFilesRequest : IRequest
+    {
+        #region IRequest Members
+
+        public Guid ApiKey
+        {
+            get;
+            set;
+        }
+
+        public Guid AuthKey
+        {
+            get;
+            set;
+        }
+        #endregion
+    }
+}

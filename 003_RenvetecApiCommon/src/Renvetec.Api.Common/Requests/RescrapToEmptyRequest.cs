@@ -1,0 +1,38 @@
+using System;
+using Renvetec.Api.Common.Boxee;
+
+namespace Renvetec.Api.Common.Requests
+{
+    public class RescrapToEmptyRequest : IRequest
+    {
+        #region IRequest Members
+
+        public Guid ApiKey
+        {
+            get;
+            set;
+        }
+
+        public Guid AuthKey
+        {
+            get;
+            set;
+        }
+
+        #endregion
+
+        public string Collection { get; set; }
+
+        public string Hash { get; set; }
+
+        public string Path { get; set; }
+
+        public string Title { get; set; }
+
+        public ItemType Type { get; set; }
+
+        public long FileSize { get; set; }
+
+        public Guid[] CurrentActiveMenus { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+
+namespace Renvetec.Api.Common.Requests
+{
+    public class RescrapTvShowEpisodeFromMovieRequest : IRequest
+    {
+        public Guid ApiKey { get; set; }
+        public Guid AuthKey { get; set; }
+        public ItemType Type { get; set; }
+        public string Collection { get; set; }
+        public string OldPath { get; set; }
+        public string Path { get; set; }
+        public string Hash { get; set; }
+        public SearchEntity Item { get; set; }
+        public long Size { get; set; }
+        public Guid[] CurrentActiveMenus { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Renvetec.Api.Common.Requests
+{
+    public class SearchNasAccountRequest : IRequest {
+        public Guid AuthKey { get; set; }
+        public Guid ApiKey { get; set; }
+    }
+}

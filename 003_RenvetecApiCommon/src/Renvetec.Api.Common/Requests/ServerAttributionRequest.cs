@@ -1,0 +1,29 @@
+using System;
+
+namespace Renvetec.Api.Common.Requests
+{
+    public class ServerAttributionRequest : IRequest
+    {
+        #region IRequest Members
+
+        public Guid ApiKey
+        {
+            get;
+            set;
+        }
+
+        public Guid AuthKey
+        {
+            get;
+            set;
+        }
+
+        #endregion
+
+        public string MacAddress
+        {
+            get;
+            set;
+        }
+    }
+}

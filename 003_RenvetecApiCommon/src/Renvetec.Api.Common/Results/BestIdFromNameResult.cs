@@ -1,0 +1,16 @@
+namespace Renvetec.Api.Common.Results
+{
+    public class BestIdFromNameResult : IResult
+    {
+        #region IResult Members
+
+        public ErrorCode ErrorCode
+        {
+            get;
+            set;
+        }
+        #endregion
+
+        public string Id { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+
+namespace Renvetec.Api.Common.Results
+{
+    [DataContract]
+    public class CodecRipAudioResult : IResult
+    {
+        [DataMember]
+        public ErrorCode ErrorCode { get; set; }
+
+        [DataMember] 
+        public List<string> CodecsEnabled { get; set; }
+    }
+}

@@ -1,0 +1,17 @@
+using System.Runtime.Serialization;
+
+namespace Renvetec.Api.Common.Results
+{
+    [DataContract]
+    public class AddSoundtrackToItemResult : IResult
+    {
+        [DataMember]
+        public ErrorCode ErrorCode { get; set; }
+
+        [DataMember]
+        public string SoundtrackId { get; set; }
+
+        [DataMember]
+        public ButtonRefresh[] ButtonsToRefresh { get; set; }
+    }
+}

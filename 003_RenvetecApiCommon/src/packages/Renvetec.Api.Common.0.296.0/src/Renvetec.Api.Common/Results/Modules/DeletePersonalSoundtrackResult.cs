@@ -1,0 +1,15 @@
+using System.Runtime.Serialization;
+
+namespace Renvetec.Api.Common.Results
+{
+    [DataContract]
+    public class DeletePersonalSoundtrackResult : IResult
+    {
+        [DataMember]
+        public ErrorCode ErrorCode { get; set; }
+
+        [DataMember]
+        public ButtonRefresh[] ButtonsToRefresh { get; set; }
+
+    }
+}

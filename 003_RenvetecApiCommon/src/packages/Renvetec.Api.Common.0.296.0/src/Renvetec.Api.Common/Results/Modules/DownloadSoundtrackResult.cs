@@ -1,0 +1,14 @@
+using System.Runtime.Serialization;
+
+namespace Renvetec.Api.Common.Results
+{
+    [DataContract]
+    public class DownloadSoundtrackResult : IResult
+    {
+        [DataMember]
+        public ErrorCode ErrorCode { get; set; }
+
+        [DataMember]
+        public string BytesInBase64 { get; set; }
+    }
+}

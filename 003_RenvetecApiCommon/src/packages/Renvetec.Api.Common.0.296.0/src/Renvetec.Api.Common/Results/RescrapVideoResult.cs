@@ -1,0 +1,13 @@
+using System.Runtime.Serialization;
+
+namespace Renvetec.Api.Common.Results
+{
+    [DataContract]
+    public class RescrapVideoResult : IResult
+    {
+        [DataMember]
+        public ErrorCode ErrorCode { get; set; }
+        [DataMember]
+        public ButtonRefresh[] ButtonToRefresh { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Runtime.Serialization;
+
+namespace Renvetec.Api.Common.Results
+{
+    [DataContract]
+    public class SearchNasAccountResult : IResult
+    {
+        [DataMember]
+        public ErrorCode ErrorCode { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Renvetec.BusinessLayer.Tasks
+{
+    public enum StepState
+    {
+        None,
+        Succeed,
+        Failed,
+	    BadVersionServer
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using Renvetec.Common;
+using Renvetec.DataAccessLayer.Context;
+
+namespace Renvetec.BusinessLayer.Stats
+{
+    public interface IStatHelper
+    {
+        void Update(StatEntry statEntry, bool delete);
+
+        void Update(StatEntry statEntry);
+
+        void Update(Guid statEntry);
+    }
+}

@@ -1,0 +1,12 @@
+namespace Renvetec.BusinessLayer.Versioning
+{
+    public enum CheckUpdateEnum
+    {
+        UpgradeStarted,
+        CanUpgrade,
+        UACRequired,
+        IsAlreadyUpToDate,
+        Failed,
+        None
+    }
+}

@@ -1,0 +1,9 @@
+namespace Renvetec.BusinessLayer.StreamingServer
+{
+    public enum SegmentState
+    {
+        None,
+        Exist,
+        Pending
+    }
+}

@@ -1,0 +1,7 @@
+namespace Renvetec.Common.Cloud
+{
+	public interface ICloudTaskData
+	{
+		string Lib { get; }
+	}
+}

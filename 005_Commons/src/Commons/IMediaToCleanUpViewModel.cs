@@ -1,0 +1,9 @@
+namespace Renvetec.Common
+{
+	public interface IMediaToCleanUpViewModel
+	{
+		string Id { get; }
+
+		string Path { get; }
+	}
+}

@@ -1,0 +1,9 @@
+namespace Renvetec.Common
+{
+	public interface IPopup
+	{
+		bool CanCancel { get; }
+
+		void OnPopupCancel();
+	}
+}

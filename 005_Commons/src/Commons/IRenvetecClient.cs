@@ -1,0 +1,7 @@
+namespace Renvetec.Common
+{
+	public interface IRenvetecClient
+	{
+		string GetCloudUrl();
+	}
+}

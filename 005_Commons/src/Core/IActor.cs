@@ -1,0 +1,10 @@
+namespace Renvetec.Common.Core
+{
+	public interface IActor
+	{
+		string Name { get; set; }
+		string Role { get; set; }
+		string Thumb { get; set; }
+
+	}
+}

@@ -1,0 +1,13 @@
+namespace Renvetec.Common.Core
+{
+	public interface INfoFactory
+	{
+		IActor CreateActor(string name);
+
+		IMovie CreateMovie();
+
+		ITVShow CreateTVShow();
+
+		ITvEpisode CreateEpisode();
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Renvetec.Common.Core
+{
+	public interface IPerson
+	{
+		string Name { get; set; }
+		Guid Id { get; }
+		
+	}
+}

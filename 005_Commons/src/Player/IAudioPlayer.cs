@@ -1,0 +1,7 @@
+namespace Renvetec.Common.Player
+{
+	public interface IAudioPlayer
+	{
+		void Play(params string[] tracksPath);
+	}
+}

@@ -1,0 +1,11 @@
+using Renvetec.Common.Core;
+
+namespace Renvetec.Common.Scrap.Scraper.Pictures
+{
+	public interface IGetPicturesUriResult
+	{
+		IPictureResult[] UriCollected { get; }
+
+		bool IsQuotaOver { get; }
+	}
+}

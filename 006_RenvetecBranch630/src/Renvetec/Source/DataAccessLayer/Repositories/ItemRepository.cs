@@ -1,0 +1,139 @@
+using Renvetec.Models;
+using System;
+using Renvetec.Models.Common;
+using System.Linq;
+using Renvetec.DataAccessLayer.DataAccessObjects;
+using Renvetec.DataAccessLayer.Utils;
+using System.Collections.Generic;
+using Renvetec.DataAccessLayer.Extensions;
+
+namespace Renvetec.DataAccessLayer.Repositories
+{
+    public partial class ItemRepository : RepositoryBase
+    {
+        public ItemInfo GetItemInfos(Guid id)
+        {
+            var item = Entities.Items;
+            var video = Entities.Videos;
+            var two = item.Join(video,
+                                a => a.Id,
+                                b => b.Id,
+                                (a, b) => new { g = a, vid = b }
+                               );
+            return two.Where(h => h.g.Id == id).Select(a => new ItemInfo
+                                                           {
+                                                               Id = a.g.Id,
+                                                               Type = a.g.Type,
+                                                               Title = a.g.Title,
+                                                               Creation = a.g.Creation,
+                                                               Modification = a.g.Modification,
+                                                               PosterHash = a.g.PosterHash,
+                                                               Rating = a.vid.Rating100,
+                                                               Actors = a.vid.Actors,
+                                                               Directors = a.vid.Directors,
+                                                               Path = a.vid.Path,
+                                                               Support = a.vid.Container
+                                                           }
+                    ).FirstOrDefault();
+        }
+
+        public Item CreateItem(Item newItem)
+        {
+            Entities.Items.Add(newItem);
+            return newItem;
+        }
+
+        public Item GetItem(Guid itemGuid)
+        {
+            return Entities.Items.Find(itemGuid);
+        }
+
+        public IEnumerable<Item> GetItemsByIds(IEnumerable<Guid> ids)
+        {
+            var result = ids.Join(
+                Entities.Items, id => id, item => item.Id, (id, item) => item
+            );
+
+            return result;
+        }
+
+        public string GetItemPath(Guid id)
+        {
+            var i = Entities.Videos.Where(a => a.Id == id).Select(a => a.Path).FirstOrDefault();
+            return i;
+        }
+
+        public string GetRandomEpisodeNameFromTvShow(Guid tvShowId)
+        {
+            var i = Entities.Links.Where(a => a.ParentId == tvShowId && a.Type == LinkType.ParentChild_TVEpisode_TVShow)
+                .Join(Entities.Videos
+                    , a => a.ChildId
+                    , b => b.Id
+                    , (a, b) => b.Path
+                )
+                .FirstOrDefault();
+            return i;
+        }
+
+        public string GetTvShowNameFromEpisode(Guid id)
+        {
+            var serieId = LinkRepository.GetParentId(id, LinkType.ParentChild_TVEpisode_TVShow);
+            var i = Entities.Items.Where(vid => vid.Id == serieId).Select(vid => vid.Title).FirstOrDefault();
+
+            return i;
+        }
+
+        public Guid GetTvShowIdFromSeasonId(Guid seasonId)
+        {
+            var tvShowId = LinkRepository.GetParentId(seasonId, LinkType.ParentChild_TVSeason_TVShow);
+            return tvShowId;
+        }
+
+        public Guid GetTvShowIdFromEpisodeId(Guid episodeId)
+        {
+            var tvShowId = LinkRepository.GetParentId(episodeId, LinkType.ParentChild_TVEpisode_TVShow);
+            return tvShowId;
+        }
+
+        public List<string> GetPosterandBackgroundHash2(DateTime date)
+        {
+            List<string> result = new List<string>();
+            List<string> poster = Entities.Items.Select(a => a.PosterHash).ToList();
+            List<string> backgorund = Entities.Items.Select(a => a.BackgroundHash).ToList();
+            result.AddRange(poster);
+            result.AddRange(backgorund);
+            return result.Distinct().ToList();
+        }
+
+        public PicturePerfect[] GetPosterandBackgroundHash(DateTime date)
+        {
+            PicturePerfect[] poster = Entities.Items
+                .Where(a => a.Modification >= date).OrderBy(a=>a.Modification)
+                .Select(a => new PicturePerfect
+                {
+                    BackgroundHash = a.BackgroundHash,
+                    Date = a.Modification,
+                    PosterHash = a.PosterHash,
+                    Item = a.Type,
+                })
+                .Take(250)
+                .ToArray();
+            return poster;
+        }
+
+        public bool RefreshParentCategories(Guid itemId)
+        {
+            foreach (var parent in GetActivatedGroupeUnorderedParents(itemId))
+            {
+                if (parent.Type == ItemType.List)
+                {
+                    if (!CategoryRepository.SetCategoriesFromChilds(parent))
+                    {
+                        return false;
+                    }
+                }
+            }
+            return true;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Runtime.Serialization;
+
+namespace Renvetec.DataAccessLayer.Filters
+{
+	[DataContract]
+	public enum Orientation
+	{
+		Ascending,
+		Descending,
+	}
+}

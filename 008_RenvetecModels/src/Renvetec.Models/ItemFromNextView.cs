@@ -1,0 +1,7 @@
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace Renvetec.Models
+{
+    [Table("ListNextView")]
+    public class ItemFromNextView : AbstractItem { }
+}

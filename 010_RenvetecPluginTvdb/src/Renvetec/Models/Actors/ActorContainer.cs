@@ -1,0 +1,14 @@
+using Newtonsoft.Json;
+using Renvetec.Plugin.TheTVDB.Models.Login;
+
+namespace Renvetec.Plugin.TheTVDB.Models.Actors
+{
+    class TheTvdbActorContainer
+    {
+        [JsonProperty("data")]
+        public TheTvdbActor[] Data { get; set; }
+
+        [JsonProperty("errors")]
+        public TvdbErrors Errors { get; set; }
+    }
+}
