@@ -40,7 +40,7 @@ namespace Renvetec.Api
                     var filters = repository.Entities.Menus.Where(a => a.Filters != "").Select(a => a.Code).ToArray();
                     allFiltersResult.Filters = filters;
                 }
-                allFiltersResult.ErrorCode = ErrorCode.NoError;
+                allFiltersResult.ErrorCode = ErrorCode.Success;
             }
             catch (Exception exception)
             {
@@ -65,7 +65,7 @@ namespace Renvetec.Api
                 folderInfoResult.ErrorCode =
                     ApiKeyHelper.CheckApiKey(folderInfoRequest.ApiKey, new[] { ApiKeys.Unity });
 
-                if (folderInfoResult.ErrorCode != ErrorCode.NoError)
+                if (folderInfoResult.ErrorCode != ErrorCode.Success)
                     return folderInfoResult;
 
                 var path = folderInfoRequest.Path;
@@ -190,7 +190,7 @@ namespace Renvetec.Api
                 }
                 filesResult.Files = files.ToArray();
                 filesResult.FilesWithPath = filesWithPath.ToArray();
-                filesResult.ErrorCode = ErrorCode.NoError;
+                filesResult.ErrorCode = ErrorCode.Success;
                 return filesResult;
             }
             catch (Exception exception)
@@ -265,7 +265,7 @@ namespace Renvetec.Api
                 ErrorCode = ApiKeyHelper.CheckApiKey(mountRequest.ApiKey, new[] { ApiKeys.Unity })
             };
 
-            if (result.ErrorCode != ErrorCode.NoError)
+            if (result.ErrorCode != ErrorCode.Success)
                 return result;
 
             var pathHelper = LogManager.Current.GetInstance<IPathHelper>();
@@ -299,7 +299,7 @@ namespace Renvetec.Api
                 ErrorCode = ApiKeyHelper.CheckApiKey(sharedFoldersRequest.ApiKey, new[] { ApiKeys.Unity })
             };
 
-            if (result.ErrorCode != ErrorCode.NoError)
+            if (result.ErrorCode != ErrorCode.Success)
                 return result;
 
             sharedFoldersRequest.Password = CryptoHelper.Decrypt(sharedFoldersRequest.Password, "CRYPTO_KEY_PLACEHOLDER");
@@ -325,7 +325,7 @@ namespace Renvetec.Api
                 ErrorCode = ApiKeyHelper.CheckApiKey(testCredentialRequest.ApiKey, new[] { ApiKeys.Unity })
             };
 
-            if (result.ErrorCode != ErrorCode.NoError)
+            if (result.ErrorCode != ErrorCode.Success)
                 return result;
 
             testCredentialRequest.Password = CryptoHelper.Decrypt(testCredentialRequest.Password,
@@ -361,7 +361,7 @@ namespace Renvetec.Api
                     stateResult.Date = DateTime.UtcNow.Ticks;
                     stateResult.LastMediasScasErrorUpdate = repository.SettingsRepository.GetDictValue<long>(DatabaseParameters.Last_Scas_MediasError);
                     stateResult.TaskCount = taskManager.GetTasksCount(stateRequest.AuthKey, stateRequest.Collection);
-                    stateResult.ErrorCode = ErrorCode.NoError;
+                    stateResult.ErrorCode = ErrorCode.Success;
                 }
                 
                 return stateResult;
@@ -430,7 +430,7 @@ namespace Renvetec.Api
 
                     if (groupsActivated == null || groupsActivated.Length == 0)
                     {
-                        regardeAlaTeleAsGroup.ErrorResult = ErrorCode.NoError;
+                        regardeAlaTeleAsGroup.ErrorResult = ErrorCode.Success;
                         return regardeAlaTeleAsGroup;
                     }
 
@@ -452,7 +452,7 @@ namespace Renvetec.Api
                         regardeAlaTeleAsGroup.List = regardeAlaTeleAsGroup.List.Concat(new[] { regardeTV }).ToArray();
                     }
 
-                    regardeAlaTeleAsGroup.ErrorResult = ErrorCode.NoError;
+                    regardeAlaTeleAsGroup.ErrorResult = ErrorCode.Success;
 
                     return regardeAlaTeleAsGroup;
 
@@ -493,7 +493,7 @@ namespace Renvetec.Api
         public ErrorCodeResult Any(ClearMediaScasErrorRequest clearMediaScasErrorRequest)
         {
             var errorResult = ApiKeyHelper.CheckApiKey(clearMediaScasErrorRequest.ApiKey, new[] { ApiKeys.Unity });
-            if (errorResult != ErrorCode.NoError)
+            if (errorResult != ErrorCode.Success)
             {
                 return new ErrorCodeResult() { ErrorCode = errorResult };
             }
@@ -507,7 +507,7 @@ namespace Renvetec.Api
                     repository.SaveChanges();
                 }
 
-                errorResult = ErrorCode.NoError;
+                errorResult = ErrorCode.Success;
             }
             catch (Exception exception)
             {
@@ -522,7 +522,7 @@ namespace Renvetec.Api
         public ErrorCodeResult Any(RemoveListOfMediaScasErrorRequest removeListOfMediaScasErrorRequest)
         {
             var errorResult = ApiKeyHelper.CheckApiKey(removeListOfMediaScasErrorRequest.ApiKey, new[] { ApiKeys.Unity });
-            if (errorResult != ErrorCode.NoError)
+            if (errorResult != ErrorCode.Success)
             {
                 return new ErrorCodeResult() { ErrorCode = errorResult };
             }
@@ -544,7 +544,7 @@ namespace Renvetec.Api
                     repository.SaveChanges();
                 }
 
-                errorResult = ErrorCode.NoError;
+                errorResult = ErrorCode.Success;
             }
             catch (Exception exception)
             {
@@ -561,7 +561,7 @@ namespace Renvetec.Api
             var countMediaScasErrorResult = new CountMediaScasErrorResult();
 
             var errorResult = ApiKeyHelper.CheckApiKey(countMediaScasErrorRequest.ApiKey, new[] { ApiKeys.Unity });
-            if (errorResult != ErrorCode.NoError)
+            if (errorResult != ErrorCode.Success)
             {
                 countMediaScasErrorResult.ErrorCode = errorResult;
                 return countMediaScasErrorResult;
@@ -574,7 +574,7 @@ namespace Renvetec.Api
                 {
                     countMediaScasErrorResult.CountMedias = repository.MediaScasErrorRepository.GetNumberMediaScasError();
                 }
-                countMediaScasErrorResult.ErrorCode = ErrorCode.NoError;
+                countMediaScasErrorResult.ErrorCode = ErrorCode.Success;
             }
             catch (Exception exception)
             {

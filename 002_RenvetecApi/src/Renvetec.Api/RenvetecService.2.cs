@@ -62,19 +62,19 @@ namespace Renvetec.Api
             try
             {
                 result.ErrorCode = ApiKeyHelper.CheckApiKey(statisticNasRequest.ApiKey, new[] { ApiKeys.LocalServer });
-                if (result.ErrorCode != ErrorCode.Succeed)
+                if (result.ErrorCode != ErrorCode.Success)
                     return result;
 
                 var clientResult = await RenvetecClient.CheckToken(statisticNasRequest.RenvetecNasToken);
 
-                if (clientResult.ErrorCode != ErrorCode.Succeed)
+                if (clientResult.ErrorCode != ErrorCode.Success)
                 {
                     result.ErrorCode = clientResult.ErrorCode;
                     return result;
                 }
 
                 result.ErrorCode = RenvetecNASHelper.ConfigureNas(statisticNasRequest.RenvetecNasToken)
-                    ? ErrorCode.Succeed
+                    ? ErrorCode.Success
                     : ErrorCode.Failed;
 
                 return result;
@@ -95,7 +95,7 @@ namespace Renvetec.Api
                 var logger = ServiceLocator.Current.GetInstance<ILog>();
 
                 ErrorCode apiKeyResult = ApiKeyHelper.CheckApiKey(pictureRequest.ApiKey, ApiKeys.LocalServer, ApiKeys.Unity, ApiKeys.CloudServer);
-                if (apiKeyResult != ErrorCode.Succeed)
+                if (apiKeyResult != ErrorCode.Success)
                     return new HttpResult(HttpStatusCode.BadRequest);
 
                 var pictureManager = PictureManagerFactory.Create(pictureRequest.AuthKey, pictureRequest.Collection);
@@ -196,7 +196,7 @@ namespace Renvetec.Api
                     }
 
                     result.Pictures = pictures.ToArray();
-                    result.ErrorCode = ErrorCode.Succeed;
+                    result.ErrorCode = ErrorCode.Success;
                 }
                 return result;
             }
@@ -215,7 +215,7 @@ namespace Renvetec.Api
             try
             {
                 result.ErrorCode = ApiKeyHelper.CheckApiKey(sageNameRequest.ApiKey, ApiKeys.Unity);
-                if (result.ErrorCode != ErrorCode.Succeed)
+                if (result.ErrorCode != ErrorCode.Success)
                     return result;
 
                 var sagaManager = new SagaRequestHandler();
@@ -237,7 +237,7 @@ namespace Renvetec.Api
             try
             {
                 result.ErrorCode = ApiKeyHelper.CheckApiKey(request.ApiKey, ApiKeys.Unity);
-                if (result.ErrorCode != ErrorCode.Succeed)
+                if (result.ErrorCode != ErrorCode.Success)
                     return result;
 
                 var userPaths = new UserPaths(request.AuthKey, request.Collection);
@@ -260,7 +260,7 @@ namespace Renvetec.Api
         {
             var result = new PutGroupResult();
             result.ErrorCode = ApiKeyHelper.CheckApiKey(putRequest.ApiKey, ApiKeys.Unity);
-            if (result.ErrorCode != ErrorCode.Succeed)
+            if (result.ErrorCode != ErrorCode.Success)
                 return result;
 
             try
@@ -307,7 +307,7 @@ namespace Renvetec.Api
         {
             var result = new ErrorCodeResult();
             result.ErrorCode = ApiKeyHelper.CheckApiKey(setGroupSagaRequest.ApiKey, ApiKeys.Unity);
-            if (!result.ErrorCode.Equals(ErrorCode.Succeed))
+            if (!result.ErrorCode.Equals(ErrorCode.Success))
                 return result;
 
             try
@@ -329,7 +329,7 @@ namespace Renvetec.Api
         {
             var result = new SetGroupPictureResult();
             result.ErrorCode = ApiKeyHelper.CheckApiKey(setGroupPictureRequest.ApiKey, ApiKeys.Unity);
-            if (!result.ErrorCode.Equals(ErrorCode.Succeed))
+            if (!result.ErrorCode.Equals(ErrorCode.Success))
                 return result;
 
             try
@@ -392,7 +392,7 @@ namespace Renvetec.Api
                     else
                         result.Path = repository.ItemRepository.GetItemPath(pathMediaRequest.Id);
 
-                    result.ErrorCode = ErrorCode.Succeed;
+                    result.ErrorCode = ErrorCode.Success;
                     return result;
                 }
             }
@@ -417,7 +417,7 @@ namespace Renvetec.Api
                     repository.MenuRepository.SetFilters(setMenuFiltersRequest.Id, setMenuFiltersRequest.Filters);
                     repository.SaveChanges();
                 }
-                result.ErrorCode = ErrorCode.Succeed;
+                result.ErrorCode = ErrorCode.Success;
 
                 return result;
             }
@@ -439,7 +439,7 @@ namespace Renvetec.Api
                 using (var repository = new Repository(userPaths))
                 {
                     result.Result = repository.MenuRepository.GetFilters(menuFilterRequest.Id);
-                    result.ErrorCode = ErrorCode.Succeed;
+                    result.ErrorCode = ErrorCode.Success;
                 }
             }
             catch (Exception exception)
@@ -456,13 +456,13 @@ namespace Renvetec.Api
             var result = new ErrorCodeResult();
             if (removeMediasRequest.PathArray == null)
             {
-                result.ErrorCode = ErrorCode.Succeed;
+                result.ErrorCode = ErrorCode.Success;
                 return result;
             }
             try
             {
                 result.ErrorCode = ApiKeyHelper.CheckApiKey(removeMediasRequest.ApiKey, ApiKeys.Unity, ApiKeys.LocalServer);
-                if (result.ErrorCode != ErrorCode.Succeed)
+                if (result.ErrorCode != ErrorCode.Success)
                     return result;
 
                 var userPaths = new UserPaths(removeMediasRequest.AuthKey, removeMediasRequest.Collection);
@@ -481,7 +481,7 @@ namespace Renvetec.Api
                     mediaToDeleteTask.DisableMedia(userPaths, videoGuids);
                     repository.SaveChanges();
                 }
-                result.ErrorCode = ErrorCode.Succeed;
+                result.ErrorCode = ErrorCode.Success;
                 return result;
             }
             catch (Exception ex1)
@@ -499,7 +499,7 @@ namespace Renvetec.Api
             try
             {
                 result.ErrorCode = ApiKeyHelper.CheckApiKey(deleteItemRequest.ApiKey, ApiKeys.Unity, ApiKeys.LocalServer);
-                if (result.ErrorCode != ErrorCode.Succeed)
+                if (result.ErrorCode != ErrorCode.Success)
                     return result;
 
                 var userPaths = new UserPaths(deleteItemRequest.AuthKey, deleteItemRequest.Collection);
@@ -530,7 +530,7 @@ namespace Renvetec.Api
 
                     result.ButtonsToRefresh = buttons.ToArray();
                 }
-                result.ErrorCode = ErrorCode.Succeed;
+                result.ErrorCode = ErrorCode.Success;
                 return result;
             }
             catch (Exception ex1)

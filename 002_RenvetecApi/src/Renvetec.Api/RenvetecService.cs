@@ -45,7 +45,7 @@ namespace Renvetec.Api
 			try
 			{
 				testStorageResult.ErrorCode  = ApiKeyHelper.CheckApiKey(testStorageRequest.ApiKey, ApiKeys.Admin);
-				if (testStorageResult.ErrorCode != ErrorCode.Ok)
+				if (testStorageResult.ErrorCode != ErrorCode.Success)
 					return testStorageResult;
 
 				var cloudServiceHelper = ServiceLocator.Current.GetInstance<ICloudServiceHelper>();
@@ -70,7 +70,7 @@ namespace Renvetec.Api
 			try
 			{
 				licenceResult.ErrorCode = ApiKeyHelper.CheckApiKey(licenceRequest.ApiKey, ApiKeys.LocalServer, ApiKeys.CloudServer);
-				if (licenceResult.ErrorCode != ErrorCode.Ok)
+				if (licenceResult.ErrorCode != ErrorCode.Success)
 					return licenceResult;
 
 				var securityHelper = ServiceLocator.Current.GetInstance<ISecurityHelper>();
@@ -98,7 +98,7 @@ namespace Renvetec.Api
 			try
 			{
 				auth.ErrorCode = ApiKeyHelper.CheckThirdPartiesAnd(authRequest.ApiKey, ApiKeys.Unity);
-				if (auth.ErrorCode != ErrorCode.Ok)
+				if (auth.ErrorCode != ErrorCode.Success)
 					return auth;
 
 				if (string.IsNullOrWhiteSpace(authRequest.Email) || string.IsNullOrWhiteSpace(authRequest.Password))
@@ -113,7 +113,7 @@ namespace Renvetec.Api
 
 				var securityHelper = ServiceLocator.Current.GetInstance<ISecurityHelper>();
 				auth = await securityHelper.Auth(authRequest);
-				if (auth.ErrorCode != ErrorCode.Ok)
+				if (auth.ErrorCode != ErrorCode.Success)
 				{
 					Guid fakeCollectionId;
 					if (authRequest.Email == "demo@demo-collection.example" && Guid.TryParse(authRequest.Password, out fakeCollectionId))
@@ -187,7 +187,7 @@ namespace Renvetec.Api
 		AuthResult CreateFakeDb(string fakeCollectionId)
 		{
 			var auth = new AuthResult();
-			auth.ErrorCode = ErrorCode.Ok;
+			auth.ErrorCode = ErrorCode.Success;
 			auth.Key = Guid.Parse("cbee3eb9-7972-4e57-952f-79339fa5141d");
 
 			var sourceCollectionId = "5692d381-558e-4c7d-a2f7-e9f4c4a7cd05";
@@ -301,7 +301,7 @@ namespace Renvetec.Api
 
 					result.ListSoundtrackToDelete = null;
 
-					if (result.ErrorCode == ErrorCode.Ok)
+					if (result.ErrorCode == ErrorCode.Success)
 					{
 						var taskListSoundTrackToDelete = Task.Run(() => StartCheckNewSoundtrack(checkDatabaseRequest, taskManager, db));
 						if (taskListSoundTrackToDelete != null)
@@ -350,7 +350,7 @@ namespace Renvetec.Api
 
 				var client = new RenvetecClient();
 				var listNewSoundtrack = await client.GetNewSoundtrackForUser(listNewSoundtrackRequest);
-				if (listNewSoundtrack == null || listNewSoundtrack.ErrorCode != ErrorCode.Ok)
+				if (listNewSoundtrack == null || listNewSoundtrack.ErrorCode != ErrorCode.Success)
 					return null;
 
 
@@ -396,7 +396,7 @@ namespace Renvetec.Api
 
 			RunAsync(RecurringTasks.RunAllAsync(userPaths));
 
-			result.ErrorCode = ErrorCode.Ok;
+			result.ErrorCode = ErrorCode.Success;
 			return result;
 		}
 
@@ -498,7 +498,7 @@ namespace Renvetec.Api
 				if (RenvetecController.ServerRuntimeType != ServerRuntimeType.Emulator)
 					change.CanUpgrade = checkVersion.Version > currentVersion;
 
-				change.ErrorCode = ErrorCode.Ok;
+				change.ErrorCode = ErrorCode.Success;
 
 				return change;
 			}
@@ -541,7 +541,7 @@ namespace Renvetec.Api
 						downloadVersionResult.ErrorCode = ErrorCode.UpgradeUpDownLoaded;
 						break;
 					case CheckUpdateEnum.UpToDate:
-						downloadVersionResult.ErrorCode = ErrorCode.Ok;
+						downloadVersionResult.ErrorCode = ErrorCode.Success;
 						break;
 					default:
 						downloadVersionResult.ErrorCode = ErrorCode.UnexpectedError;
@@ -596,7 +596,7 @@ namespace Renvetec.Api
 				result.ServerType = RenvetecController.ServerRuntimeType.ToString();
 				result.SQLiteVersion = "SQLite : " + ConnectionManager.GetVersion();
 
-				result.ErrorCode = ErrorCode.Ok;
+				result.ErrorCode = ErrorCode.Success;
 
 				return result;
 			}

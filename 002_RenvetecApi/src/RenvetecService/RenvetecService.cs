@@ -464,7 +464,7 @@ namespace Renvetec.Api
                 var licenceManager = await GetLicenceAsync(initDatabaseRequest.AuthKey, initDatabaseRequest.Email);
                 if (!licenceManager.IsLicenced)
                 {
-                    initDatabaseResult.ErrorCode = ErrorCode.NoValidLicence;
+                    initDatabaseResult.ErrorCode = ErrorCode.InvalidLicence;
                     return initDatabaseResult;
                 }
 

@@ -284,9 +284,9 @@ namespace Renvetec.BusinessLayer
                     if (RenvetecNASHelper.IsRenvetecNAS() && PathHelper.IsFolderInRenvetecNas(mediaScrappedHistory.MediaToScrap.ContextualPath))
                     {
                         string newPath = RenvetecNASHelper.ChangePathToMoviesFolder(mediaScrappedHistory.MediaToScrap.ContextualPath);
-                        var errorHelper = ErrorCode.NoError;
+                        var errorHelper = ErrorCode.Success;
                         FileHelper.MoveVideoToNewLocation(mediaScrappedHistory.MediaToScrap.ContextualPath, newPath, (e, c) => { errorHelper = e; newPath = c; });
-                        if (errorHelper != ErrorCode.NoError)
+                        if (errorHelper != ErrorCode.Success)
                         {
                             mediaScrappedHistory.AddLog(string.Format("Impossible de déplacer le fichier dans le dossier des films : {0} avec {1}", errorHelper, newPath));
                             return false;
@@ -304,9 +304,9 @@ namespace Renvetec.BusinessLayer
                     if (RenvetecNASHelper.IsRenvetecNAS() && PathHelper.IsFolderInRenvetecNas(mediaScrappedHistory.MediaToScrap.ContextualPath))
                     {
                         string newPath = RenvetecNASHelper.ChangePathToTvShowFolder(mediaScrappedHistory.MediaToScrap.ContextualPath);
-                        var errorHelper = ErrorCode.NoError;
+                        var errorHelper = ErrorCode.Success;
                         FileHelper.MoveVideoToNewLocation(mediaScrappedHistory.MediaToScrap.ContextualPath, newPath, (e, c) => { errorHelper = e; newPath = c; });
-                        if (errorHelper != ErrorCode.NoError)
+                        if (errorHelper != ErrorCode.Success)
                         {
                             mediaScrappedHistory.AddLog(string.Format("Impossible de déplacer le fichier dans le dossier des Séries : {0} avec {1}", errorHelper, newPath));
                             return false;
@@ -430,7 +430,7 @@ namespace Renvetec.BusinessLayer
 
             var putItemResult = await _renvetecService.Any(putItemRequest);
 
-            if (putItemResult == null || putItemResult.ErrorCode != ErrorCode.NoError) return null;
+            if (putItemResult == null || putItemResult.ErrorCode != ErrorCode.Success) return null;
 
             var result = new ScanAnalyseResult();
             if (putItemResult.NewItemsId != null)
@@ -662,7 +662,7 @@ namespace Renvetec.BusinessLayer
            await this.ProcessWithTechnicalInfo(newPutItemRequest.PutVideo);
 
             var newMediaResult = await _renvetecService.Any(newPutItemRequest);
-            if (newMediaResult == null || newMediaResult.ErrorCode != ErrorCode.NoError)
+            if (newMediaResult == null || newMediaResult.ErrorCode != ErrorCode.Success)
             {
                 mediaScrappedHistory.AddLog(string.Format("Une erreur est survenu lors de l'insertion de l'item : ErrorCode={0}", newMediaResult?.ErrorCode));
                 return null;
@@ -723,9 +723,9 @@ namespace Renvetec.BusinessLayer
                 
                 mediaScrappedHistory.AddLog(string.Format("Nouveau nom de fichier : {0}", newContextualPath));
 
-                var errorHelper = ErrorCode.NoError;
+                var errorHelper = ErrorCode.Success;
                 FileHelper.MoveVideoToNewLocation(mediaScrappedHistory.MediaToScrap.ContextualPath, newContextualPath, (e, c) => { newContextualPath = c; errorHelper = e; });
-                if (errorHelper != ErrorCode.NoError)
+                if (errorHelper != ErrorCode.Success)
                 {
                     mediaScrappedHistory.AddLog(string.Format("Une erreur s'est produit lors du déplacement du fichier : {0}", errorHelper.ToString()));
                     return false;
@@ -1122,7 +1122,7 @@ namespace Renvetec.BusinessLayer
 
                     var newMediaResult = await _renvetecService.Any(newPutItemEpisodeRequest);
 
-                    if (newMediaResult.ErrorCode == ErrorCode.NoError && newMediaResult.NewItemsId != null)
+                    if (newMediaResult.ErrorCode == ErrorCode.Success && newMediaResult.NewItemsId != null)
                     {
                         var itemsEdited = new List<Guid>();
                         mediaScrappedHistory.ItemAdded.AddRange(newMediaResult.NewItemsId);

@@ -105,10 +105,10 @@ namespace Renvetec.Framework
             }
             catch (Exception)
             {
-                if (onResult != null) onResult(ErrorCode.UNABLE_TO_MOVE_VIDEO, newPath);
+                if (onResult != null) onResult(ErrorCode.MoveFileFailed, newPath);
                 return;
             }
-            if (onResult != null) onResult(ErrorCode.OK, newPath);
+            if (onResult != null) onResult(ErrorCode.Success, newPath);
         }
     }
 }

@@ -21,7 +21,7 @@ namespace Renvetec.Api.Handlers
             var userPaths = new Renvetec.BusinessLayer.UserPaths(userId, categoriesRequest.Collection);
             var result = new CategoriesResult
             {
-                ErrorCode = ErrorCode.GenericError
+                ErrorCode = ErrorCode.Error
             };
 
             using (var repository = new Repository(userPaths))
@@ -46,7 +46,7 @@ namespace Renvetec.Api.Handlers
 
                 result.ListOfCategories = listCategories.ToArray();
 
-                result.ErrorCode = ErrorCode.NoError;
+                result.ErrorCode = ErrorCode.Success;
             }
             return result;
         }
@@ -57,7 +57,7 @@ namespace Renvetec.Api.Handlers
             {
                 var result = new CreateCategoryResult
                 {
-                    ErrorCode = ErrorCode.GenericError
+                    ErrorCode = ErrorCode.Error
                 };
 
                 if (String.IsNullOrWhiteSpace(categoryRequest.IconHashCategory))
@@ -71,7 +71,7 @@ namespace Renvetec.Api.Handlers
                     repository.ModuleRepository.CreateOrResetModule(createdCategory.Id, DateTime.MinValue, ref modulePosition, true,false,true, ModuleActionType.Unknown);
                     repository.SaveChanges();
 
-                    result.ErrorCode = ErrorCode.NoError;
+                    result.ErrorCode = ErrorCode.Success;
                     result.CategoryId = createdCategory.Id;
                     return result;
                 }
@@ -85,7 +85,7 @@ namespace Renvetec.Api.Handlers
                 var userPaths = new Renvetec.BusinessLayer.UserPaths(categoryRequest.AuthKey, categoryRequest.Collection);
                 var result = new DeleteCategoryResult
                 {
-                    ErrorCode = ErrorCode.GenericError
+                    ErrorCode = ErrorCode.Error
                 };
                 using (var repository = new Repository(userPaths))
                 {
@@ -96,7 +96,7 @@ namespace Renvetec.Api.Handlers
                         if (repository.CategoryRepository.Delete(categoryId))
                         {
                             repository.ModuleRepository.DeleteAssociatedModule(categoryId);
-                            result.ErrorCode = ErrorCode.NoError;
+                            result.ErrorCode = ErrorCode.Success;
                             repository.SaveChanges();
                         }
                     }
@@ -105,7 +105,7 @@ namespace Renvetec.Api.Handlers
                         if(repository.CategoryRepository.SetIsDisabledValue(categoryId, true))
                         {
                             repository.ModuleRepository.DeleteAssociatedModule(categoryId);
-                            result.ErrorCode = ErrorCode.NoError;
+                            result.ErrorCode = ErrorCode.Success;
                             repository.SaveChanges();
                         }
                     }
@@ -122,7 +122,7 @@ namespace Renvetec.Api.Handlers
                 var userPaths = new Renvetec.BusinessLayer.UserPaths(categoryRequest.AuthKey, categoryRequest.Collection);
                 var result = new EditCategoryResult
                 {
-                    ErrorCode = ErrorCode.GenericError
+                    ErrorCode = ErrorCode.Error
                 };
 
                 using (var repository = new Repository(userPaths))
@@ -132,7 +132,7 @@ namespace Renvetec.Api.Handlers
                                                                       categoryRequest.NewCategoryIcon))
                     {
                         repository.SaveChanges();
-                        result.ErrorCode = ErrorCode.NoError;
+                        result.ErrorCode = ErrorCode.Success;
                     }
 
                     return result;
@@ -147,7 +147,7 @@ namespace Renvetec.Api.Handlers
                 var userPaths = new Renvetec.BusinessLayer.UserPaths(categoryRequest.AuthKey, categoryRequest.Collection);
                 var result = new ResetCategoryResult
                 {
-                    ErrorCode = ErrorCode.GenericError
+                    ErrorCode = ErrorCode.Error
                 };
 
                 using (var repository = new Repository(userPaths))
@@ -158,7 +158,7 @@ namespace Renvetec.Api.Handlers
                     }
                     repository.SaveChanges();
 
-                    result.ErrorCode = ErrorCode.NoError;
+                    result.ErrorCode = ErrorCode.Success;
                     return result;
                 }
             }
@@ -171,7 +171,7 @@ namespace Renvetec.Api.Handlers
                 var userPaths = new Renvetec.BusinessLayer.UserPaths(categoryRequest.AuthKey, categoryRequest.Collection);
                 var result = new MoveCategoryResult
                 {
-                    ErrorCode = ErrorCode.GenericError
+                    ErrorCode = ErrorCode.Error
                 };
 
                 using (var repository = new Repository(userPaths))
@@ -186,7 +186,7 @@ namespace Renvetec.Api.Handlers
 
                     repository.SaveChanges();
 
-                    result.ErrorCode = ErrorCode.NoError;
+                    result.ErrorCode = ErrorCode.Success;
                     return result;
                 }
             }
@@ -199,7 +199,7 @@ namespace Renvetec.Api.Handlers
                 var userPaths = new Renvetec.BusinessLayer.UserPaths(categoryRequest.AuthKey, categoryRequest.Collection);
                 var result = new CreateLinkCategoryResult
                 {
-                    ErrorCode = ErrorCode.GenericError
+                    ErrorCode = ErrorCode.Error
                 };
 
                 using (var repository = new Repository(userPaths))
@@ -216,7 +216,7 @@ namespace Renvetec.Api.Handlers
                     }
                     repository.SaveChanges();
 
-                    result.ErrorCode = ErrorCode.NoError;
+                    result.ErrorCode = ErrorCode.Success;
                     return result;
                 }
             }
@@ -229,7 +229,7 @@ namespace Renvetec.Api.Handlers
                 var userPaths = new Renvetec.BusinessLayer.UserPaths(mediaCategoriesRequest.AuthKey, mediaCategoriesRequest.Collection);
                 var result = new ItemCategoriesResult
                 {
-                    ErrorCode = ErrorCode.GenericError
+                    ErrorCode = ErrorCode.Error
                 };
 
                 using (var repository = new Repository(userPaths))
@@ -257,7 +257,7 @@ namespace Renvetec.Api.Handlers
                             break;
                     }
 
-                    result.ErrorCode = ErrorCode.NoError;
+                    result.ErrorCode = ErrorCode.Success;
                     return result;
                 }
             }

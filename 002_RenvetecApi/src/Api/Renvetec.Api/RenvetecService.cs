@@ -66,7 +66,7 @@ namespace Renvetec.Api
                 try
                 {
                     result.ErrorCode = ApiKeyHelper.CheckApiKey(setSeenStateRequest.ApiKey, ApiKeys.LocalServer, ApiKeys.CloudServer, ApiKeys.Unity);
-                    if (result.ErrorCode != ErrorCode.Ok)
+                    if (result.ErrorCode != ErrorCode.Success)
                         return result;
 
                     var paths = new UserPaths(setSeenStateRequest.AuthKey, setSeenStateRequest.Collection);
@@ -102,7 +102,7 @@ namespace Renvetec.Api
                 }
             }
 
-            result.ErrorCode = ErrorCode.Ok;
+            result.ErrorCode = ErrorCode.Success;
             return result;
         }
 
@@ -116,7 +116,7 @@ namespace Renvetec.Api
             var errorCode = ApiKeyHelper.CheckApiKey(searchPictureRequest.ApiKey, ApiKeys.Unity);
             try
             {
-                if (errorCode != ErrorCode.Ok)
+                if (errorCode != ErrorCode.Success)
                     return new SearchPictureResult { ErrorCode = errorCode };
 
                 var userPaths = new UserPaths(searchPictureRequest.AuthKey, searchPictureRequest.Collection);
@@ -135,7 +135,7 @@ namespace Renvetec.Api
                         break;
                 }
 
-                return new SearchPictureResult { SearchEntities = searchEntities.ToArray(), ErrorCode = ErrorCode.Ok };
+                return new SearchPictureResult { SearchEntities = searchEntities.ToArray(), ErrorCode = ErrorCode.Success };
             }
             catch (Exception exception)
             {
@@ -160,7 +160,7 @@ namespace Renvetec.Api
             try
             {
                 result.ErrorCode = ApiKeyHelper.CheckApiKey(request.ApiKey, ApiKeys.LocalServer, ApiKeys.Unity );
-                if (result.ErrorCode != ErrorCode.Ok)
+                if (result.ErrorCode != ErrorCode.Success)
                     return result;
 
                 IScanManager scanManager = ServiceLocator.Current.GetInstance<IScanManager>();
@@ -204,7 +204,7 @@ namespace Renvetec.Api
             try
             {
                 result.ErrorCode = ApiKeyHelper.CheckApiKey(request.ApiKey, ApiKeys.Unity);
-                if (result.ErrorCode != ErrorCode.Ok)
+                if (result.ErrorCode != ErrorCode.Success)
                     return result;
 
                 var paths = new UserPaths(request.AuthKey, request.Collection);
@@ -241,7 +241,7 @@ namespace Renvetec.Api
                     repository.SaveChanges();
                 }
 
-                result.ErrorCode = ErrorCode.Ok;
+                result.ErrorCode = ErrorCode.Success;
             }
             catch (Exception ex)
             {

@@ -174,7 +174,7 @@ namespace Renvetec.Api
             {
                 ILog log = ServiceLocator.Current.GetInstance<ILog>();
                 log.Error("Unexpected Error", exception);
-                setSettingsResult.ErrorCode = ErrorCode.UnknownError;
+                setSettingsResult.ErrorCode = ErrorCode.Unknown;
             }
             return setSettingsResult;
         }
@@ -281,7 +281,7 @@ namespace Renvetec.Api
             {
                 ILog log = ServiceLocator.Current.GetInstance<ILog>();
                 log.Error("Unexpected Error", exception);
-                settingsResult.ErrorCode = ErrorCode.UnknownError;
+                settingsResult.ErrorCode = ErrorCode.Unknown;
             }
 
             return settingsResult;
@@ -315,7 +315,7 @@ namespace Renvetec.Api
                 }
                 else
                 {
-                    shareFolderResult.ErrorCode = Common.ErrorCode.UnknownError;
+                    shareFolderResult.ErrorCode = Common.ErrorCode.Unknown;
                 }
 
                 return shareFolderResult;
@@ -324,7 +324,7 @@ namespace Renvetec.Api
             {
                 ILog log = ServiceLocator.Current.GetInstance<ILog>();
                 log.Error("Unexpected Error", exception);
-                shareFolderResult.ErrorCode = ErrorCode.UnknownError;
+                shareFolderResult.ErrorCode = ErrorCode.Unknown;
                 return shareFolderResult;
             }
         }
@@ -371,7 +371,7 @@ namespace Renvetec.Api
             {
                 LogFormater.LogMessage(LogType.Error, taskListRequest?.AuthKey.ToString(), taskListRequest?.Collection, exception, new System.Collections.Generic.List<string> { "Erreur dans TaskListRequest"});
 
-                taskListResult.ErrorCode = ErrorCode.UnknownError;
+                taskListResult.ErrorCode = ErrorCode.Unknown;
                 return null;
             }
         }
@@ -379,7 +379,7 @@ namespace Renvetec.Api
         public ItemCategoriesResult Any(ItemCategoriesRequest mediaCategoriesRequest)
         {
             ItemCategoriesResult getCategoriesByMediaIdResult = new ItemCategoriesResult();
-            getCategoriesByMediaIdResult.ErrorCode = ErrorCode.UnknownError;
+            getCategoriesByMediaIdResult.ErrorCode = ErrorCode.Unknown;
 
             CategoriesRequestHandler categoryRequestHandler = new CategoriesRequestHandler();
 
@@ -397,7 +397,7 @@ namespace Renvetec.Api
             {
                 ILog log = ServiceLocator.Current.GetInstance<ILog>();
                 log.Error("Unexpected Error", exception);
-                getCategoriesByMediaIdResult.ErrorCode = ErrorCode.UnknownError;
+                getCategoriesByMediaIdResult.ErrorCode = ErrorCode.Unknown;
                 return getCategoriesByMediaIdResult;
             }
         }
@@ -421,7 +421,7 @@ namespace Renvetec.Api
             {
                 ILog log = ServiceLocator.Current.GetInstance<ILog>();
                 log.Error("Unexpected Error", exception);
-                categoriesResult.ErrorCode = ErrorCode.UnknownError;
+                categoriesResult.ErrorCode = ErrorCode.Unknown;
                 return categoriesResult;
             }
         }
@@ -445,7 +445,7 @@ namespace Renvetec.Api
             {
                 ILog log = ServiceLocator.Current.GetInstance<ILog>();
                 log.Error("Unexpected Error", exception);
-                modulesResult.ErrorCode = ErrorCode.UnknownError;
+                modulesResult.ErrorCode = ErrorCode.Unknown;
                 return modulesResult;
             }
         }
@@ -474,7 +474,7 @@ namespace Renvetec.Api
             {
                 ILog log = ServiceLocator.Current.GetInstance<ILog>();
                 log.Error("Unexpected Error", exception);
-                clientEventResult.ErrorCode = ErrorCode.UnknownError;
+                clientEventResult.ErrorCode = ErrorCode.Unknown;
                 return clientEventResult;
             }
         }
@@ -498,7 +498,7 @@ namespace Renvetec.Api
             {
                 ILog log = ServiceLocator.Current.GetInstance<ILog>();
                 log.Error("Unexpected Error", exception);
-                moduleShowcaseResult.ErrorCode = ErrorCode.UnknownError;
+                moduleShowcaseResult.ErrorCode = ErrorCode.Unknown;
                 return moduleShowcaseResult;
             }
         }
@@ -527,7 +527,7 @@ namespace Renvetec.Api
             {
                 ILog log = ServiceLocator.Current.GetInstance<ILog>();
                 log.Error("Unexpected Error", exception);
-                clientEventResult.ErrorCode = ErrorCode.UnknownError;
+                clientEventResult.ErrorCode = ErrorCode.Unknown;
                 return clientEventResult;
             }
         }
@@ -556,7 +556,7 @@ namespace Renvetec.Api
             {
                 ILog log = ServiceLocator.Current.GetInstance<ILog>();
                 log.Error("Unexpected Error", exception);
-                clientEventResult.ErrorCode = ErrorCode.UnknownError;
+                clientEventResult.ErrorCode = ErrorCode.Unknown;
                 return clientEventResult;
             }
         }
@@ -585,7 +585,7 @@ namespace Renvetec.Api
             {
                 ILog log = ServiceLocator.Current.GetInstance<ILog>();
                 log.Error("Unexpected Error", exception);
-                clientEventResult.ErrorCode = ErrorCode.UnknownError;
+                clientEventResult.ErrorCode = ErrorCode.Unknown;
                 return clientEventResult;
             }
         }

@@ -101,7 +101,7 @@ namespace Renvetec.Api
             var putItemResult = new PutItemResult();
 
             putItemResult.ErrorCode = ApiKeyHelper.CheckApiKey(putItemRequest.ApiKey, new Guid[] { ApiKeys.LocalServer, ApiKeys.CloudServer, ApiKeys.Unity });
-            if (putItemResult.ErrorCode != ErrorCode.Ok)
+            if (putItemResult.ErrorCode != ErrorCode.Success)
             {
                 return putItemResult;
             }
@@ -262,7 +262,7 @@ namespace Renvetec.Api
                     }
                 }
 
-                putItemResult.ErrorCode = ErrorCode.Ok;
+                putItemResult.ErrorCode = ErrorCode.Success;
                 putItemResult.NewItemsId = newItemsId.ToArray();
                 return putItemResult;
             }

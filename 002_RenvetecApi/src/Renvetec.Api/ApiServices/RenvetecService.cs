@@ -59,7 +59,7 @@ namespace Renvetec.Api
             {
                 scrapExecuteResult.ErrorCode = ApiKeyHelper.CheckApiKey(rescrapTvShowRequest.ApiKey, ApiKeys.LocalServer, ApiKeys.Unity);
 
-                if (!scrapExecuteResult.ErrorCode.Equals(ErrorCode.OK))
+                if (!scrapExecuteResult.ErrorCode.Equals(ErrorCode.Success))
                     return scrapExecuteResult;
 
                 return await RescrapHelper.RescrapTvShow(rescrapTvShowRequest);
@@ -84,7 +84,7 @@ namespace Renvetec.Api
             {
                 scrapExecuteResult.ErrorCode = ApiKeyHelper.CheckApiKey(scrapExecuteRequest.ApiKey, ApiKeys.LocalServer, ApiKeys.Unity);
 
-                if (!scrapExecuteResult.ErrorCode.Equals(ErrorCode.OK))
+                if (!scrapExecuteResult.ErrorCode.Equals(ErrorCode.Success))
                     return scrapExecuteResult;
 
                 return await RescrapHelper.RescrapVideo(scrapExecuteRequest);
@@ -104,7 +104,7 @@ namespace Renvetec.Api
 
             trailerResult.ErrorCode = ApiKeyHelper.CheckApiKey(trailersRequest.ApiKey, ApiKeys.LocalServer, ApiKeys.Unity);
 
-            if (!trailerResult.ErrorCode.Equals(ErrorCode.OK))
+            if (!trailerResult.ErrorCode.Equals(ErrorCode.Success))
                 return trailerResult;
 
             try
@@ -173,7 +173,7 @@ namespace Renvetec.Api
             {
                 var errorCode = ApiKeyHelper.CheckApiKey(consoleRequest.ApiKey, ApiKeys.Admin);
 
-                if (!errorCode.Equals(ErrorCode.OK))
+                if (!errorCode.Equals(ErrorCode.Success))
                 {
                     reply.Response = ErrorCode.Unknown.ToString();
                     return reply;
@@ -210,7 +210,7 @@ namespace Renvetec.Api
                     backupTask.MaxValue = 100;
                     backupTask.CurrentValue = 15;
 
-                    if (downFromCloudResult.ErrorCode != ErrorCode.OK || downFromCloudResult.CollectionBytes == null)
+                    if (downFromCloudResult.ErrorCode != ErrorCode.Success || downFromCloudResult.CollectionBytes == null)
                         return;
 
                     var userPaths = new UserPaths(authkey, collection.Collection);
@@ -303,7 +303,7 @@ namespace Renvetec.Api
 
                 System.Threading.Tasks.Task.Run(() => StartCollection(startCollectionFromCloudRequest.Authkey, collection, taskManager));
 
-                result.ErrorCode = ErrorCode.OK;
+                result.ErrorCode = ErrorCode.Success;
 
                 return result;
             }
@@ -333,7 +333,7 @@ namespace Renvetec.Api
                     result.CollectionInfo = new CollectionInfo();
                     result.CollectionInfo.Collection = userPaths.Collection;
 
-                    result.ErrorCode = ErrorCode.OK;
+                    result.ErrorCode = ErrorCode.Success;
                     return result;
                 }
 
@@ -355,7 +355,7 @@ namespace Renvetec.Api
             {
                 var collectionManager = ServiceLocator.Current.GetInstance<ICollectionManager>();
                 result.ArrayCollections = collectionManager.GetCollections(collectionsFromCloudRequest.AuthKey);
-                result.ErrorCode = ErrorCode.OK;
+                result.ErrorCode = ErrorCode.Success;
                 return result;
             }
             catch (Exception exception)
@@ -378,7 +378,7 @@ namespace Renvetec.Api
             var result = new MonitoringResult();
 
             result.ErrorCode = ApiKeyHelper.CheckApiKey(monitoringRequest.ApiKey, ApiKeys.Monitoring);
-            if (!result.ErrorCode.Equals(ErrorCode.OK))
+            if (!result.ErrorCode.Equals(ErrorCode.Success))
                 return result;
 
             try
@@ -431,7 +431,7 @@ namespace Renvetec.Api
             {
                 result.ErrorCode = ApiKeyHelper.CheckApiKey(setCodecRipAudioRequest.ApiKey, ApiKeys.Unity);
 
-                if (!result.ErrorCode.Equals(ErrorCode.OK))
+                if (!result.ErrorCode.Equals(ErrorCode.Success))
                     return result;
 
                 result = RenvetecNASHelper.SetCodecRipAudioInRegistry(setCodecRipAudioRequest);
@@ -456,7 +456,7 @@ namespace Renvetec.Api
             {
                 result.ErrorCode = ApiKeyHelper.CheckApiKey(codecRipAudioRequest.ApiKey, ApiKeys.Unity);
 
-                if (!result.ErrorCode.Equals(ErrorCode.OK))
+                if (!result.ErrorCode.Equals(ErrorCode.Success))
                     return result;
 
                 result = RenvetecNASHelper.GetCodecRipAudioInRegistry(codecRipAudioRequest);
@@ -509,7 +509,7 @@ namespace Renvetec.Api
                     result.TheTvdbId = idsGenericItem.TheTvdbId;
                     result.TmdbId = idsGenericItem.TmdbId;
                     result.ZMediaDbId = idsGenericItem.ZMediaDbId;
-                    result.ErrorCode = ErrorCode.OK;
+                    result.ErrorCode = ErrorCode.Success;
                 }
 
                 return result;
@@ -557,10 +557,10 @@ namespace Renvetec.Api
                     serverResult = client.YoutubeStartSearch(getRequest);
 
 
-                    if (serverResult != null && serverResult.ErrorCode == ErrorCode.OK)
+                    if (serverResult != null && serverResult.ErrorCode == ErrorCode.Success)
                     {
                         result.Status = serverResult.Status;
-                        result.ErrorCode = ErrorCode.OK;
+                        result.ErrorCode = ErrorCode.Success;
                     }
 
                     else
@@ -573,7 +573,7 @@ namespace Renvetec.Api
             }
             catch (Exception ex)
             {
-                LogFormater.LogMessage(LogType.Warn, null, null, ex, new List<string> { "Unable to /YoutubeStartSearch" });
+                LogFormater.LogMessage(LogType.Warning, null, null, ex, new List<string> { "Unable to /YoutubeStartSearch" });
                 result.ErrorCode = ErrorCode.Unknown;
                 return result;
             }
@@ -590,7 +590,7 @@ namespace Renvetec.Api
             {
                 if (!request.Status.Any())
                 {
-                    result.ErrorCode = ErrorCode.OK;
+                    result.ErrorCode = ErrorCode.Success;
                     return result;
                 }
 
@@ -623,7 +623,7 @@ namespace Renvetec.Api
             }
             catch (Exception ex)
             {
-                LogFormater.LogMessage(LogType.Warn, null, null, ex, new List<string> { "Unable to /SaveYoutubeSearch" });
+                LogFormater.LogMessage(LogType.Warning, null, null, ex, new List<string> { "Unable to /SaveYoutubeSearch" });
                 result.ErrorCode = ErrorCode.Unknown;
                 return result;
             }

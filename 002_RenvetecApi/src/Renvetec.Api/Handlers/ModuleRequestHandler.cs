@@ -16,7 +16,7 @@ namespace Renvetec.Api.Handlers
         public ModulesResult GetModules(ModulesRequest modulesRequest)
         {
             var userPaths = new UserPaths(modulesRequest.AuthKey, modulesRequest.Collection);
-            var getModulesResult = new ModulesResult {ErrorCode = ErrorCode.BadParam};
+            var getModulesResult = new ModulesResult {ErrorCode = ErrorCode.WrongParameter};
             try
             {
                 using (var repository = new Repository(userPaths))
@@ -88,7 +88,7 @@ namespace Renvetec.Api.Handlers
                     }
                     getModulesResult.Modules = moduleButtons.OrderBy(k=>k.Position).ToArray();
                 }
-                getModulesResult.ErrorCode = ErrorCode.Ok;
+                getModulesResult.ErrorCode = ErrorCode.Success;
             }
             catch (Exception e)
             {
@@ -100,8 +100,8 @@ namespace Renvetec.Api.Handlers
         public ModuleShowcaseResult GetShowcaseModule(ModuleShowcaseRequest moduleShowcaseRequest)
         {
             var userPaths = new UserPaths(moduleShowcaseRequest.AuthKey, moduleShowcaseRequest.Collection);
-            var moduleShowcaseResult = new ModuleShowcaseResult {ErrorCode = ErrorCode.Ok};
-            moduleShowcaseResult.ErrorCode = ErrorCode.BadParam;
+            var moduleShowcaseResult = new ModuleShowcaseResult {ErrorCode = ErrorCode.Success};
+            moduleShowcaseResult.ErrorCode = ErrorCode.WrongParameter;
             try
             {
                 using (var repository = new Repository(userPaths))
@@ -124,7 +124,7 @@ namespace Renvetec.Api.Handlers
                                     Position = module.Position,
                                     Showcasable = module.CanBeInShowcase
                                 };
-                            moduleShowcaseResult.ErrorCode = ErrorCode.Ok;
+                            moduleShowcaseResult.ErrorCode = ErrorCode.Success;
                         }
                         else
                         {
@@ -143,7 +143,7 @@ namespace Renvetec.Api.Handlers
                                         Position = module.Position,
                                         Showcasable = module.CanBeInShowcase
                                     };
-                                moduleShowcaseResult.ErrorCode = ErrorCode.Ok;
+                                moduleShowcaseResult.ErrorCode = ErrorCode.Success;
                             }
                             else
                             {
@@ -168,7 +168,7 @@ namespace Renvetec.Api.Handlers
         {
             var result = new SetModuleAsShowcaseResult();
             var userPaths = new UserPaths(request.AuthKey, request.Collection);
-            result.ErrorCode = ErrorCode.BadParam;
+            result.ErrorCode = ErrorCode.WrongParameter;
             try
             {
                 using (var repository = new Repository(userPaths))
@@ -176,7 +176,7 @@ namespace Renvetec.Api.Handlers
                     Module module = repository.Entities.Modules.Where(k => k.Id == request.ModuleId).SingleOrDefault();
                     module.Default = DateTime.UtcNow;
                     repository.SaveChanges();
-                    result.ErrorCode = ErrorCode.Ok;
+                    result.ErrorCode = ErrorCode.Success;
                 }
             }
             catch (Exception e)
@@ -191,7 +191,7 @@ namespace Renvetec.Api.Handlers
         {
             var result = new SetModuleResult();
             var userPaths = new UserPaths(setModuleRequest.AuthKey, setModuleRequest.Collection);
-            result.ErrorCode = ErrorCode.BadParam;
+            result.ErrorCode = ErrorCode.WrongParameter;
             try
             {
                 using (var repository = new Repository(userPaths))
@@ -200,7 +200,7 @@ namespace Renvetec.Api.Handlers
                     module.IsDisabled = setModuleRequest.ActivationStatus;
                     repository.SaveChanges();
                 }
-                result.ErrorCode = ErrorCode.Ok;
+                result.ErrorCode = ErrorCode.Success;
             }
             catch (Exception e)
             {
@@ -214,7 +214,7 @@ namespace Renvetec.Api.Handlers
         {
             var result = new ModulesPositionsResult();
             var userPaths = new UserPaths(modulesPositionsRequest.AuthKey, modulesPositionsRequest.Collection);
-            result.ErrorCode = ErrorCode.BadParam;
+            result.ErrorCode = ErrorCode.WrongParameter;
             try
             {
                 using (var repository = new Repository(userPaths))
@@ -222,7 +222,7 @@ namespace Renvetec.Api.Handlers
                     repository.ModuleRepository.UpdatePositions(modulesPositionsRequest.Positions);
                     repository.SaveChanges();
                 }
-                result.ErrorCode = ErrorCode.Ok;
+                result.ErrorCode = ErrorCode.Success;
             }
             catch (Exception e)
             {
@@ -236,7 +236,7 @@ namespace Renvetec.Api.Handlers
         {
             var result = new ResetModulesResult();
             var userPaths = new UserPaths(resetModulesRequest.AuthKey, resetModulesRequest.Collection);
-            result.ErrorCode = ErrorCode.BadParam;
+            result.ErrorCode = ErrorCode.WrongParameter;
             try
             {
                 using (var repository = new Repository(userPaths))
@@ -244,7 +244,7 @@ namespace Renvetec.Api.Handlers
                     repository.ModuleRepository.CreateOrResetModules();
                     repository.SaveChanges();
                 }
-                result.ErrorCode = ErrorCode.Ok;
+                result.ErrorCode = ErrorCode.Success;
             }
             catch (Exception e)
             {

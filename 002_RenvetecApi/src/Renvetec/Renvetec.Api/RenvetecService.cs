@@ -89,7 +89,7 @@ namespace Renvetec.Api
             }
             catch (Exception e)
             {
-                result.ErrorCode = ErrorCode.ExceptionThrown;
+                result.ErrorCode = ErrorCode.Exception;
                 var log = ServiceLocator.Current.GetInstance<ServiceStack.Logging.ILog>();
                 log.Error("Unexpected Error", e);
             }
@@ -119,7 +119,7 @@ namespace Renvetec.Api
             {
                 var log = ServiceLocator.Current.GetInstance<ServiceStack.Logging.ILog>();
                 log.Error("Unexpected Error", e);
-                result.ErrorCode = ErrorCode.ExceptionThrown;
+                result.ErrorCode = ErrorCode.Exception;
             }
             return result;
         }
@@ -147,7 +147,7 @@ namespace Renvetec.Api
 
                 if (result?.ItemEdited == null)
                 {
-                    createEmptyResult.ErrorCode = ErrorCode.ExceptionThrown;
+                    createEmptyResult.ErrorCode = ErrorCode.Exception;
                     return createEmptyResult;
                 }
 
@@ -159,8 +159,8 @@ namespace Renvetec.Api
             }
             catch (Exception ex)
             {
-                LogFormater.LogMessage(LogType.Serveur, createEmptyRequest.AuthKey.ToString(), createEmptyRequest.Collection, ex, new List<string> { "Erreur lors de la création d'un item vide" });
-                createEmptyResult.ErrorCode = ErrorCode.ExceptionThrown;
+                LogFormater.LogMessage(LogType.ServerError, createEmptyRequest.AuthKey.ToString(), createEmptyRequest.Collection, ex, new List<string> { "Erreur lors de la création d'un item vide" });
+                createEmptyResult.ErrorCode = ErrorCode.Exception;
                 return createEmptyResult;
             }
         }
@@ -182,8 +182,8 @@ namespace Renvetec.Api
             }
             catch (Exception ex)
             {
-                LogFormater.LogMessage(LogType.Serveur, rescrapToEmptyRequest.AuthKey.ToString(), rescrapToEmptyRequest.Collection, ex, new List<string> { "Erreur lors du rescrap d'un item en item vide" });
-                rescrapToEmptyResult.ErrorCode = ErrorCode.ExceptionThrown;
+                LogFormater.LogMessage(LogType.ServerError, rescrapToEmptyRequest.AuthKey.ToString(), rescrapToEmptyRequest.Collection, ex, new List<string> { "Erreur lors du rescrap d'un item en item vide" });
+                rescrapToEmptyResult.ErrorCode = ErrorCode.Exception;
                 return rescrapToEmptyResult;
             }
         }
@@ -217,9 +217,9 @@ namespace Renvetec.Api
             }
             catch (Exception ex)
             {
-                LogFormater.LogMessage(LogType.Serveur, putItemRequest.AuthKey.ToString(), putItemRequest.Collection, ex, new List<string> { "Erreur lors de l'intégration d'un fichier de synchro en serveur" });
+                LogFormater.LogMessage(LogType.ServerError, putItemRequest.AuthKey.ToString(), putItemRequest.Collection, ex, new List<string> { "Erreur lors de l'intégration d'un fichier de synchro en serveur" });
                 RemoveJsonFileSynched(putItemRequest.Json);
-                putItemResult.ErrorCode = ErrorCode.UnknownException;
+                putItemResult.ErrorCode = ErrorCode.Exception;
                 return putItemResult;
             }
         }
@@ -250,7 +250,7 @@ namespace Renvetec.Api
             {
                 var log = ServiceLocator.Current.GetInstance<ServiceStack.Logging.ILog>();
                 log.Error("Unexpected Error", ex);
-                setAllowedForChildrenResult.ErrorCode = ErrorCode.ExceptionThrown;
+                setAllowedForChildrenResult.ErrorCode = ErrorCode.Exception;
                 return setAllowedForChildrenResult;
             }
         }
@@ -281,7 +281,7 @@ namespace Renvetec.Api
             {
                 var log = ServiceLocator.Current.GetInstance<ServiceStack.Logging.ILog>();
                 log.Error("Unexpected Error", ex);
-                setSeenStateResult.ErrorCode = ErrorCode.ExceptionThrown;
+                setSeenStateResult.ErrorCode = ErrorCode.Exception;
                 return setSeenStateResult;
             }
         }
@@ -328,7 +328,7 @@ namespace Renvetec.Api
             {
                 var log = ServiceLocator.Current.GetInstance<ServiceStack.Logging.ILog>();
                 log.Error("Unexpected Error", ex);
-                result.ErrorCode = ErrorCode.ExceptionThrown;
+                result.ErrorCode = ErrorCode.Exception;
                 return result;
             }
         }
@@ -365,7 +365,7 @@ namespace Renvetec.Api
             {
                 var log = ServiceLocator.Current.GetInstance<ServiceStack.Logging.ILog>();
                 log.Error("Unexpected Error", ex);
-                result.ErrorCode = ErrorCode.ExceptionThrown;
+                result.ErrorCode = ErrorCode.Exception;
                 return result;
             }
         }
@@ -407,7 +407,7 @@ namespace Renvetec.Api
             {
                 var log = ServiceLocator.Current.GetInstance<ServiceStack.Logging.ILog>();
                 log.Error("Unexpected Error", ex);
-                searchPictureResult.ErrorCode = ErrorCode.ExceptionThrown;
+                searchPictureResult.ErrorCode = ErrorCode.Exception;
                 return searchPictureResult;
             }
         }
@@ -466,7 +466,7 @@ namespace Renvetec.Api
             {
                 var log = ServiceLocator.Current.GetInstance<ServiceStack.Logging.ILog>();
                 log.Error("Unexpected Error", ex);
-                changePictureResult.ErrorCode = ErrorCode.ExceptionThrown;
+                changePictureResult.ErrorCode = ErrorCode.Exception;
                 return changePictureResult;
             }
         }
@@ -514,7 +514,7 @@ namespace Renvetec.Api
             {
                 var log = ServiceLocator.Current.GetInstance<ServiceStack.Logging.ILog>();
                 log.Error("Unexpected Error", ex);
-                return new ScrapSearchResult { ErrorCode = ErrorCode.ExceptionThrown };
+                return new ScrapSearchResult { ErrorCode = ErrorCode.Exception };
             }
         }
 
@@ -555,7 +555,7 @@ namespace Renvetec.Api
             {
                 var log = ServiceLocator.Current.GetInstance<ServiceStack.Logging.ILog>();
                 log.Error("Unexpected Error", ex);
-                subtitleResult.ErrorCode = ErrorCode.ExceptionThrown;
+                subtitleResult.ErrorCode = ErrorCode.Exception;
             }
             return subtitleResult;
         }
@@ -589,7 +589,7 @@ namespace Renvetec.Api
                     //Check si l'item est bien un episode
                     if (item.Type != ModelItemType.Episode)
                     {
-                        nextEpisodeResult.ErrorCode = ErrorCode.NotAnEpisode;
+                        nextEpisodeResult.ErrorCode = ErrorCode.IsNotAnEpisode;
                         return nextEpisodeResult;
                     }
 
@@ -617,8 +617,8 @@ namespace Renvetec.Api
             }
             catch (Exception ex)
             {
-                LogFormater.LogMessage(LogType.Serveur, nextEpisodeRequest?.AuthKey.ToString(), nextEpisodeRequest?.Collection, ex, listTagInformation);
-                nextEpisodeResult.ErrorCode = ErrorCode.ExceptionThrown;
+                LogFormater.LogMessage(LogType.ServerError, nextEpisodeRequest?.AuthKey.ToString(), nextEpisodeRequest?.Collection, ex, listTagInformation);
+                nextEpisodeResult.ErrorCode = ErrorCode.Exception;
             }
             return nextEpisodeResult;
         }

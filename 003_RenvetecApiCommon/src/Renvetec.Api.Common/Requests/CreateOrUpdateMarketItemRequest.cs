@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Renvetec.Api.Common.Boxee;
 
 namespace Renvetec.Api.Common.Requests
 {

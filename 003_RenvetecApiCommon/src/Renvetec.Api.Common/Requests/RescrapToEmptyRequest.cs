@@ -1,5 +1,4 @@
 using System;
-using Renvetec.Api.Common.Boxee;
 
 namespace Renvetec.Api.Common.Requests
 {

@@ -90,7 +90,7 @@ namespace Renvetec.BusinessLayer.RenvetecNAS
 
             if (!IsRenvetecNAS())
             {
-                result.ErrorCode = ErrorCode.NotRenvetecNAS;
+                result.ErrorCode = ErrorCode.NoRenvetecNas;
                 return result;
             }
 
@@ -119,7 +119,7 @@ namespace Renvetec.BusinessLayer.RenvetecNAS
                     }
                     catch (Exception)
                     {
-                        result.ErrorCode = ErrorCode.GenericError;
+                        result.ErrorCode = ErrorCode.Error;
                     }
                 }
 
@@ -127,7 +127,7 @@ namespace Renvetec.BusinessLayer.RenvetecNAS
             }
             catch
             {
-                result.ErrorCode = ErrorCode.GenericError;
+                result.ErrorCode = ErrorCode.Error;
                 return result;
             }
         }
@@ -138,7 +138,7 @@ namespace Renvetec.BusinessLayer.RenvetecNAS
 
             if (!IsRenvetecNAS())
             {
-                result.ErrorCode = ErrorCode.NotRenvetecNAS;
+                result.ErrorCode = ErrorCode.NoRenvetecNas;
                 return result;
             }
 
@@ -154,7 +154,7 @@ namespace Renvetec.BusinessLayer.RenvetecNAS
             }
             catch (Exception)
             {
-                result.ErrorCode = ErrorCode.GenericError;
+                result.ErrorCode = ErrorCode.Error;
                 return result;
             }
         }

@@ -35,7 +35,7 @@ namespace Renvetec.BusinessLayer.Scrap
                 rescrapTvShowResult.ButtonToRefresh = RefreshHelper.GetButtonRefreshActionsForMenus(repository,
                     scan.ItemEdited, rescrapTvShowRequest.CurrentActiveMenus);
             }
-            rescrapTvShowResult.ErrorCode = ErrorCode.OK;
+            rescrapTvShowResult.ErrorCode = ErrorCode.Success;
             return rescrapTvShowResult;
         }
 
@@ -112,7 +112,7 @@ namespace Renvetec.BusinessLayer.Scrap
                         scan.ItemEdited, scrapExecuteRequest.CurrentActiveMenus);
                 }
             }
-            scrapExecuteResult.ErrorCode = ErrorCode.OK;
+            scrapExecuteResult.ErrorCode = ErrorCode.Success;
             return scrapExecuteResult;
         }
 
@@ -200,7 +200,7 @@ namespace Renvetec.BusinessLayer.Scrap
                 var serieScraper = repository.ItemRepository.GetScraperByItemId(rescrapTvShowRequest.TvShowId);
                 if(serieScraper != null && serieScraper.ScraperId == rescrapTvShowRequest.Id)
                 {
-                    rescrapTvShowResult.ErrorCode = ErrorCode.OK;
+                    rescrapTvShowResult.ErrorCode = ErrorCode.Success;
                     return rescrapTvShowResult;
                 }
 
@@ -218,7 +218,7 @@ namespace Renvetec.BusinessLayer.Scrap
 
             RunAsync(RescrapTvShowExecute(rescrapTvShowRequest, user, rescrapTvShowRequest.TvShowId));
 
-            rescrapTvShowResult.ErrorCode = ErrorCode.OK;
+            rescrapTvShowResult.ErrorCode = ErrorCode.Success;
             return rescrapTvShowResult;
         }
 
@@ -383,7 +383,7 @@ namespace Renvetec.BusinessLayer.Scrap
                             return rescrapToEmptyResult;
                         }
 
-                        if (result.ErrorCode != ErrorCode.OK)
+                        if (result.ErrorCode != ErrorCode.Success)
                         {
                             rescrapToEmptyResult.ErrorCode = result.ErrorCode;
                             return rescrapToEmptyResult;

@@ -200,7 +200,7 @@ namespace Renvetec.BusinessLayer.Saga
 				//check if zmediaDbId is null
 				if (String.IsNullOrWhiteSpace(ids?.ZMediaDbId.ToString()))
 				{
-					result.ErrorCode = ErrorCode.InvalidParameter;
+					result.ErrorCode = ErrorCode.WrongParameter;
 					return result;
 				}
 				var cultureInfo = repository.SettingsRepository.GetCulture();
@@ -225,7 +225,7 @@ namespace Renvetec.BusinessLayer.Saga
 					}
 				} else
 				{
-					result.ErrorCode = ErrorCode.InvalidParameter;
+					result.ErrorCode = ErrorCode.WrongParameter;
 				}
 
 				repository.SaveChanges();

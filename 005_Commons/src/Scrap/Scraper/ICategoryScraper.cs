@@ -8,6 +8,6 @@ namespace Renvetec.Common.Scrap.Scraper
 	{
 		int CacheDurationDays { get; set; }
 
-		Task<string[]> GetCategories(string id, string language, Renvetec.Api.Common.ItemType itemType, ScraperName scraperName);
+		Task<string[]> GetCategories(string id, string language, Renvetec.Api.Common.ItemType itemType, Renvetec.Models.Common.ScraperName scraperName);
 	}
 }

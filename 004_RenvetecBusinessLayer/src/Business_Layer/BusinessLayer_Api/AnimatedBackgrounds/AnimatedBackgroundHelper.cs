@@ -69,7 +69,7 @@ namespace Renvetec.BusinessLayer.AnimatedBackgrounds
             }
             result.LastModificationTicks = DateTime.MinValue.Ticks;
             result.AnimatedBackgroundId = null;
-            result.ErrorCode = ErrorCode.OK;
+            result.ErrorCode = ErrorCode.Success;
             return result;
         }
         public static string GetAnimatedBackgroundId(IAnimatedBackgroundManager animatedBackgroundManager, ItemType itemType, string zMediaDbId)
@@ -92,7 +92,7 @@ namespace Renvetec.BusinessLayer.AnimatedBackgrounds
             {
                 var bytesAsArray = animatedBackgroundManager.ReadAllBytes(getAnimatedBackgroundRequest.AnimatedBackgroundId);
                 getAnimatedBackgroundResult.BytesInBase64 = System.Convert.ToBase64String(bytesAsArray);
-                getAnimatedBackgroundResult.ErrorCode = ErrorCode.OK;
+                getAnimatedBackgroundResult.ErrorCode = ErrorCode.Success;
                 return getAnimatedBackgroundResult;
             }
 
@@ -110,13 +110,13 @@ namespace Renvetec.BusinessLayer.AnimatedBackgrounds
             var renvetecClient = new RenvetecClient();
             var result = renvetecClient.DownloadAnimatedBackground(getAnimatedBackgroundRequest.AnimatedBackgroundId);
 
-            if (result.ErrorCode != ErrorCode.OK || string.IsNullOrEmpty(result.BytesInBase64))
+            if (result.ErrorCode != ErrorCode.Success || string.IsNullOrEmpty(result.BytesInBase64))
             {
                 return getAnimatedBackgroundResult;
             }
 
             getAnimatedBackgroundResult.BytesInBase64 = result.BytesInBase64;
-            getAnimatedBackgroundResult.ErrorCode = ErrorCode.OK;
+            getAnimatedBackgroundResult.ErrorCode = ErrorCode.Success;
 
             return getAnimatedBackgroundResult;
         }

@@ -48,7 +48,7 @@ namespace Renvetec.BusinessLayer.AnimatedBackgrounds
                 ScraperId = scraperId
             };
             var result = renvetecClient.GetAnimatedBackgroundId(request);
-            if (result == null || result.ErrorCode != Renvetec.Api.Common.ErrorCode.OK)
+            if (result == null || result.ErrorCode != Renvetec.Api.Common.ErrorCode.Success)
             {
                 ServiceLocator.Current.GetInstance<ILog>().Error("RenvetecClient.GetDefaultSoundtrackId for scraperId : " + scraperId + " failed");
                 return null;

@@ -72,7 +72,7 @@ namespace Renvetec.BusinessLayer.Scrap
                         break;
                     
                     default:
-                        menuResult.ErrorCode = ErrorCode.BadParam;
+                        menuResult.ErrorCode = ErrorCode.WrongParameter;
                         break;
                 }
 
@@ -110,7 +110,7 @@ namespace Renvetec.BusinessLayer.Scrap
                                                           .SingleOrDefault(); 
             if (zipCategory == null)
             {
-                return ErrorCode.BadParam;
+                return ErrorCode.WrongParameter;
             }
 
             menu.Id = zipCategory.Id; 

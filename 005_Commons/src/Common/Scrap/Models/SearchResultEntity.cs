@@ -35,7 +35,7 @@ namespace Renvetec.Common.Scrap
 			set;
 		}
 
-		public ScraperName ScraperName
+		public Renvetec.Models.Common.ScraperName ScraperName
 		{
 			get;
 			set;

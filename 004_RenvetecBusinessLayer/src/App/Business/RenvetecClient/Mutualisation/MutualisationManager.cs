@@ -59,7 +59,7 @@ namespace Renvetec.BusinessLayer.Mutualisation
 
             var result = await renvetecClient.IsUserAllowedToMutualize(request);
 
-            if (result == null || result.ErrorCode != Renvetec.Api.Common.ErrorCode.NoError ||
+            if (result == null || result.ErrorCode != Renvetec.Api.Common.ErrorCode.Success ||
                 result.UserAllowedToMutualize == false)
                 return false;
 
@@ -249,7 +249,7 @@ namespace Renvetec.BusinessLayer.Mutualisation
                 return;
             var result = await VideoHashToVideoType.GetVideoTypeFromHash(mediascrappedHistory.MediaToScrap.Hash);
 
-            if (result != null && result.ErrorCode == ErrorCode.NoError)
+            if (result != null && result.ErrorCode == ErrorCode.Success)
             {
                 switch (result.Type)
                 {

@@ -1,0 +1,20 @@
+using System;
+
+namespace Renvetec.Api.Common.Requests
+{
+    public class AuthRequest : IRequest
+    {
+        public Guid ApiKey { get; set; }
+        public Guid AuthKey { get; set; }
+        public string Email { get; set; }
+        public string Password { get; set; }
+        public string IP { get; set; }
+        public bool Offline { get; set; }
+        public Guid DeviceId { get; set; }
+        public string Version { get; set; }
+        public string DeviceType { get; set; }
+        public string DeviceFamily { get; set; }
+        public string OSVersion { get; set; }
+        public string ApplicationName { get; set; }
+    }
+}
