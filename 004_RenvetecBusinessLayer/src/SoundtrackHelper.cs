@@ -182,11 +182,11 @@ namespace Renvetec.BusinessLayer.Soundtracks
                 }
                 if (item == null && !String.IsNullOrEmpty(soundtrackEntry.TmdbId))
                 {
-                    item = ScraperIdsController.Instance.GetItemByScraperId(repository, soundtrackEntry.TmdbId, ScraperName.Tmdb, Models.Common.ItemType.TvShow);
+                    item = ScraperIdsController.Instance.GetItemByScraperId(repository, soundtrackEntry.TmdbId, ScraperName.Tmdb, Models.Common.ItemType.TVShow);
                 }
                 if (item == null && !String.IsNullOrEmpty(soundtrackEntry.TvdbId))
                 {
-                    item = ScraperIdsController.Instance.GetItemByScraperId(repository, soundtrackEntry.TvdbId, ScraperName.Tvdb, Models.Common.ItemType.Series);
+                    item = ScraperIdsController.Instance.GetItemByScraperId(repository, soundtrackEntry.TvdbId, ScraperName.Tvdb, Models.Common.ItemType.TVShow);
                 }
             }
             return repository.ItemRepository.UpdateSoundtrackItemIfExistsAndChild(soundtrackEntry.SoundtrackId, item);

@@ -359,7 +359,7 @@ namespace Renvetec.Api
                 {
                     stateResult.Notifications = taskManager.GetNotifications(stateRequest.AuthKey, stateRequest.Collection);
                     stateResult.Date = DateTime.UtcNow.Ticks;
-                    stateResult.LastMediasScasErrorUpdate = repository.SettingsRepository.GetDictValue<long>(DatabaseParameters.Last_Scas_MediasError);
+                    stateResult.LastMediasScasErrorUpdate = repository.SettingsRepository.GetDictValue<long>(DatabaseParameters.LastMediasScasErrorUpdate);
                     stateResult.TaskCount = taskManager.GetTasksCount(stateRequest.AuthKey, stateRequest.Collection);
                     stateResult.ErrorCode = ErrorCode.Success;
                 }

@@ -490,7 +490,7 @@ namespace Renvetec.Api
                         repository.SettingsRepository.SetDictValue(DatabaseParameters.LanguageAccount, initDatabaseRequest.Language);
                     }
 
-                    repository.SettingsRepository.SetDictValue(DatabaseParameters.License, licenceManager.Licence);
+                    repository.SettingsRepository.SetDictValue(DatabaseParameters.Licence, licenceManager.Licence);
 
                     // Fonction de test pour Renvetec-NAS
                     if (RenvetecNASHelper.IsRenvetecNAS())

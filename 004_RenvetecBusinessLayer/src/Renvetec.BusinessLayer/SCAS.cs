@@ -94,15 +94,15 @@ namespace Renvetec.BusinessLayer
                 this.Culture = repository.SettingsRepository.GetCulture();
                 this.MutualisationManager = new MutualisationManager(Culture);
 
-                this._usedTheme = repository.SettingsRepository.GetDictValue(DatabaseParameters.configured_theme);
+                this._usedTheme = repository.SettingsRepository.GetDictValue(DatabaseParameters.Theme);
 
                 this._settingScrap = SettingScrapFactory.Create(repository);
 
-                var excludeWords = repository.SettingsRepository.GetDictValue(DatabaseParameters.exclude_keywords);
+                var excludeWords = repository.SettingsRepository.GetDictValue(DatabaseParameters.ExcludedWords);
                 var keywordApply = repository.SettingsRepository.GetDictValue<bool>(DatabaseParameters.exclude_keywords_apply_to_nfo_results);
                 _titleCleaner.InitFromString(excludeWords, keywordApply);
 
-                this.IncludeAdult = repository.SettingsRepository.GetDictValue<bool>(DatabaseParameters.include_adult);
+                this.IncludeAdult = repository.SettingsRepository.GetDictValue<bool>(DatabaseParameters.IncludeAdult);
             }
         }
 
@@ -297,10 +297,10 @@ namespace Renvetec.BusinessLayer
                     }
                     else
                     {
-                        mediaScrappedHistory.MediaToScrap.ItemType = ItemType.Episode;
+                        mediaScrappedHistory.MediaToScrap.ItemType = ItemType.TVShowEpisode;
                     }
                     break;
-                    case ItemType.Episode:
+                    case ItemType.TVShowEpisode:
                     if (RenvetecNASHelper.IsRenvetecNAS() && PathHelper.IsFolderInRenvetecNas(mediaScrappedHistory.MediaToScrap.ContextualPath))
                     {
                         string newPath = RenvetecNASHelper.ChangePathToTvShowFolder(mediaScrappedHistory.MediaToScrap.ContextualPath);
@@ -342,7 +342,7 @@ namespace Renvetec.BusinessLayer
                     }
                     return true;
                 case FolderType.TVShow:
-                    if (mediaScrappedHistory.MediaToScrap.ItemType != ItemType.Episode)
+                    if (mediaScrappedHistory.MediaToScrap.ItemType != ItemType.TVShowEpisode)
                     {
                         return false;
                     }
@@ -359,7 +359,7 @@ namespace Renvetec.BusinessLayer
             {
                 case ItemType.Movie:
                     return await this.ScrapNewMovie(mediaScrappedHistory, repository);
-                case ItemType.Episode:
+                case ItemType.TVShowEpisode:
                     return await this.ScrapNewEpisode(mediaScrappedHistory, repository);
                 case ItemType.Custom:
                     mediaScrappedHistory.AddLog(string.Format("Scrap d'un item custom type={0}", mediaScrappedHistory.MediaToScrap.ItemType));
@@ -386,7 +386,7 @@ namespace Renvetec.BusinessLayer
         private async Task<ScanAnalyseResult> ScrapNewEpisode(MediaScrappedHistory mediaScrappedHistory, Repository repository)
         {
             mediaScrappedHistory.ScraperName = _settingScrap.TvShowScraper.Name;
-            mediaScrappedHistory.MediaToScrap.ItemType = ItemType.Episode;
+            mediaScrappedHistory.MediaToScrap.ItemType = ItemType.TVShowEpisode;
             mediaScrappedHistory.MediaToScrap.Init();
 
             mediaScrappedHistory.AddLog(string.Format("Scrap d'épisode type={0} avec le scrapper {1}", mediaScrappedHistory.MediaToScrap.ItemType, mediaScrappedHistory.ScraperName));
@@ -547,9 +547,9 @@ namespace Renvetec.BusinessLayer
             if ( mediaToScrapsError == null || repository == null) return;
 
             Renvetec.Models.Common.ItemType type = Renvetec.Models.Common.ItemType.Movie;
-            if(mediaToScrapsError.MediaToScrap.ItemType == ItemType.Episode)
+            if(mediaToScrapsError.MediaToScrap.ItemType == ItemType.TVShowEpisode)
             {
-                type = Renvetec.Models.Common.ItemType.Episode;
+                type = Renvetec.Models.Common.ItemType.TVShowEpisode;
             }
 
             repository.MediaScasErrorRepository.AddMediaScasError(mediaToScrapsError.MediaToScrap.DatabasePath, type, mediaToScrapsError.MediaToScrap.Hash);
@@ -702,7 +702,7 @@ namespace Renvetec.BusinessLayer
                 ICloudVideoIdToTitle cloudVideoIdToTitle = ServiceLocator.Current.GetInstance<ICloudVideoIdToTitle>();
                 string cloudTitle;
                 ItemType type = mediaScrappedHistory.MediaToScrap.ItemType;
-                if (mediaScrappedHistory.MediaToScrap.ItemType == ItemType.Episode)
+                if (mediaScrappedHistory.MediaToScrap.ItemType == ItemType.TVShowEpisode)
                 {
                     type = ItemType.TVShow;
                 }
@@ -1011,7 +1011,7 @@ namespace Renvetec.BusinessLayer
 
                     ////Mutualiser les infos de series aussi
                     mediaScrappedHistory.InformationToMutualize.Add(
-                        new MutualisationInformation(null, newVideo.Hash, ItemType.Episode, newVideo.TechnicalInfo, ScraperName.Renvetec, tvEpisode.TvShowId )
+                        new MutualisationInformation(null, newVideo.Hash, ItemType.TVShowEpisode, newVideo.TechnicalInfo, ScraperName.Renvetec, tvEpisode.TvShowId )
                         );
                     await this.ProcessWithTechnicalInfo(newVideo);
 
@@ -1024,7 +1024,7 @@ namespace Renvetec.BusinessLayer
                     {
                         mediaScrappedHistory.AddLog(string.Format("Création de la saison saison={0}", tvEpisode?.Episode));
                         var newSaisonGuid = Guid.NewGuid();
-                        newSaisonPutItem = tvEpisodeHelper.FillItemSaison(newSaisonGuid, DateTime.UtcNow.Ticks, ItemType.Season, DateTime.UtcNow.Ticks, seasonTitle);
+                        newSaisonPutItem = tvEpisodeHelper.FillItemSaison(newSaisonGuid, DateTime.UtcNow.Ticks, ItemType.TVShowSeason, DateTime.UtcNow.Ticks, seasonTitle);
 
                         //On vérifie dans le cas d'autres saisons déjà existante avec une image pour éviter les requtetes sur les saison suivantes
                         if (showTv.BackgroundHash != null)
@@ -1036,7 +1036,7 @@ namespace Renvetec.BusinessLayer
                             var tvShowItem = repository.ItemRepository.GetItem(showTv.Id);
                             newSaisonPutItem.Background = tvShowItem.BackgroundHash;
                         }
-                        newSaisonPutItem.Poster = await this.FolderPicture(newSaisonPutItem.Id, this._settingScrap.TvShowPictureScraper, ItemType.Season, tvEpisode.TvShowId, ScraperName.Renvetec, mediaScrappedHistory.MediaToScrap.ContextualPath, null, int.Parse(tvEpisode.Season));
+                        newSaisonPutItem.Poster = await this.FolderPicture(newSaisonPutItem.Id, this._settingScrap.TvShowPictureScraper, ItemType.TVShowSeason, tvEpisode.TvShowId, ScraperName.Renvetec, mediaScrappedHistory.MediaToScrap.ContextualPath, null, int.Parse(tvEpisode.Season));
 
                         newSaisonPutItem.SoundtrackId = showTv.PersonalSoundtrackId;
                         newSaisonPutItem.DefaultSoundtrackId = showTv.DefaultSoundtrackId;
@@ -1044,10 +1044,10 @@ namespace Renvetec.BusinessLayer
                         mediaScrappedHistory.AddLog(string.Format("Image de la saison : Background={0} Poster={1}", newSaisonPutItem?.Background, newSaisonPutItem?.Poster));
                         mediaScrappedHistory.AddLog(string.Format("Soundtrack saison : Soundtrack={0} Default={1}", newSaisonPutItem?.SoundtrackId, newSaisonPutItem?.DefaultSoundtrackId));
 
-                        var newSaisonLink = FillLinkHelper.FillLink(showTv.Id, newSaisonPutItem.Id, tvEpisode.Season, LinkType.TvShowToSeason);
+                        var newSaisonLink = FillLinkHelper.FillLink(showTv.Id, newSaisonPutItem.Id, tvEpisode.Season, LinkType.TVShowToSeason);
 
                         newSaisonPutItem.ItemLink = new[] { newSaisonLink };
-                        await _thumbnailPictureHelper.GeneratePictureTheme(null, newSaisonPutItem.Poster, _usedTheme, ItemType.Season);
+                        await _thumbnailPictureHelper.GeneratePictureTheme(null, newSaisonPutItem.Poster, _usedTheme, ItemType.TVShowSeason);
 
                         var newPutItemRequestSeason = new PutItemRequest()
                         {
@@ -1084,7 +1084,7 @@ namespace Renvetec.BusinessLayer
                     var seasonToEpisodeLink = FillLinkHelper.FillLink(newSaisonPutItem.Id, uniqueGuid, tvEpisode.Episode, LinkType.SeasonToEpisode);
                     int.TryParse(tvEpisode.Season, out int seasonConvertered);
                     int globalSeasonEpisodePosition = (seasonConvertered * 1000) + seasonToEpisodeLink.Position;
-                    var tvShowToEpisodeLink = FillLinkHelper.FillLink(showTv.Id, uniqueGuid, globalSeasonEpisodePosition.ToString(), LinkType.TvShowToEpisode);
+                    var tvShowToEpisodeLink = FillLinkHelper.FillLink(showTv.Id, uniqueGuid, globalSeasonEpisodePosition.ToString(), LinkType.TVShowToEpisode);
 
                     newItem.Position = String.Format("{0}x{1}",tvEpisode.Season, tvEpisode.Episode );
 
@@ -1106,7 +1106,7 @@ namespace Renvetec.BusinessLayer
 
                     mediaScrappedHistory.AddLog(string.Format("Images episodes Background={0} Poster={1}", newItem?.Background, newItem?.Poster));
                     mediaScrappedHistory.AddLog(string.Format("Soundtrack episode Soundtrack={0} Default={1}", showTv?.PersonalSoundtrackId, newItem?.DefaultSoundtrackId));
-                    await _thumbnailPictureHelper.GeneratePictureTheme(null, newItem.Poster, _usedTheme, ItemType.Episode);
+                    await _thumbnailPictureHelper.GeneratePictureTheme(null, newItem.Poster, _usedTheme, ItemType.TVShowEpisode);
 
                     newItem.ItemLink = new[] { seasonToEpisodeLink, tvShowToEpisodeLink };
 

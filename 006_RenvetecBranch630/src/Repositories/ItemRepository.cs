@@ -5,11 +5,8 @@ using System.Data;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
-using Renvetec.Common.Utils;
-using Renvetec.DataAccessLayer.Exceptions;
 using Renvetec.Models;
 using Renvetec.Models.Common;
-using Renvetec.Models.Common.Result;
 
 namespace Renvetec.DataAccessLayer.Repositories
 {
@@ -19,11 +16,11 @@ namespace Renvetec.DataAccessLayer.Repositories
         {
             var movies =
                     Entities.Items
-                        .Where(i => (i.Type == (int)AbstractItem.EType.Movie || i.Type == (int)AbstractItem.EType.Season) && i.IsDisabled == false && !this.Entities.Links.Where(l => l.Type == (int)Link.EType.Fav).Select(l => l.ChildId).Contains(i.Id))
+                        .Where(i => (i.Type == ItemType.Movie || i.Type == ItemType.Custom) && i.IsDisabled == false && !this.Entities.Links.Where(l => l.Type == LinkType.Favorite).Select(l => l.ChildId).Contains(i.Id))
                         .ToList()
                 ;
-            var series = Entities.Items.Where(i => i.Type == (int)AbstractItem.EType.Serie && !i.IsDisabled).ToList();
-            var tvshow = Entities.Items.Where(i => i.Type == (int)AbstractItem.EType.TvShow && !i.IsDisabled).ToList();
+            var series = Entities.Items.Where(i => i.Type == ItemType.TVShowSeason && !i.IsDisabled).ToList();
+            var tvshow = Entities.Items.Where(i => i.Type == ItemType.TVShow && !i.IsDisabled).ToList();
 
             if (IsParentalControlActive)
             {
@@ -58,19 +55,19 @@ namespace Renvetec.DataAccessLayer.Repositories
             var epsiodes =
                  (from item in Entities.Items
                   from video in Entities.Videos
-                  where item.Id == video.Id && (item.Type == (int)AbstractItem.EType.Movie || item.Type == (int)AbstractItem.EType.Season) && item.IsDisabled == false
+                  where item.Id == video.Id && (item.Type == ItemType.Movie || item.Type == ItemType.Custom) && item.IsDisabled == false
                   select new { video, item }
                  ).ToArray();
 
             var series =
                 (from item in Entities.Items
                  from video in Entities.Videos
-                 where item.Id == video.Id && item.Type == (int)AbstractItem.EType.Episode && item.IsDisabled == false
+                 where item.Id == video.Id && item.Type == ItemType.TVShowEpisode && item.IsDisabled == false
                  select new { video, item }
                 ).ToArray();
 
-            var path_season = Entities.Items.Where(item => item.Type == (int)AbstractItem.EType.Serie && item.IsDisabled == false).Select(item => new { item }).ToDictionary(k => k.item.Id);
-            var season_episodes = Entities.Links.Where(a => a.Type == (int)Link.EType.Child).Select(a => new { a.ChildId, a.ParentId }).ToDictionary(k => k.ChildId);
+            var path_season = Entities.Items.Where(item => item.Type == ItemType.TVShowSeason && item.IsDisabled == false).Select(item => new { item }).ToDictionary(k => k.item.Id);
+            var season_episodes = Entities.Links.Where(a => a.Type == LinkType.SeasonToEpisode).Select(a => new { a.ChildId, a.ParentId }).ToDictionary(k => k.ChildId);
 
             StringBuilder stringBuilder = new StringBuilder();
             stringBuilder.Append("TITLE;ACTORS;DIRECTORS;RUNTIME;PATH;VIDEOASPECTRATIO;VIDEODEFINITION;VIDEOCODEC;VIDEOFRAMERATE;VIDEOCOLORDEPTH;AUDIOCHANNELS;AUDIOCODEC;AUDIOFORMATPROFILE;AUDIOLANGUAGES"  + Environment.NewLine);

@@ -2,9 +2,10 @@ namespace Renvetec.Models
 {
     public enum OpenDatabase
     {
-        OK,
+        Ok,
+        NeedSynchro,
         BadVersion,
-        Error
+        Fail
     }
 
     public enum RoleType

@@ -241,15 +241,15 @@ namespace Renvetec.Api.Handlers
                             result.AssociatedCategories = repository.CategoryRepository.GetItemCategoryByItemId(mediaCategoriesRequest.ItemId);
                             result.Id = mediaCategoriesRequest.ItemId;
                             break;
-                        case ItemType.TvShow:
+                        case ItemType.TVShow:
                             result.AssociatedCategories = repository.CategoryRepository.GetTvShowCategories(mediaCategoriesRequest.ItemId);
                             result.Id = mediaCategoriesRequest.ItemId;
                             break;
-                        case ItemType.TvShowSeason:
+                        case ItemType.TVShowSeason:
                             result.AssociatedCategories = repository.CategoryRepository.GetTvShowCategoriesBySeasonId(mediaCategoriesRequest.ItemId);
                             result.Id = repository.ItemRepository.GetTvShowIdFromSeasonId(mediaCategoriesRequest.ItemId);
                             break;
-                        case ItemType.TvShowEpisode:
+                        case ItemType.TVShowEpisode:
                             result.AssociatedCategories = repository.CategoryRepository.GetTvShowCategoriesByEpisodeId(mediaCategoriesRequest.ItemId);
                             result.Id = repository.ItemRepository.GetTvShowIdFromEpisodeId(mediaCategoriesRequest.ItemId);
                             break;

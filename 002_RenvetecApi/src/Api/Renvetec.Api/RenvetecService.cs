@@ -233,7 +233,7 @@ namespace Renvetec.Api
                 using (var repository = new Repository(new UserPaths(setIsAnimatedBackgroundEnabledRequest.AuthKey, setIsAnimatedBackgroundEnabledRequest.Collection)))
                 {
                     var item = repository.ItemRepository.GetItem(setIsAnimatedBackgroundEnabledRequest.ItemId);
-                    if (item.Type == ItemType.Episode)
+                    if (item.Type == ItemType.TVShowEpisode)
                         item = repository.ItemRepository.GetItem(repository.ItemRepository.GetTvShowIdFromEpisodeId(item.Id));
 
                     repository.ItemRepository.SetIsAnimatedBackgroundEnabled(item.Id, setIsAnimatedBackgroundEnabledRequest.EnableAnimatedBackground);

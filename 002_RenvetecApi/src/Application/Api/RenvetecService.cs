@@ -82,7 +82,7 @@ namespace Renvetec.Api
                         repository.SettingsRepository.SetDictValue<string>(DatabaseParameters.Theme, setSettingsRequest.Settings.Theme);
                     } 
 
-                    repository.SettingsRepository.SetDictValue<int>(DatabaseParameters.RecentsRange, setSettingsRequest.Settings.Recents);
+                    repository.SettingsRepository.SetDictValue<int>(DatabaseParameters.DurationRecentsDays, setSettingsRequest.Settings.Recents);
 
                     repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.WatchFoldersChanges, setSettingsRequest.Settings.WatchFoldersChanges);
 
@@ -93,7 +93,7 @@ namespace Renvetec.Api
                     repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.ScanAtLauch, setSettingsRequest.Settings.ScanAtLauch);
                     repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.AutoScan, setSettingsRequest.Settings.AutoScan);
                     repository.SettingsRepository.SetDictValue<int>(DatabaseParameters.AutoScanTimeSpan, setSettingsRequest.Settings.AutoScanTimeSpan);
-                    repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.AddToSaga, setSettingsRequest.Settings.AddToSagaOnScrap);
+                    repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.AddToSagaOnScrap, setSettingsRequest.Settings.AddToSagaOnScrap);
                     repository.SettingsRepository.SetDictValue<string>(DatabaseParameters.ParentalControlCode, setSettingsRequest.Settings.ParentalControlCode);
 
                     if (setSettingsRequest.Settings.MovieInfoScraper != null)
@@ -119,7 +119,7 @@ namespace Renvetec.Api
                     repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.IsExcludeAtFirstFind, setSettingsRequest.Settings.IsExcludeAtFirstFind); 
                     repository.SettingsRepository.SetDictValue<string>(DatabaseParameters.ExcludedWords, setSettingsRequest.Settings.ExcludedWords);
 
-                    repository.SettingsRepository.SetDictValue<string>(DatabaseParameters.ArticlesFilters, setSettingsRequest.Settings.ArticlesFilters);
+                    repository.SettingsRepository.SetDictValue<string>(DatabaseParameters.ArticleFilter, setSettingsRequest.Settings.ArticlesFilters);
 
                     repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.IsVariableStream, setSettingsRequest.Settings.IsVariableStream);
                     repository.SettingsRepository.SetDictValue<string>(DatabaseParameters.StreamQuality, setSettingsRequest.Settings.StreamQuality);
@@ -134,8 +134,8 @@ namespace Renvetec.Api
 
                     repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.NextEpisode, setSettingsRequest.Settings.NextEpisode);
 
-                    repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.PlaySoundOnPoster, setSettingsRequest.Settings.SoundOnPoster);
-                    repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.PlaySoundOnSynopsis, setSettingsRequest.Settings.SoundOnSynopsis);
+                    repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.SoundOnPoster, setSettingsRequest.Settings.SoundOnPoster);
+                    repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.SoundOnSynopsis, setSettingsRequest.Settings.SoundOnSynopsis);
                     repository.SettingsRepository.SetDictValue<string>(DatabaseParameters.SoundVolume, setSettingsRequest.Settings.SoundVolume);
                     repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.SountrackIconVisible, setSettingsRequest.Settings.SountrackIconVisible);
                     repository.SettingsRepository.SetDictValue<bool>(DatabaseParameters.SoundtrackTos, setSettingsRequest.Settings.SoundtrackTos);

@@ -217,9 +217,9 @@ namespace Renvetec.Api
                         repository.VideoRepository.CreateVideo(video);
                     }
 
-                    if (putItem.Type == ItemType.Episode)
+                    if (putItem.Type == ItemType.TVShowEpisode)
                     {
-                        var seasonLink = putItem.ItemLink.Where(k => k.Type == LinkType.Season).FirstOrDefault();
+                        var seasonLink = putItem.ItemLink.Where(k => k.Type == LinkType.TVShowToSeason).FirstOrDefault();
                         var season = repository.ItemRepository.GetItem(seasonLink.ParentId);
                         season.Creation = DateTime.UtcNow;
                         if (season.IsDisabled)
@@ -227,7 +227,7 @@ namespace Renvetec.Api
                             season.IsDisabled = false;
                         }
 
-                        var tvShowLink = putItem.ItemLink.Where(k => k.Type == LinkType.TvShow).FirstOrDefault();
+                        var tvShowLink = putItem.ItemLink.Where(k => k.Type == LinkType.TVShowToEpisode).FirstOrDefault();
                         var tvShow = repository.ItemRepository.GetItem(tvShowLink.ParentId);
                         if (tvShow != null && tvShow.IsDisabled)
                         {

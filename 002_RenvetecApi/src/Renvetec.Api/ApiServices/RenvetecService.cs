@@ -141,7 +141,7 @@ namespace Renvetec.Api
                     {
                         Renvetec.Models.Common.ItemType itemType = Renvetec.Models.Common.ItemType.Movie;
                         if (singleError.Type == Api.Common.ItemType.TVEpisode)
-                            itemType = Renvetec.Models.Common.ItemType.TVEpisode;
+                            itemType = Renvetec.Models.Common.ItemType.TVShowEpisode;
 
 
                         repository.MediaScasErrorRepository.AddMediaScasError(singleError.Path, itemType, singleError.Hash);
@@ -494,9 +494,9 @@ namespace Renvetec.Api
                     var itemId = getIdsFromIdRequest.ItemId;
 
                     // Recuperation d'un ID de type series pour récuperer l'id
-                    if (getIdsFromIdRequest.ItemType == ItemType.TVEpisode)
+                    if (getIdsFromIdRequest.ItemType == ItemType.TVShowEpisode)
                         itemId = repository.ItemRepository.GetTvShowIdFromEpisodeId(getIdsFromIdRequest.ItemId);
-                    else if (getIdsFromIdRequest.ItemType == ItemType.TVSeason)
+                    else if (getIdsFromIdRequest.ItemType == ItemType.TVShowSeason)
                         itemId = repository.ItemRepository.GetTvShowIdFromSeasonId(getIdsFromIdRequest.ItemId);
 
                     IdsGenericItem idsGenericItem = ScraperIdsController.Instance.GetIdsByItemId(repository, itemId);

@@ -56,7 +56,7 @@ namespace Renvetec.Api.Handlers
                 if (dbVideo.Aired.HasValue)
                     mediaResult.MediaInfo.Aired = dbVideo.Aired.Value.Ticks;
                 mediaResult.MediaInfo.Poster = dbItem.PosterHash;
-                if (dbItem.Type == ItemType.Episode)
+                if (dbItem.Type == ItemType.TVShowEpisode)
                 {
                     mediaResult.MediaInfo.Season = repository.ItemRepository.GetSeasonPositionTvShowfromEpisode(dbVideo.Id);
                     var episodePosition = repository.ItemRepository.GetEpisodePositionfromEpisode(dbVideo.Id);
@@ -76,10 +76,10 @@ namespace Renvetec.Api.Handlers
 
                 switch (dbItem.Type)
                 {
-                    case ItemType.Video:
+                    case ItemType.Custom:
                         mediaResult.MediaInfo.Type = Common.MediaType.Movie;
                         break;
-                    case ItemType.Episode:
+                    case ItemType.TVShowEpisode:
                         mediaResult.MediaInfo.Type = Common.MediaType.TvShow;
                         break;
                     case ItemType.Documentary:
@@ -90,7 +90,7 @@ namespace Renvetec.Api.Handlers
                 }
 
                 mediaResult.MediaInfo.SeenState = EnumHelper.To<Renvetec.Api.Common.SeenState>(dbItem.SeenState);
-                if (dbItem.Type == ItemType.Episode)
+                if (dbItem.Type == ItemType.TVShowEpisode)
                     mediaResult.MediaInfo.TvShowName = repository.ItemRepository.GetTitleTvShowfromEpisode(dbItem.Id);
 
                 return mediaResult;

@@ -71,10 +71,10 @@ namespace Renvetec.Api
                             case ItemType.Movie:
                                 element.Title = cleaner.CleanMovieTitle(PathHelper.GetFileNameWithoutExtension(element.Path));
                                 break;
-                            case ItemType.Episode:
+                            case ItemType.TVShowEpisode:
                                 element.Title = cleaner.CleanMovieTitle(PathHelper.GetFileNameWithoutExtension(element.Path));
                                 break;
-                            case ItemType.Video:
+                            case ItemType.Custom:
                                 element.Title = cleaner.CleanMovieTitle(PathHelper.GetFileNameWithoutExtension(element.Path));
                                 break;
                         }
@@ -538,7 +538,7 @@ namespace Renvetec.Api
                     subtitleResult.Hash = video.Hash;
                     subtitleResult.Path = video.Path;
 
-                    if (subtitleRequest.ItemType == ItemType.Episode)
+                    if (subtitleRequest.ItemType == ItemType.TVShowEpisode)
                     {
                         subtitleResult.Name = repository.ItemRepository.GetTvShowNameFromEpisode(subtitleRequest.ItemId);
                         subtitleResult.Position = repository.ItemRepository.GetItem(subtitleRequest.ItemId).Position;

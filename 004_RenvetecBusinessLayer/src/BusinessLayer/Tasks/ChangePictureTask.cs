@@ -63,7 +63,7 @@ namespace Renvetec.BusinessLayer.Tasks
                 case ItemType.Person:
                     _scrapers = new Common.Scrap.Scraper.Pictures.IScraperPictures<Group>[0];
                     break;
-                case ItemType.Saga:
+                case ItemType.CustomGroup:
                     _scrapers = new[] { new TmdbScraper() };
                     var scraperName = ScraperIdsController.Instance.GetScraperByItemId(repository, itemGuid);
                     if (scraperName == null)
@@ -83,25 +83,25 @@ namespace Renvetec.BusinessLayer.Tasks
                     group.ScraperId = scraper.ScraperId;
                     group.ScraperName = scraper.ScraperName;
                     break;
-                case ItemType.TvShow:
+                case ItemType.TVShow:
                     _scrapers = settingScrap.TvShowPictureScraper;
                     var scraper2 = ScraperIdsController.Instance.GetScraperByItemId(repository, itemGuid);
                     group.ScraperId = scraper2.ScraperId;
                     group.ScraperName = scraper2.ScraperName;
                     break;
-                case ItemType.Season:
+                case ItemType.TVShowSeason:
                     _scrapers = settingScrap.TvShowPictureScraper;
-                    var link1 = repository.LinkRepository.GetLinkByChild(itemGuid, LinkType.TvShow);
+                    var link1 = repository.LinkRepository.GetLinkByChild(itemGuid, LinkType.TVShowToEpisode);
                     var scraper3 = ScraperIdsController.Instance.GetScraperByItemId(repository, link1.ParentId);
                     group.ScraperId = scraper3.ScraperId;
                     group.ScraperName = scraper3.ScraperName;
                     group.Season = link1.Position;
                     break;
-                case ItemType.Episode:
+                case ItemType.TVShowEpisode:
                     _scrapers = settingScrap.TvShowPictureScraper;
-                    var link3 = repository.LinkRepository.GetLinkByChild(itemGuid, LinkType.Season);
+                    var link3 = repository.LinkRepository.GetLinkByChild(itemGuid, LinkType.TVShowToSeason);
                     group.Episode = link3.Position;
-                    var link2 = repository.LinkRepository.GetLinkByChild(link3.ParentId, LinkType.TvShow);
+                    var link2 = repository.LinkRepository.GetLinkByChild(link3.ParentId, LinkType.TVShowToEpisode);
                     group.Season = link2.Position;
                     var scraper4 = ScraperIdsController.Instance.GetScraperByItemId(repository, link2.ParentId);
                     var video1 = repository.VideoRepository.GetVideo(itemGuid);
@@ -234,21 +234,21 @@ namespace Renvetec.BusinessLayer.Tasks
                     case ItemType.Film:
                         videoType = "Films";
                         break;
-                    case ItemType.TvShow:
+                    case ItemType.TVShow:
                         videoType = "Series";
                         break;
-                    case ItemType.Episode:
+                    case ItemType.TVShowEpisode:
                         season = String.Format("-S{0}E{1}", repository.ItemRepository.GetSeasonPositionTvShowfromEpisode(item.Id),
                             repository.ItemRepository.GetEpisodePositionfromEpisode(item.Id));
                         item = repository.ItemRepository.GetItem(repository.ItemRepository.GetTvShowIdFromEpisodeId(item.Id));
                         videoType = "Episodes";
                         break;
-                    case ItemType.Season:
+                    case ItemType.TVShowSeason:
                         season = String.Format("-S{0}", repository.ItemRepository.GetSeasonPositionTvShow(item.Id));
                         item = repository.ItemRepository.GetItem(repository.ItemRepository.GetTvShowIdFromSeasonId(item.Id));
                         videoType = "Saisons";
                         break;
-                    case ItemType.Saga:
+                    case ItemType.CustomGroup:
                         videoType = "Sagas";
                         break;
                     default:

@@ -29,14 +29,14 @@ namespace Renvetec.BusinessLayer.RecurringTasks
 		{
 			using (var repository = new DataAccessLayer.Repositories.Repository(userPaths))
 			{
-				foreach (var item in repository.ItemRepository.GetActiveEmptyItems(new[] { Renvetec.Models.Common.ItemType.Season }))
+				foreach (var item in repository.ItemRepository.GetActiveEmptyItems(new[] { Renvetec.Models.Common.ItemType.TVShowSeason }))
 				{
 					item.IsDisabled = true;
 				}
 
 				await repository.SaveChangesAsync();
 
-				foreach (var item in repository.ItemRepository.GetActiveEmptyItems(new[] { Renvetec.Models.Common.ItemType.Serie, Renvetec.Models.Common.ItemType.Collection }))
+				foreach (var item in repository.ItemRepository.GetActiveEmptyItems(new[] { Renvetec.Models.Common.ItemType.TVShow, Renvetec.Models.Common.ItemType.Collection }))
 				{
 					item.IsDisabled = true;
 				}

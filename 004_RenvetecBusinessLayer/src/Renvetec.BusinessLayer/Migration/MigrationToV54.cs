@@ -4,6 +4,7 @@ using Renvetec.DataAccessLayer.Filters;
 using Renvetec.DataAccessLayer.Migrations;
 using Renvetec.Models;
 using Renvetec.Models.Common;
+using MenuName = Renvetec.Api.Common.MenuName;
 
 namespace Renvetec.BusinessLayer.Migration
 {
@@ -22,7 +23,7 @@ namespace Renvetec.BusinessLayer.Migration
         protected override void DoWork()
         {
             CreateTable<Menu>();
-            Menu menu = Repository.MenuRepository.GetMenu(MenuName.Serial);
+            Menu menu = Repository.MenuRepository.GetMenu(MenuName.TVShows);
             List<Filter> currentMenuFilters = Filter.Deserialize(menu.Filters).ToList();
             if (currentMenuFilters.Any()
                 && currentMenuFilters[0] is Filter<Item>

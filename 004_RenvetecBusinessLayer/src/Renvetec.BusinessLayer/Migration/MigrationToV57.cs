@@ -34,9 +34,9 @@ namespace Renvetec.BusinessLayer.Migration
                     if (filter != null
                         && filter.ItemTypes != null
                         && filter.ItemTypes.Contains(ItemType.Movie)
-                        && !filter.ItemTypes.Contains(ItemType.Video))
+                        && !filter.ItemTypes.Contains(ItemType.Custom))
                     {
-                        filter.ItemTypes.Add(ItemType.Video);
+                        filter.ItemTypes.Add(ItemType.Custom);
                         break;
                     }
                 }

@@ -1,4 +1,3 @@
-using Renvetec.Common.PropertyAccess;
 using Renvetec.DataAccessLayer.Migrations;
 
 namespace Renvetec.BusinessLayer.Migration

@@ -2,10 +2,7 @@ using Renvetec.Common.Database;
 using Renvetec.DataAccessLayer.Migrations;
 using Renvetec.Models;
 using Renvetec.Models.Common;
-using Renvetec.Plugin.IMDB;
-using Renvetec.Plugin.TheTVDB;
-using Renvetec.Plugin.TMDB;
-using Renvetec.Plugin.RenvetecDb;
+using Renvetec.Common.Scrap.Scraper;
 
 namespace Renvetec.BusinessLayer.Migration
 {
@@ -24,8 +21,8 @@ namespace Renvetec.BusinessLayer.Migration
 
         protected override void DoWork()
         {
-            Repository.SettingsRepository.SetDictValue(DatabaseParameters.MovieScraper, LegacyScraperName.TMDB.ToString());
-            Repository.SettingsRepository.SetDictValue(DatabaseParameters.TvShowScraper, LegacyScraperName.TMDB.ToString());
+            Repository.SettingsRepository.SetDictValue(DatabaseParameters.MovieInfoScraper, LegacyScraperName.TMDB.ToString());
+            Repository.SettingsRepository.SetDictValue(DatabaseParameters.TvShowInfoScraper, LegacyScraperName.TMDB.ToString());
             
             Repository.SaveChanges();
         }

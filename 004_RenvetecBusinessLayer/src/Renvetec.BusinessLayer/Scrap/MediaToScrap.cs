@@ -69,7 +69,7 @@ namespace Renvetec.BusinessLayer.Scrap
             Title = Title ?? PathHelper.GetFileNameWithoutExtension(DatabasePath);
             if (Title == null) return;
 
-            var isSerie = ItemType == ItemType.TvShowEpisode;
+            var isSerie = ItemType == ItemType.TVShowEpisode;
 
             if (isSerie)
                 SeasonEpisodeNumbers = SeasonEpisodeNumber.ParseNumbers(_saisonNumberAndEpisodeNumber ?? Title);
@@ -87,7 +87,7 @@ namespace Renvetec.BusinessLayer.Scrap
 
         private string GetCleanTitle(string title, TitleCleaner titleCleaner)
         {
-            if ((ItemType == ItemType.TvShowEpisode))
+            if ((ItemType == ItemType.TVShowEpisode))
             {
                 title = CleanTitleEpisodeFilename(title);
             }
@@ -131,7 +131,7 @@ namespace Renvetec.BusinessLayer.Scrap
             if (title == null)
                 return null;
 
-            var isSerie = ItemType == ItemType.TvShowEpisode;
+            var isSerie = ItemType == ItemType.TVShowEpisode;
 
             if (isSerie)
             {

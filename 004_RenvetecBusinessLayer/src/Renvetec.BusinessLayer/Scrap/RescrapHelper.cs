@@ -182,7 +182,7 @@ namespace Renvetec.BusinessLayer.Scrap
                     repository.MediaScasErrorRepository.AddMediaScasError(databasePath, Models.Common.ItemType.Movie, hash);
                     break;
                 case FolderType.TvShows:
-                    repository.MediaScasErrorRepository.AddMediaScasError(databasePath, Models.Common.ItemType.Episode, hash);
+                    repository.MediaScasErrorRepository.AddMediaScasError(databasePath, Models.Common.ItemType.TVShowEpisode, hash);
                     break;
             }
         }
@@ -242,7 +242,7 @@ namespace Renvetec.BusinessLayer.Scrap
                 {
                     using (var repo = new Repository(user))
                     {
-                        var tvshowToEpisodes = repo.LinkRepository.GetLinksByParent(serieId, LinkType.TvShowEpisode);
+                        var tvshowToEpisodes = repo.LinkRepository.GetLinksByParent(serieId, LinkType.TVShowToEpisode);
                         var current = 0;
                         MediaScrappedHistory mediaScrappedHistory = null;
                         taskitem.MaxValue = tvshowToEpisodes.Length;

@@ -40,7 +40,7 @@ namespace Renvetec.BusinessLayer.Scrap
 
         private static IMovieScraper GetSelectedMovieScraper(IEnumerable<IScraper> scrappers, Repository repository)
         {
-            var movieScraperSelectedConfig = repository.SettingsRepository.GetDictValue((DatabaseParameters.MovieScraper));
+            var movieScraperSelectedConfig = repository.SettingsRepository.GetDictValue((DatabaseParameters.MovieInfoScraper));
             var movieScraperSelected = ScraperNameConverter.Instance.StringScraperNameToEnum(movieScraperSelectedConfig);
             return scrappers
                 .SingleOrDefault(k => k is IMovieScraper && k.Name == movieScraperSelected) as IMovieScraper;
@@ -48,7 +48,7 @@ namespace Renvetec.BusinessLayer.Scrap
 
         private static ITvShowScraper GetSelectedTvShowScrapers(IEnumerable<IScraper> scrappers, Repository repository)
         {
-            var scraperName = repository.SettingsRepository.GetDictValue((DatabaseParameters.TvShowScraper));
+            var scraperName = repository.SettingsRepository.GetDictValue((DatabaseParameters.TvShowInfoScraper));
             return scrappers
                 .SingleOrDefault(k => k is ITvShowScraper && k.Name.ToString().ToLower() == scraperName.ToLower()) as ITvShowScraper;
         }
@@ -106,7 +106,7 @@ namespace Renvetec.BusinessLayer.Scrap
         private static ScraperName GetTvShowPictureScraper(Repository repository)
         {
             string scraperName =
-                repository.SettingsRepository.GetDictValue((DatabaseParameters.TVShowPictureScraper));
+                repository.SettingsRepository.GetDictValue((DatabaseParameters.TvShowPictureScraper));
 
             if (string.IsNullOrWhiteSpace(scraperName))
             {

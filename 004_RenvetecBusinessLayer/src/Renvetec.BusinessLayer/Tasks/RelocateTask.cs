@@ -36,7 +36,7 @@ namespace Renvetec.BusinessLayer.Tasks
                     type = Renvetec.Models.Common.ItemType.VideoFile;
                     break;
 				case Renvetec.Api.Common.ItemType.Episode:
-					type = Renvetec.Models.Common.ItemType.Episode;
+					type = Renvetec.Models.Common.ItemType.TVShowEpisode;
 					break;
                 default:
                     mediaScrappedHistory.AddLog(String.Format("La conversion de type dans TryRelocate a échoué : {0}", mediaScrappedHistory.MediaToScrap.ItemType));
@@ -97,7 +97,7 @@ namespace Renvetec.BusinessLayer.Tasks
                     // Les éléments obtenus contiennent à minima la même balise de lancement, donc ok.
                     idsToUpdate = new List<Guid>() { idsToUpdate.First() };
                     break;
-                case Renvetec.Models.Common.ItemType.Episode:
+                case Renvetec.Models.Common.ItemType.TVShowEpisode:
                     idsToUpdate = ProcessEpisodesToUpdate(repository, mediaScrappedHistory, idsToUpdate);
                     break;
 				default:

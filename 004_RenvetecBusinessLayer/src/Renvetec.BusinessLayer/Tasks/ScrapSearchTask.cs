@@ -52,8 +52,8 @@ namespace Renvetec.BusinessLayer.Tasks
                 {
                     // Pas de gestion pour les photos et les fichiers qui ont un code unique.
                     case ItemType.Movie:
-                    case ItemType.TvShow:
-                    case ItemType.Episode:
+                    case ItemType.TVShow:
+                    case ItemType.TVShowEpisode:
                     case ItemType.VideoFile:
                         break;
                     case ItemType.MediaFile:
@@ -82,8 +82,8 @@ namespace Renvetec.BusinessLayer.Tasks
                             IMovieScraper scraperId1 = _settingScrap.MovieScraper;
                             dataFound = await ReAnalyseMovie(mediaScrappedHistory, scraperId1);
                             break;
-                        case ItemType.TvShow:
-                        case ItemType.Episode:
+                        case ItemType.TVShow:
+                        case ItemType.TVShowEpisode:
                             ITvShowScraper scraperId2 = _settingScrap.TvShowScraper;
                             dataFound = await ReAnalyseTvShow(mediaScrappedHistory, scraperId2);
                             break;

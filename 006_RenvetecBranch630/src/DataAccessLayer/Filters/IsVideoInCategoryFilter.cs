@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Runtime.Serialization;
 using System.Linq.Expressions;
 using Renvetec.Common;
@@ -21,5 +22,14 @@ namespace Renvetec.DataAccessLayer.Filters
 		public Guid CategoryId { get; set; }
 
 		#endregion
+
+		/// <summary>
+		/// The item is in the category, or one of its children (videos of a group, episodes of a TV show) is
+		/// </summary>
+		public override Expression<Func<Item, bool>> GetExpression(Entities entities, System.Linq.IQueryable<Item> source)
+		{
+			return g => entities.ItemsCategories.Any(ic => ic.CategoryId == CategoryId
+				&& (ic.ItemId == g.Id || entities.Links.Any(link => link.ParentId == g.Id && link.ChildId == ic.ItemId)));
+		}
 	}
 }

@@ -1,8 +1,6 @@
 using System.Linq;
 using Renvetec.Models.Common;
 using Renvetec.Models;
-using Renvetec.Common.Extensions;
-using Renvetec.DataAccessLayer.Extensions;
 using System.Data.SQLite;
 using Renvetec.Common;
 

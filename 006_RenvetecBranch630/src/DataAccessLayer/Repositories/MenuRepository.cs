@@ -8,6 +8,9 @@ using Renvetec.Framework;
 using Renvetec.Models;
 using Renvetec.Models.Common;
 using System.Data.SQLite;
+using Button = Renvetec.Models.Button;
+using Category = Renvetec.Models.Category;
+using Menu = Renvetec.Models.Menu;
 
 namespace Renvetec.DataAccessLayer.Repositories
 {
@@ -174,10 +177,10 @@ namespace Renvetec.DataAccessLayer.Repositories
             IQueryable<ItemEx> final = null;
             switch (callType)
             {
-                case QueryableCallType.PythonGetGroup:
+                case QueryableCallType.Classic:
                     final = GetItemEx<T>(result);
                     break;
-                case QueryableCallType.PythonGetItems:
+                case QueryableCallType.ItemWithTvShowNameAndBackgroundAsPoster:
                     final = GetItemExWithTvShowNameAndBackgroundAsPoster<T>(result);
                     break;
                 default:

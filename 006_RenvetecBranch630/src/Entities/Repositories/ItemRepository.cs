@@ -5,6 +5,7 @@ using Renvetec.DataAccessLayer.DataAccessObjects;
 using Renvetec.Models;
 using Renvetec.Models.Common;
 using Renvetec.Api.Common;
+using ItemType = Renvetec.Models.Common.ItemType;
 
 namespace Renvetec.DataAccessLayer.Repositories
 {
@@ -47,7 +48,7 @@ namespace Renvetec.DataAccessLayer.Repositories
         {
             var toLowerSearchName = ToLowerInvariantAndWithoutDiacritics(searchName);
             var resultContainer = Entities
-                .Items.Where(item => item.TitleWithoutDiacritics.Contains(toLowerSearchName) && item.Type == ItemType.TvShow && item.IsDisabled == false)
+                .Items.Where(item => item.TitleWithoutDiacritics.Contains(toLowerSearchName) && item.Type == ItemType.TVShow && item.IsDisabled == false)
                 .Select(item => new { item })
                 .ToArray();
 
@@ -74,7 +75,7 @@ namespace Renvetec.DataAccessLayer.Repositories
             var resultContainer = Entities.Items
                 .Join(Entities.Videos, item => item.Id, video => video.Id, (item, video) => new { item, video })
                 .Where(h => h.item.TitleWithoutDiacritics.Contains(toLowerSearchName)
-                    && h.item.Type == ItemType.TvShowEpisode && h.item.IsDisabled == false)
+                    && h.item.Type == ItemType.TVShowEpisode && h.item.IsDisabled == false)
                 .Select(h => new { video = h.video, item = h.item })
                 .ToArray();
 
@@ -126,7 +127,7 @@ namespace Renvetec.DataAccessLayer.Repositories
         
         public Group[] GetAllGroups()
         {
-            var result = Entities.Items.Where(a => a.Type == ItemType.Group).OrderBy(a => a.Title).Select(a => new Group
+            var result = Entities.Items.Where(a => a.Type == ItemType.CustomGroup).OrderBy(a => a.Title).Select(a => new Group
             {
                 Id = a.Id,
                 Title = a.Title
@@ -137,7 +138,7 @@ namespace Renvetec.DataAccessLayer.Repositories
 
         public Group[] GetAllActivatedGroups()
         {
-            var result = Entities.Items.Where(a => a.Type == ItemType.Group && a.IsDisabled == false).OrderBy(a => a.Title).Select(a => new Group
+            var result = Entities.Items.Where(a => a.Type == ItemType.CustomGroup && a.IsDisabled == false).OrderBy(a => a.Title).Select(a => new Group
             {
                 Id = a.Id,
                 Title = a.Title
@@ -157,7 +158,7 @@ namespace Renvetec.DataAccessLayer.Repositories
             var moviesTitle = Entities.Items.Where(a => (a.Type == ItemType.Movie || a.Type == ItemType.MovieEpisode) 
                 && !a.IsDisabled).ToArray();
 
-            var episodesTitle = Entities.Items.Where(a => a.Type == ItemType.TvShowEpisode && !a.IsDisabled)
+            var episodesTitle = Entities.Items.Where(a => a.Type == ItemType.TVShowEpisode && !a.IsDisabled)
                 .ToArray();
             var moviesTitleResult = new List<string>();
             foreach (var ep in moviesTitle)

@@ -72,13 +72,13 @@ namespace Renvetec.DataAccessLayer.Repositories
         {
             Item season = (from l in Entities.Links
                            from p in Entities.Items
-                           where l.ChildId == childId && l.Type == LinkType.Season2Episode
+                           where l.ChildId == childId && l.Type == LinkType.SeasonToEpisode
                            where l.ParentId == p.Id
                            select p).FirstOrDefault();
 
             Item tvshow = (from l in Entities.Links
                            from p in Entities.Items
-                           where l.ChildId == childId && l.Type == LinkType.Tvshow2Season
+                           where l.ChildId == childId && l.Type == LinkType.TVShowToSeason
                            where l.ParentId == p.Id
                            select p).FirstOrDefault();
 

@@ -24,7 +24,7 @@ namespace Renvetec.DataAccessLayer.Repositories
                 {
                     item.IsDisabled = true;
 
-                    if (item.Type == ItemType.Movie || item.Type == ItemType.Special || item.Type == ItemType.Episode)
+                    if (item.Type == ItemType.Movie || item.Type == ItemType.Special || item.Type == ItemType.TVShowEpisode)
                     {
                         if (!result.Contains(item.Id))
                         {
@@ -101,13 +101,13 @@ namespace Renvetec.DataAccessLayer.Repositories
             episode = 0;
             tvshowId = null;
 
-            Link season2EpisodeLink = Entities.Links.Where(k => k.ChildId == id && k.Type == LinkType.Season2Episode).SingleOrDefault();
+            Link season2EpisodeLink = Entities.Links.Where(k => k.ChildId == id && k.Type == LinkType.SeasonToEpisode).SingleOrDefault();
             if (season2EpisodeLink == null)
             {
                 return false;
             }
 
-            Link tvshow2SeasonLink = Entities.Links.Where(k => k.ChildId == season2EpisodeLink.ParentId && k.Type == LinkType.Tvshow2Season).SingleOrDefault();
+            Link tvshow2SeasonLink = Entities.Links.Where(k => k.ChildId == season2EpisodeLink.ParentId && k.Type == LinkType.TVShowToSeason).SingleOrDefault();
             if (tvshow2SeasonLink == null)
             {
                 return false;

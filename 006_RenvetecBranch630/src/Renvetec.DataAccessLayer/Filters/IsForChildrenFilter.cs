@@ -14,7 +14,7 @@ namespace Renvetec.DataAccessLayer.Filters
         {
             return g =>
                 g.IsAllowedForChildren
-                || g.Type == ItemType.Group && (from link in entities.Links
+                || g.Type == ItemType.CustomGroup && (from link in entities.Links
                                                 where g.Id == link.ParentId
                                                 from item in entities.Items
                                                 where link.ChildId == item.Id && item.IsAllowedForChildren

@@ -12,7 +12,7 @@ namespace Renvetec.DataAccessLayer.Filters
     {
         public override Expression<Func<Item, bool>> GetExpression(Entities entities, IQueryable<Item> source)
         {
-            return g => g.SeenState == SeenState.NotSeen || g.SeenState == SeenState.FullSeenGroup;
+            return g => g.SeenState == SeenState.Unseen || g.SeenState == SeenState.Ongoing;
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Renvetec.DataAccessLayer.Contexts;
 using Renvetec.Models;
 using Renvetec.Models.Common;
 
@@ -97,21 +96,21 @@ namespace Renvetec.DataAccessLayer.Repositories
         {
             var idList = new List<Guid>();
             Link seasonToEpisode = this.Entities.Links
-                .Where(link => link.Type == LinkType.ParentToChild && link.ChildId == id).FirstOrDefault();
+                .Where(link => link.Type == LinkType.SeasonToEpisode && link.ChildId == id).FirstOrDefault();
 
             idList.AddRange(this.Entities.Links
                 .Where(link => link.ParentId == seasonToEpisode.ParentId
-                               && link.Position <= seasonToEpisode.Position && link.Type == LinkType.ParentToChild)
+                               && link.Position <= seasonToEpisode.Position && link.Type == LinkType.SeasonToEpisode)
                 .Join(Entities.Items, link => link.ChildId, item => item.Id, (link, item) => new { link, item })
                 .Where(t => t.item.IsDisabled == false && t.item.SeenState != SeenState.Seen)
                 .Select(t => t.item.Id));
 
             Link tvShowToSeason = this.Entities.Links
-                .Where(link => link.Type == LinkType.SeasonToTvShow && link.ChildId == seasonToEpisode.ParentId).FirstOrDefault();
+                .Where(link => link.Type == LinkType.TVShowToSeason && link.ChildId == seasonToEpisode.ParentId).FirstOrDefault();
 
             idList.AddRange(this.Entities.Links.Where(link =>
                 link.ParentId == tvShowToSeason.ParentId && link.Position < tvShowToSeason.Position &&
-                link.Type == LinkType.SeasonToTvShow).Select(link=>link.ChildId));
+                link.Type == LinkType.TVShowToSeason).Select(link=>link.ChildId));
 
             return idList.ToArray();
         }
@@ -129,7 +128,7 @@ namespace Renvetec.DataAccessLayer.Repositories
         {
             var items = (from link in this.Entities.Links
                          join c in this.Entities.Items on link.ChildId equals c.Id
-                         where link.ParentId == id && link.Position == seasonPosition && link.Type == LinkType.SeasonToTvShow
+                         where link.ParentId == id && link.Position == seasonPosition && link.Type == LinkType.TVShowToSeason
                          select c);
             if (items == null)
             {
@@ -182,14 +181,14 @@ namespace Renvetec.DataAccessLayer.Repositories
             LinkType myChildType;
             switch (me.Type)
             {
-                case ItemType.Season:
-                    myChildType = LinkType.SeasonToTvShow;break;
-                case ItemType.Series:
-                    myChildType = LinkType.ParentToChild;break;
-                case ItemType.Tag:
-                    myChildType = LinkType.TagToItem; break;
+                case ItemType.TVShowSeason:
+                    myChildType = LinkType.SeasonToEpisode;break;
+                case ItemType.TVShow:
+                    myChildType = LinkType.TVShowToSeason;break;
+                case ItemType.CustomGroup:
+                    myChildType = LinkType.GroupToItem; break;
                 default:
-                    myChildType = LinkType.ParentToChild;
+                    myChildType = LinkType.SeasonToEpisode;
                     shouldContinue = false; break;
 
             }
@@ -230,14 +229,14 @@ namespace Renvetec.DataAccessLayer.Repositories
             LinkType childToSearch;
             switch (group.Type)
             {
-                case ItemType.Season:
-                    childToSearch = LinkType.SeasonToTvShow;
+                case ItemType.TVShowSeason:
+                    childToSearch = LinkType.SeasonToEpisode;
                     break;
-                case ItemType.Series:
-                    childToSearch = LinkType.ParentToChild;
+                case ItemType.TVShow:
+                    childToSearch = LinkType.TVShowToSeason;
                     break;
-                case ItemType.Tag:
-                    childToSearch = LinkType.TagToItem;
+                case ItemType.CustomGroup:
+                    childToSearch = LinkType.GroupToItem;
                     break;
                 default:
                     throw new InvalidOperationException("Type non valide");
@@ -264,8 +263,8 @@ namespace Renvetec.DataAccessLayer.Repositories
                 switch (parent.SeenState)
                 {
                     case SeenState.Seen: seen++; continue;
-                    case SeenState.NotSeen:
-                    case SeenState.WaitingInformation:
+                    case SeenState.Unseen:
+                    case SeenState.Stateless:
                         unseen++; continue;
                 }
             }
@@ -290,11 +289,11 @@ namespace Renvetec.DataAccessLayer.Repositories
             }
             else if (unseen == numberChildInGroup)
             {
-                result = SeenState.NotSeen;
+                result = SeenState.Unseen;
             }
             else
             {
-                result = SeenState.Partial;
+                result = SeenState.Ongoing;
             }
             if (group.SeenState != result)
             {

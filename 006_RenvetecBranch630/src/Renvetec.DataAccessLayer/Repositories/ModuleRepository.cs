@@ -4,6 +4,7 @@ using System.Linq;
 using Renvetec.DataAccessLayer.Filters;
 using Renvetec.Models;
 using Renvetec.Models.Common;
+using MenuName = Renvetec.Api.Common.MenuName;
 
 namespace Renvetec.DataAccessLayer.Repositories
 {
@@ -154,13 +155,13 @@ namespace Renvetec.DataAccessLayer.Repositories
 
         private void CreateRecentsModule(ref short position, bool isDisabled)
         {
-            var menu = Repository.MenuRepository.GetMenu(MenuName.RecentlyDownloaded);
+            var menu = Repository.MenuRepository.GetMenu(MenuName.RecentsVideo);
             CreateOrResetModule(menu.Id, DateTime.MinValue, ref position, isDisabled, false, true, ModuleActionType.None);
         }
 
         private void CreateAbcModule(ref short position, bool isDisabled)
         {
-            var menu = Repository.MenuRepository.GetMenu(MenuName.ByName);
+            var menu = Repository.MenuRepository.GetMenu(MenuName.Abc);
             CreateOrResetModule(menu.Id, DateTime.MinValue, ref position, isDisabled, false, false, ModuleActionType.None);
         }
 
@@ -265,7 +266,7 @@ namespace Renvetec.DataAccessLayer.Repositories
 
                 MenuRepository.CreateButtonWithUid(menuId, Guid.Empty, position, "Module", "Sagas", "component/Themes/Modules/Sagas", "component/Themes/MainMenu/Back", "component/Themes/MainMenu/BackRollOver");
 
-                var filter = Filter.Serialize(new Filter<Item>[] { new IsEnabledFilter(), new ItemTypeFilter(new[] { ItemType.Saga }), new ParentalFilter(), new OrderByGroupeTitle() });
+                var filter = Filter.Serialize(new Filter<Item>[] { new IsEnabledFilter(), new ItemTypeFilter(new[] { ItemType.CustomGroup }), new ParentalFilter(), new OrderByGroupeTitle() });
 
                 MenuRepository.CreateMenuToFactory(menuId, "Movies", null, filter);
             }
@@ -289,7 +290,7 @@ namespace Renvetec.DataAccessLayer.Repositories
 
                 MenuRepository.CreateButtonWithUid(menuId, Guid.Empty, position, "Module", "Rating", "component/Themes/Modules/Cup", "component/Themes/MainMenu/Back", "component/Themes/MainMenu/BackRollOver");
 
-                var filter = Filter.Serialize(new Filter<Item>[] { new IsEnabledFilter(), new ItemTypeFilter(new[] { ItemType.Movie, ItemType.Serie }), new OrderByFilterRating(), new ParentalFilter() });
+                var filter = Filter.Serialize(new Filter<Item>[] { new IsEnabledFilter(), new ItemTypeFilter(new[] { ItemType.Movie, ItemType.TVShow }), new OrderByFilterRating(), new ParentalFilter() });
 
                 MenuRepository.CreateMenuToFactory(menuId, "Movies", null, filter);
             }

@@ -13,7 +13,18 @@ namespace Renvetec.Models.Common
         CustomGroup = 5,
         Custom = 6,
         Playlist = 8,
-        Unknown = 9
+        Unknown = 9,
+        // Kinds of other Renvetec products that the shared code names; no item of this server has them
+        Channel = 10,
+        Clip,
+        Media,
+        List,
+        Collection,
+        Special,
+        Documentary,
+        MovieEpisode,
+        Game,
+        Music
     }
 
     public enum LinkType
@@ -21,7 +32,12 @@ namespace Renvetec.Models.Common
         GroupToItem,
         SeasonToEpisode,
         TVShowToSeason,
-        TVShowToEpisode
+        TVShowToEpisode,
+        // Links of other Renvetec products that the shared code names
+        Favorite,
+        ChannelChild,
+        Album2Media,
+        SpecialItem2Media
     }
 
     public enum SeenState

@@ -9,5 +9,9 @@ namespace Renvetec.Api.Common
         RecentsVideo,
         Categories,
         Next,
+        YourStreamer,
+        MusicVideos,
+        Photos,
+        Explorer,
     }
 }

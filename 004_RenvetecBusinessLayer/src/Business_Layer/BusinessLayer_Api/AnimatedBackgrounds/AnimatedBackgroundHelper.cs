@@ -22,7 +22,7 @@ namespace Renvetec.BusinessLayer.AnimatedBackgrounds
 
             //Determine from which item the animated background should be fetched.
             Item item = repository.ItemRepository.GetItem(getAnimatedBackgroundInfoRequest.ButtonGuid);
-            if (item != null && item.Type == Renvetec.Models.Common.ItemType.Episode)
+            if (item != null && item.Type == Renvetec.Models.Common.ItemType.TVShowEpisode)
             {
                 //Retrieve the tvshow from the episode.
                 item = repository.ItemRepository.GetItem(repository.ItemRepository.GetTvShowIdFromEpisodeId(item.Id));

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Renvetec.Framework.Helpers;
 using Renvetec.DataAccessLayer.Migrations;
 using Renvetec.Models;
 

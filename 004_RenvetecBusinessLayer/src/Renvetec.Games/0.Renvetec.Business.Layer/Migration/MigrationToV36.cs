@@ -1,4 +1,3 @@
-using Renvetec.BusinessLayer.Services;
 using Renvetec.Common;
 using Renvetec.DataAccessLayer.Migrations;
 using Renvetec.Models;

@@ -1,7 +1,6 @@
 using Renvetec.Common.Const;
 using Renvetec.DataAccessLayer.Migrations;
 using Renvetec.Framework;
-using Renvetec.Framework.Helpers;
 using Renvetec.Models;
 
 namespace Renvetec.BusinessLayer.Migration

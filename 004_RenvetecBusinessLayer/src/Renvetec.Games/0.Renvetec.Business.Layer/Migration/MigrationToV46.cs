@@ -1,7 +1,6 @@
 using Renvetec.Api.Common;
 using Renvetec.Common.Const;
 using Renvetec.DataAccessLayer.Migrations;
-using Renvetec.Framework.Helpers;
 using Renvetec.Models;
 
 namespace Renvetec.BusinessLayer.Migration
@@ -20,7 +19,7 @@ namespace Renvetec.BusinessLayer.Migration
             Repository.SettingsRepository.SetDictValue(Common.Database.DatabaseParameters.RssComicImageSize, "Medium");
             Repository.SettingsRepository.SetDictValue(Common.Database.DatabaseParameters.RssComicFilterV2, false);
             Repository.SettingsRepository.SetDictValue(Common.Database.DatabaseParameters.LastRssDate, new System.DateTime(1601, 1, 1));
-            Repository.SettingsRepository.SetDictValue(Common.Database.DatabaseParameters.serverBluRayLaunchMenuBehaviour, BluRayLaunchMenuBehaviourEnum.DisPlayMenu.ToString());
+            Repository.SettingsRepository.SetDictValue(Common.Database.DatabaseParameters.serverBluRayLaunchMenuBehaviour, BluRayLaunchMenuBehaviourEnum.Always.ToString());
            
             Repository.SaveChanges();
         }

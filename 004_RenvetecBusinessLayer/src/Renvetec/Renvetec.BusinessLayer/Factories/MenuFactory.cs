@@ -3,6 +3,8 @@ using Renvetec.Api.Common;
 using Renvetec.DataAccessLayer.Filters;
 using Renvetec.DataAccessLayer.Repositories;
 using Renvetec.Models;
+using Button = Renvetec.Models.Button;
+using Category = Renvetec.Models.Category;
 
 namespace Renvetec.BusinessLayer.Factories
 {

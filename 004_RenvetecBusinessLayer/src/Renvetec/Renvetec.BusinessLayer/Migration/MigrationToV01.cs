@@ -4,9 +4,10 @@ using Renvetec.BusinessLayer.Factories;
 using Renvetec.Common.Database;
 using Renvetec.DataAccessLayer.Migrations;
 using Renvetec.DataAccessLayer.Repositories;
-using Renvetec.Framework.Localization;
 using Renvetec.Models;
 using Renvetec.Models.Common;
+using Renvetec.Common.Scrap.Scraper;
+using Renvetec.Framework.Localization;
 
 namespace Renvetec.BusinessLayer.Migration 
 {

@@ -19,7 +19,7 @@ namespace Renvetec.BusinessLayer.Migration
 
         protected override void DoWork()
         {
-            Repository.SettingsRepository.SetDictValue<String>(DatabaseParameters.MainMenuVariation, MainMenuVariation.Standard.ToString());
+            Repository.SettingsRepository.SetDictValue<String>(DatabaseParameters.MainMenuVariation, MainMenuVariation.Legacy.ToString());
 
             CreateTable<Models.Module>();
             Repository.SaveChanges();

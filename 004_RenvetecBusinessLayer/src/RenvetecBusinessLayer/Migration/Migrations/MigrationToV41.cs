@@ -2,6 +2,7 @@ using System.Linq;
 using Renvetec.DataAccessLayer.Migrations;
 using Renvetec.Models;
 using Renvetec.Models.Common;
+using MenuName = Renvetec.Api.Common.MenuName;
 
 namespace Renvetec.BusinessLayer.Migration
 {
@@ -22,7 +23,7 @@ namespace Renvetec.BusinessLayer.Migration
             var menu = Repository.MenuRepository.GetMenu(MenuName.Movies);
             Repository.ModuleRepository.DeleteAssociatedModule(menu.Id);
 
-            var menu2 = Repository.MenuRepository.GetMenu(MenuName.TvShows);
+            var menu2 = Repository.MenuRepository.GetMenu(MenuName.TVShows);
             Repository.ModuleRepository.DeleteAssociatedModule(menu2.Id);
 
             var menu3 = Repository.MenuRepository.GetMenu(MenuName.MusicVideos);

@@ -1,6 +1,7 @@
 using System.Linq;
 using Renvetec.DataAccessLayer.Migrations;
 using Renvetec.Models;
+using Renvetec.Models.Common;
 
 namespace Renvetec.BusinessLayer.Migration
 {
@@ -14,7 +15,7 @@ namespace Renvetec.BusinessLayer.Migration
 
         protected override void DoWork()
         {
-            foreach (var id in Repository.Entities.Folders.Where(folder => folder.Type != Const.FolderType.MOVIE && folder.Type != Const.FolderType.TVSERIE).Select(folder => folder.Id).ToArray())
+            foreach (var id in Repository.Entities.Folders.Where(folder => folder.Type != FolderType.Movie && folder.Type != FolderType.TVShow).Select(folder => folder.Id).ToArray())
             {
                 var folder = new Folder() { Id = id };
                 Repository.Entities.Folders.Attach(folder);

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Renvetec.DataAccessLayer.Filters;
 using Renvetec.DataAccessLayer.Migrations;
-using Renvetec.Framework.Helpers;
 using Renvetec.Models;
 
 namespace Renvetec.BusinessLayer.Migration

@@ -1,6 +1,5 @@
 using System.Linq;
 using System;
-using Renvetec.BusinessLayer.Services;
 using Renvetec.DataAccessLayer.Migrations;
 using Renvetec.Models;
 
@@ -21,7 +20,7 @@ namespace Renvetec.BusinessLayer.Migration
             String articlesForSorting = Repository.SettingsRepository.GetDictValue(Common.Database.DatabaseParameters.LangCode);
 
             // update default values
-            Repository.SettingsRepository.SetDictValue(Common.Database.DatabaseParameters.ArticlesFilter, Common.Const.DefaultArticlesFilter.GetDefaultArticlesFiltersForLanguage(articlesForSorting));
+            Repository.SettingsRepository.SetDictValue(Common.Database.DatabaseParameters.ArticleFilter, Common.Const.DefaultArticlesFilter.GetDefaultArticlesFiltersForLanguage(articlesForSorting));
 
             var items = Repository.Entities.Items.ToList();
             foreach (var item in items)

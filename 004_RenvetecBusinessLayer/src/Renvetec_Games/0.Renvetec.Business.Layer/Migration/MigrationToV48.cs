@@ -39,7 +39,7 @@ namespace Renvetec.BusinessLayer.Migration
                 var serializedFilters = Filter.Serialize(new Filter<Item>[]
                 {
                     new IsEnabledFilter(),
-                    new ItemTypeFilter(ItemType.VideoGamesSaga),
+                    new ItemTypeFilter(ItemType.CustomGroup),
                     new ParentalFilter(),
                     new OrderByGroupeTitle()
                 });

@@ -22,7 +22,7 @@ namespace Renvetec.BusinessLayer.RecurringTasks
         {
             using (var repository = new Repository(userPaths))
             {
-                var series = repository.ItemRepository.GetItemIdWithoutCategories(Renvetec.Models.Common.ItemType.Series);
+                var series = repository.ItemRepository.GetItemIdWithoutCategories(Renvetec.Models.Common.ItemType.TVShow);
                 var movies = repository.ItemRepository.GetItemIdWithoutCategories(Renvetec.Models.Common.ItemType.Movie);
                 var settingScrap = SettingScrapFactory.Create(repository);
 

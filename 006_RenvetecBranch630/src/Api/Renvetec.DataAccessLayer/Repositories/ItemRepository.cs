@@ -60,7 +60,7 @@ namespace Renvetec.DataAccessLayer.Repositories
             }
             var childs =
                 new HashSet<Guid>(
-                    (from k in Entities.Links where k.ParentId == @group.Id && k.Type == LinkType.Items select k.ChildId)
+                    (from k in Entities.Links where k.ParentId == @group.Id && k.Type == LinkType.GroupToItem select k.ChildId)
                         .ToArray());
             var addLink = false;
             foreach (var id in itemsId)
@@ -81,7 +81,7 @@ namespace Renvetec.DataAccessLayer.Repositories
                         ChildId = id,
                         Id = Guid.NewGuid(),
                         Position = 0,
-                        Type = LinkType.Items
+                        Type = LinkType.GroupToItem
                     };
                     Entities.Links.Add(link);
                     addLink = true;
@@ -116,7 +116,7 @@ namespace Renvetec.DataAccessLayer.Repositories
             }
             var childs =
                 new HashSet<Link>(
-                    Entities.Links.Where(k => k.ParentId == groupeId && k.Type == LinkType.Items).ToArray());
+                    Entities.Links.Where(k => k.ParentId == groupeId && k.Type == LinkType.GroupToItem).ToArray());
             foreach (var id in itemId)
             {
                 var link = childs.FirstOrDefault(k => k.ChildId == id);
@@ -152,7 +152,7 @@ namespace Renvetec.DataAccessLayer.Repositories
             var group = Entities.Items.Where(k => k.Id == groupId).FirstOrDefault();
             if (group != null && group.Type == ItemType.CustomGroup)
             {
-                group.IsDisabled = GetActivatedGroupeChildsCount(groupId, LinkType.Items) == 0;
+                group.IsDisabled = GetActivatedGroupeChildsCount(groupId, LinkType.GroupToItem) == 0;
             }
         }
 
@@ -211,14 +211,14 @@ namespace Renvetec.DataAccessLayer.Repositories
             var affectedItems = new List<Guid>();
             if (itemDeleted.Type == ItemType.CustomGroup)
             {
-                affectedItems.AddRange(GetUnorderedActivatedChildsIds(itemDeleted.Id, LinkType.Items));
+                affectedItems.AddRange(GetUnorderedActivatedChildsIds(itemDeleted.Id, LinkType.GroupToItem));
             }
             else
             {
                 Guid[] toUpdate = new Guid[] {};
-                if (itemDeleted.Type == ItemType.Season)
+                if (itemDeleted.Type == ItemType.TVShowSeason)
                 {
-                    toUpdate = new Guid[] {LinkRepository.GetParentId(itemDeleted.Id, LinkType.Serie)};
+                    toUpdate = new Guid[] {LinkRepository.GetParentId(itemDeleted.Id, LinkType.TVShowToSeason)};
                 }
                 else if (itemDeleted.Type == ItemType.Media || itemDeleted.Type == ItemType.Clip ||
                          itemDeleted.Type == ItemType.Channel)
@@ -266,11 +266,11 @@ namespace Renvetec.DataAccessLayer.Repositories
                     var itemsWithSameHash = GetItemByHash(hash);
                     itemsToRemove.AddRange(itemsWithSameHash.ToList());
                     break;
-                case ItemType.Season:
-                    itemsDeleted.UnionWith(DeleteChild(item.Id, LinkType.Seasons));
+                case ItemType.TVShowSeason:
+                    itemsDeleted.UnionWith(DeleteChild(item.Id, LinkType.SeasonToEpisode));
                     break;
-                case ItemType.Serie:
-                    itemsDeleted.UnionWith(DeleteChild(item.Id, LinkType.Serie));
+                case ItemType.TVShow:
+                    itemsDeleted.UnionWith(DeleteChild(item.Id, LinkType.TVShowToSeason));
                     break;
             }
 

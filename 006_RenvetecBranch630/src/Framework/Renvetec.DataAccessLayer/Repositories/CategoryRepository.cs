@@ -410,11 +410,11 @@ namespace Renvetec.DataAccessLayer.Repositories
                 case ItemType.Channel:
                     childToGet = LinkType.ChannelChild;
                     break;
-                case ItemType.TvShow:
-                    childToGet = LinkType.TvShowChild;
+                case ItemType.TVShow:
+                    childToGet = LinkType.TVShowToEpisode;
                     break;
                 case ItemType.Movie:
-                    childToGet = LinkType.Movie;
+                    childToGet = LinkType.GroupToItem;
                     break;
                 default:
                     throw new InvalidOperationException("Type non valide");

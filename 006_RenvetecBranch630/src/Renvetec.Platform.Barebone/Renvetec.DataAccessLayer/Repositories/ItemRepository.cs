@@ -168,8 +168,8 @@ namespace Renvetec.DataAccessLayer.Repositories
                 itemToUpdate.PersonalSoundtrackId = soundtrackId;
                 switch (itemToUpdate.Type)
                 {
-                    case ItemType.TvShow:
-                    case ItemType.Season:
+                    case ItemType.TVShow:
+                    case ItemType.TVShowSeason:
                         AddSoundtrackToItemChild(itemToUpdate.Id, soundtrackId);
                         break;
                 }
@@ -215,8 +215,8 @@ namespace Renvetec.DataAccessLayer.Repositories
             itemToUpdate.DefaultSoundtrackId = newDefaultSoundtrack;
             switch (itemToUpdate.Type)
             {
-                case ItemType.TvShow:
-                case ItemType.Season:
+                case ItemType.TVShow:
+                case ItemType.TVShowSeason:
                     AddDefaultSoundtrackToItemChild(itemToUpdate.Id, newDefaultSoundtrack);
                     break;
             }
@@ -300,20 +300,20 @@ namespace Renvetec.DataAccessLayer.Repositories
 
         public int GetNbActiveGroupInDatabase()
         {
-            return Entities.Items.Where(itm => itm.Type == ItemType.Group && !itm.IsDisabled).Count();
+            return Entities.Items.Where(itm => itm.Type == ItemType.CustomGroup && !itm.IsDisabled).Count();
         }
         public int GetNbActiveTvShowsInDatabase()
         {
-            return Entities.Items.Where(itm => itm.Type == ItemType.TvShow && !itm.IsDisabled).Count();
+            return Entities.Items.Where(itm => itm.Type == ItemType.TVShow && !itm.IsDisabled).Count();
         }
         public int GetNbActiveTvShowsSeasonInDatabase()
         {
-            return Entities.Items.Where(itm => itm.Type == ItemType.Season && !itm.IsDisabled).Count();
+            return Entities.Items.Where(itm => itm.Type == ItemType.TVShowSeason && !itm.IsDisabled).Count();
         }
 
         public int GetNbActiveTvShowsEpisodesInDatabase()
         {
-            return Entities.Items.Where(itm => itm.Type == ItemType.Episode && !itm.IsDisabled).Count();
+            return Entities.Items.Where(itm => itm.Type == ItemType.TVShowEpisode && !itm.IsDisabled).Count();
         }
 
         public string ToLowerInvariantAndWithoutDiacritics(string text)

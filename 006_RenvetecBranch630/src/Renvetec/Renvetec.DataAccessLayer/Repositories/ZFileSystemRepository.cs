@@ -1,6 +1,4 @@
 using Renvetec.Models;
-using Renvetec.Enums;
-using Renvetec.Extensions;
 
 namespace Renvetec.DataAccessLayer.Repositories
 {

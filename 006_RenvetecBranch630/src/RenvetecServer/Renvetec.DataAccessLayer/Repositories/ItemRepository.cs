@@ -67,13 +67,13 @@ namespace Renvetec.DataAccessLayer.Repositories
 
         public string GetTitleTvShowfromEpisode(Guid id)
         {
-            var tvshowId = LinkRepository.GetParentId(id, LinkType.TvshowChildren);
+            var tvshowId = LinkRepository.GetParentId(id, LinkType.TVShowToEpisode);
             return GetItem(tvshowId)?.Title;
         }
 
         public Dictionary<Guid, string> GetTitleTvShowsfromEpisodes(IEnumerable<Guid> ids)
         {
-            Dictionary<Guid, Guid> episodeIdsToTvShowsIds = LinkRepository.GetParentsIdsLinkedWithChildren(ids, LinkType.TvshowChildren);
+            Dictionary<Guid, Guid> episodeIdsToTvShowsIds = LinkRepository.GetParentsIdsLinkedWithChildren(ids, LinkType.TVShowToEpisode);
 
             var itemsTvShows = GetItemsByIds(episodeIdsToTvShowsIds.Select((s) => s.Value).Distinct());
 
@@ -82,7 +82,7 @@ namespace Renvetec.DataAccessLayer.Repositories
 
         public Guid GetIdTvShow(Guid id)
         {
-            var tvshowId = LinkRepository.GetParentId(id, LinkType.TvshowChildren);
+            var tvshowId = LinkRepository.GetParentId(id, LinkType.TVShowToEpisode);
             return GetItem(tvshowId).Id;
         }
 
@@ -100,20 +100,20 @@ namespace Renvetec.DataAccessLayer.Repositories
 
         public int GetSeasonPositionTvShowfromEpisode(Guid id)
         {
-            var link = LinkRepository.GetLinkByChild(id, LinkType.ChildrenEpisode);
-            var link2 = LinkRepository.GetLinkByChild(link.ParentId, LinkType.TvShowChildrenSeason);
+            var link = LinkRepository.GetLinkByChild(id, LinkType.SeasonToEpisode);
+            var link2 = LinkRepository.GetLinkByChild(link.ParentId, LinkType.TVShowToSeason);
             return link2.Position;
         }
 
         public int GetEpisodePositionfromEpisode(Guid id)
         {
-            var link = LinkRepository.GetLinkByChild(id, LinkType.ChildrenEpisode);
+            var link = LinkRepository.GetLinkByChild(id, LinkType.SeasonToEpisode);
             return link.Position;
         }
 
         public int GetSeasonPositionTvShow(Guid id)
         {
-            var link = LinkRepository.GetLinkByChild(id, LinkType.TvShowChildrenSeason);
+            var link = LinkRepository.GetLinkByChild(id, LinkType.TVShowToSeason);
             return link.Position;
         }
 
@@ -152,9 +152,9 @@ namespace Renvetec.DataAccessLayer.Repositories
 
             idsModified.Add(itemId);
 
-            if (item.Type == ItemType.Season || item.Type == ItemType.TvShow)
+            if (item.Type == ItemType.TVShowSeason || item.Type == ItemType.TVShow)
             {
-                var linkWanted = new[] { LinkType.TvshowChildren, LinkType.TvShowChildrenSeason, LinkType.ChildrenVideo };
+                var linkWanted = new[] { LinkType.TVShowToEpisode, LinkType.TVShowToSeason, LinkType.SeasonToEpisode };
                 foreach (var link in Repository.LinkRepository.GetLinksByParent(item.Id, linkWanted))
                 {
                     var itemChild = GetItem(link.ChildId);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Renvetec.Models;
+using Renvetec.Models.Common;
 
 namespace Renvetec.DataAccessLayer.Repositories
 {
@@ -89,7 +90,7 @@ namespace Renvetec.DataAccessLayer.Repositories
         {
             return (from j in Entities.Videos 
                     join k in Entities.Items on j.Id equals k.Id 
-                    where k.IsDisabled == false && k.Type == eItemType.ITM_CUSTOM 
+                    where k.IsDisabled == false && k.Type == ItemType.Custom 
                     select j.Path).ToArray();
         }
 
@@ -97,7 +98,7 @@ namespace Renvetec.DataAccessLayer.Repositories
         {
             return (from j in Entities.Videos 
                     join k in Entities.Items on j.Id equals k.Id 
-                    where k.IsDisabled == false && k.Type == eItemType.ITM_MOVIE 
+                    where k.IsDisabled == false && k.Type == ItemType.Movie 
                     select j.Path).ToArray();
         }
 
@@ -105,7 +106,7 @@ namespace Renvetec.DataAccessLayer.Repositories
         {
             return (from j in Entities.Videos 
                     join k in Entities.Items on j.Id equals k.Id 
-                    where k.IsDisabled == false && k.Type == eItemType.ITM_EPISODE 
+                    where k.IsDisabled == false && k.Type == ItemType.TVShowEpisode 
                     select j.Path).ToArray();
         }
 
@@ -113,7 +114,7 @@ namespace Renvetec.DataAccessLayer.Repositories
         {
             return (from j in Entities.Videos 
                     join k in Entities.Items on j.Id equals k.Id 
-                    where !k.IsDisabled && k.Type == eItemType.ITM_EPISODE 
+                    where !k.IsDisabled && k.Type == ItemType.TVShowEpisode 
                     select j).ToList();
         }
 
@@ -130,7 +131,7 @@ namespace Renvetec.DataAccessLayer.Repositories
         {
             return (from j in Entities.Videos 
                     join k in Entities.Items on j.Id equals k.Id 
-                    where k.IsDisabled == false && k.Type == eItemType.ITM_MOVIE 
+                    where k.IsDisabled == false && k.Type == ItemType.Movie 
                     select j).AsEnumerable().Select(k => new KeyValuePair<string, string>(k.Path, k.Hash)).Distinct().ToList();
         }
 
@@ -138,7 +139,7 @@ namespace Renvetec.DataAccessLayer.Repositories
         {
             return (from j in Entities.Videos 
                     join k in Entities.Items on j.Id equals k.Id 
-                    where k.IsDisabled == false && k.Type == eItemType.ITM_CUSTOM 
+                    where k.IsDisabled == false && k.Type == ItemType.Custom 
                     select j).AsEnumerable().Select(k => new KeyValuePair<string, string>(k.Path, k.Hash)).Distinct().ToList();
         }
 
@@ -146,7 +147,7 @@ namespace Renvetec.DataAccessLayer.Repositories
         {
             return
                 Entities.Videos.Join(Entities.Items, video => video.Id, item => item.Id, (video, item) => new {video, item}).
-                    Where(h=> (h.item.Type==eItemType.ITM_MOVIE || h.item.Type == eItemType.ITM_CUSTOM) && h.item.IsDisabled == false).
+                    Where(h=> (h.item.Type==ItemType.Movie || h.item.Type == ItemType.Custom) && h.item.IsDisabled == false).
                     GroupBy(h => h.video.Path, h => new Duplicate(){Item = h.item, Video = h.video }).
                     Where(grps => grps.Count()>1).
                         ToDictionary(k => k.Key, k => k.ToArray());
@@ -156,7 +157,7 @@ namespace Renvetec.DataAccessLayer.Repositories
         {
             return
                 Entities.Videos.Join(Entities.Items, video => video.Id, item => item.Id, (video, item) => new { video, item }).
-                    Where(h => h.item.Type == eItemType.ITM_EPISODE && h.item.IsDisabled == false).
+                    Where(h => h.item.Type == ItemType.TVShowEpisode && h.item.IsDisabled == false).
                     GroupBy(h => h.video.Path + " " + h.item.Position, h => new Duplicate() { Item = h.item, Video = h.video }).
                     Where(grps => grps.Count() > 1).
                         ToDictionary(k => k.Key, k => k.ToArray());

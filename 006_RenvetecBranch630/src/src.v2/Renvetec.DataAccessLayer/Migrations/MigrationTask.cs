@@ -95,7 +95,7 @@ namespace Renvetec.DataAccessLayer.Migrations
 					DefaultValueAttribute defaultValue = property.GetCustomAttribute<DefaultValueAttribute>();
 					if (defaultValue != null)
 					{
-						constraints.Add("DEFAULT(" + defaultValue.Value + ")");
+						constraints.Add("DEFAULT(" + (defaultValue.Value is Enum ? Convert.ToInt64(defaultValue.Value) : defaultValue.Value) + ")");
 					}
 				}
 

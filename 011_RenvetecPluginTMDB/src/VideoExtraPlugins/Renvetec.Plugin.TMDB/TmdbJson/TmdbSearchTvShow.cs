@@ -24,7 +24,7 @@ namespace Renvetec.Plugin.TMDB.TmdbJson
         {
             SearchResultEntity searchResultEntity = new SearchResultEntity();
             searchResultEntity.Id = Id.ToString();
-            searchResultEntity.ItemType = ItemType.ItemTypeTV;
+            searchResultEntity.ItemType = ItemType.TVShow;
             searchResultEntity.Poster = !string.IsNullOrWhiteSpace(PosterPath) ? "http://image.tmdb.org/t/p/w300"+PosterPath : null;
             searchResultEntity.Title = Name;
             searchResultEntity.Year = FirstAirDate?.Length >= 4 ?  FirstAirDate?.Substring(0, 4) : "";

@@ -129,7 +129,7 @@ namespace Renvetec.BusinessLayer.Mutualisation
         private async Task MutualiseEpisodeNumber(MediaScrappedHistory mediaScrappedHistory)
         {
             if (!mediaScrappedHistory.IsScanAuto &&
-                mediaScrappedHistory.MediaToScrap.ItemType == ItemType.Season &&
+                mediaScrappedHistory.MediaToScrap.ItemType == ItemType.TVShowSeason &&
                 mediaScrappedHistory.MediaToScrap.HasAnySeasonEpisodeNumber)
             {
                 var result =
@@ -149,8 +149,8 @@ namespace Renvetec.BusinessLayer.Mutualisation
             if (Culture.TwoLetterISOLanguageName != "en")
                 return;
 
-            if (mediaScrappedHistory.MediaToScrap.ItemType != ItemType.Video &&
-                mediaScrappedHistory.MediaToScrap.ItemType != ItemType.Season)
+            if (mediaScrappedHistory.MediaToScrap.ItemType != ItemType.Custom &&
+                mediaScrappedHistory.MediaToScrap.ItemType != ItemType.TVShowSeason)
                 return;
 
             foreach (var information in mediaScrappedHistory.InformationToMutualize)
@@ -219,13 +219,13 @@ namespace Renvetec.BusinessLayer.Mutualisation
                 var mediaType = Renvetec.Api.Common.MediaType.Movie;
                 switch (information.Type)
                 {
-                    case ItemType.Video:
+                    case ItemType.Custom:
                         mediaType = Renvetec.Api.Common.MediaType.Movie;
                         break;
                     case ItemType.MovieCollection:
                         mediaType = Renvetec.Api.Common.MediaType.Undetermined;
                         break;
-                    case ItemType.Season:
+                    case ItemType.TVShowSeason:
                         mediaType = Renvetec.Api.Common.MediaType.TvShow;
                         break;
                     default:
@@ -254,10 +254,10 @@ namespace Renvetec.BusinessLayer.Mutualisation
                 switch (result.Type)
                 {
                     case Renvetec.Api.Common.MediaType.Movie:
-                        mediascrappedHistory.MediaToScrap.ItemType = ItemType.Video;
+                        mediascrappedHistory.MediaToScrap.ItemType = ItemType.Custom;
                         break;
                     case Renvetec.Api.Common.MediaType.TvShow:
-                        mediascrappedHistory.MediaToScrap.ItemType = ItemType.Season;
+                        mediascrappedHistory.MediaToScrap.ItemType = ItemType.TVShowSeason;
                         break;
                     case Renvetec.Api.Common.MediaType.Undetermined:
                         mediascrappedHistory.MediaToScrap.ItemType = ItemType.MovieCollection;

@@ -137,7 +137,7 @@ namespace Renvetec.BusinessLayer.SearchEngine
                             LastTimeAnimatedBackgroundChecked = resultSearchDb.Item.LastTimeAnimatedBackgroundChecked.Ticks
                         };
 
-                        if (resultSearchDb.Item.Type == ItemType.Episode)
+                        if (resultSearchDb.Item.Type == ItemType.TVShowEpisode)
                         {
                             if (resultSearchDb.Item != null && resultSearchDb.Item.Position != null)
                             {

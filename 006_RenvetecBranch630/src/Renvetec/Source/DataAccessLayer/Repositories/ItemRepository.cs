@@ -3,9 +3,7 @@ using System;
 using Renvetec.Models.Common;
 using System.Linq;
 using Renvetec.DataAccessLayer.DataAccessObjects;
-using Renvetec.DataAccessLayer.Utils;
 using System.Collections.Generic;
-using Renvetec.DataAccessLayer.Extensions;
 
 namespace Renvetec.DataAccessLayer.Repositories
 {
@@ -65,7 +63,7 @@ namespace Renvetec.DataAccessLayer.Repositories
 
         public string GetRandomEpisodeNameFromTvShow(Guid tvShowId)
         {
-            var i = Entities.Links.Where(a => a.ParentId == tvShowId && a.Type == LinkType.ParentChild_TVEpisode_TVShow)
+            var i = Entities.Links.Where(a => a.ParentId == tvShowId && a.Type == LinkType.TVShowToEpisode)
                 .Join(Entities.Videos
                     , a => a.ChildId
                     , b => b.Id
@@ -77,7 +75,7 @@ namespace Renvetec.DataAccessLayer.Repositories
 
         public string GetTvShowNameFromEpisode(Guid id)
         {
-            var serieId = LinkRepository.GetParentId(id, LinkType.ParentChild_TVEpisode_TVShow);
+            var serieId = LinkRepository.GetParentId(id, LinkType.TVShowToEpisode);
             var i = Entities.Items.Where(vid => vid.Id == serieId).Select(vid => vid.Title).FirstOrDefault();
 
             return i;
@@ -85,13 +83,13 @@ namespace Renvetec.DataAccessLayer.Repositories
 
         public Guid GetTvShowIdFromSeasonId(Guid seasonId)
         {
-            var tvShowId = LinkRepository.GetParentId(seasonId, LinkType.ParentChild_TVSeason_TVShow);
+            var tvShowId = LinkRepository.GetParentId(seasonId, LinkType.TVShowToSeason);
             return tvShowId;
         }
 
         public Guid GetTvShowIdFromEpisodeId(Guid episodeId)
         {
-            var tvShowId = LinkRepository.GetParentId(episodeId, LinkType.ParentChild_TVEpisode_TVShow);
+            var tvShowId = LinkRepository.GetParentId(episodeId, LinkType.TVShowToEpisode);
             return tvShowId;
         }
 

@@ -1,6 +1,4 @@
-using Renvetec.BusinessLayer.Tasks.Scanning;
 using Renvetec.DataAccessLayer.Migrations;
-using Renvetec.DataAccessLayer.Tasks;
 
 namespace Renvetec.BusinessLayer.Migration
 {

@@ -1,10 +1,9 @@
 using System.Linq;
 using Renvetec.Api.Common;
-using Renvetec.BusinessLayer.Tasks.Scanning;
 using Renvetec.DataAccessLayer.Migrations;
-using Renvetec.DataAccessLayer.Tasks;
 using Renvetec.Models;
 using Renvetec.Models.Common;
+using ItemType = Renvetec.Models.Common.ItemType;
 
 namespace Renvetec.BusinessLayer.Migration
 {

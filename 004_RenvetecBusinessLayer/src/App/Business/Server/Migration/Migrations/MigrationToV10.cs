@@ -1,8 +1,6 @@
 using System.Linq;
-using Renvetec.BusinessLayer.Tasks.Scanning;
 using Renvetec.Common.Database;
 using Renvetec.DataAccessLayer.Migrations;
-using Renvetec.DataAccessLayer.Tasks;
 
 namespace Renvetec.BusinessLayer.Migration
 {

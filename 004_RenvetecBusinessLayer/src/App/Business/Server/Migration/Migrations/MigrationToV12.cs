@@ -1,6 +1,5 @@
 using System.Linq;
 using Renvetec.DataAccessLayer.Migrations;
-using Renvetec.DataAccessLayer.Tasks;
 using Renvetec.Models;
 
 namespace Renvetec.BusinessLayer.Migration

@@ -1,5 +1,4 @@
 using Renvetec.DataAccessLayer.Migrations;
-using Renvetec.DataAccessLayer.Tasks;
 using Renvetec.Models;
 
 namespace Renvetec.BusinessLayer.Migration

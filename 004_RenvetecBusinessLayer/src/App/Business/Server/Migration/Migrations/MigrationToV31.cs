@@ -1,10 +1,10 @@
 using System.Linq;
 using Renvetec.Api.Common;
-using Renvetec.BusinessLayer.Tasks.Scanning;
 using Renvetec.DataAccessLayer.Migrations;
-using Renvetec.DataAccessLayer.Tasks;
 using Renvetec.Models;
 using Renvetec.Models.Common;
+using Menu = Renvetec.Models.Menu;
+using Category = Renvetec.Models.Category;
 
 namespace Renvetec.BusinessLayer.Migration
 {

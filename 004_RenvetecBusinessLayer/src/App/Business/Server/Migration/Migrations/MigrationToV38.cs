@@ -1,7 +1,5 @@
 using Renvetec.Api.Common;
-using Renvetec.BusinessLayer.Tasks.Scanning;
 using Renvetec.DataAccessLayer.Migrations;
-using Renvetec.DataAccessLayer.Tasks;
 using Renvetec.Models;
 using Renvetec.Models.Common;
 
@@ -12,5 +10,12 @@ namespace Renvetec.BusinessLayer.Migration
         public override int DbVersion => 38;
 
         public override bool SetVersion => true;
+
+        protected override void DoWork()
+        {
+            // Columns of the videos that the scan writes
+            CreateTable<Video>();
+            Repository.SaveChanges();
+        }
     }
 }

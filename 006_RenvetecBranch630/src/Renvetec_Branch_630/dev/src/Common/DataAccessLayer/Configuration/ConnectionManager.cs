@@ -13,6 +13,7 @@ namespace Renvetec.DataAccessLayer.Configuration
                 DataSource = databasePath,
                 Version = 3,
                 UseUTF16Encoding = true,
+                BinaryGUID = true,
                 Password = password,
                 DateTimeKind = System.DateTimeKind.Utc,
                 DateTimeFormat = SQLiteDateFormats.InvariantCulture
