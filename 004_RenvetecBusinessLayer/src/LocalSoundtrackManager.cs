@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using Renvetec.Api.Common;
-using Renvetec.Api.Common.Dtos;
 using Renvetec.Api.Common.Requests;
 using Renvetec.Api.Common.Results;
 using Microsoft.Practices.ServiceLocation;

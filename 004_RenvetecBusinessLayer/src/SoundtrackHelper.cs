@@ -1,18 +1,16 @@
 using System;
 using System.Threading.Tasks;
 using Renvetec.Api.Common;
-using Renvetec.Api.Common.Dtos;
 using Renvetec.Api.Common.Requests;
 using Renvetec.Api.Common.Results;
 using Renvetec.Api.Common.UdpMessage;
 using Renvetec.BusinessLayer.Api;
 using Renvetec.DataAccessLayer.Repositories;
-using Renvetec.MediaApi.Models;
 using Renvetec.Models;
 using Renvetec.Models.Common;
+using ScraperName = Renvetec.Models.Common.ScraperName;
 using Renvetec.Framework;
 using Renvetec.ScraperIdsManagement;
-using Renvetec.BusinessLayer.Common;
 using Renvetec.BusinessLayer.Scrap;
 using Renvetec.BusinessLayer.Tasks;
 using ItemType = Renvetec.Api.Common.ItemType;
@@ -49,7 +47,7 @@ namespace Renvetec.BusinessLayer.Soundtracks
                 return result;
             }
 
-            if (RenvetecController.ServerRuntimeType != ServerRuntimeType.Windows)
+            if (RenvetecController.ServerRuntimeType != ServerRuntimeType.MicrosoftWindows)
             {
                 result = DownloadSoundtrackFromCloud(getSoundtrackRequest, soundtrackManager);
             }
@@ -178,15 +176,15 @@ namespace Renvetec.BusinessLayer.Soundtracks
             {
                 if (!String.IsNullOrEmpty(soundtrackEntry.ImdbId))
                 {
-                    item = ScraperIdsController.Instance.GetItemByScraperId(repository, soundtrackEntry.ImdbId, ScraperName.Imdb, Models.Common.ItemType.Film);
+                    item = ScraperIdsController.Instance.GetItemByScraperId(repository, soundtrackEntry.ImdbId, ScraperName.Imdb, Renvetec.Models.Common.ItemType.Movie);
                 }
                 if (item == null && !String.IsNullOrEmpty(soundtrackEntry.TmdbId))
                 {
-                    item = ScraperIdsController.Instance.GetItemByScraperId(repository, soundtrackEntry.TmdbId, ScraperName.Tmdb, Models.Common.ItemType.TVShow);
+                    item = ScraperIdsController.Instance.GetItemByScraperId(repository, soundtrackEntry.TmdbId, ScraperName.Tmdb, Renvetec.Models.Common.ItemType.TVShow);
                 }
                 if (item == null && !String.IsNullOrEmpty(soundtrackEntry.TvdbId))
                 {
-                    item = ScraperIdsController.Instance.GetItemByScraperId(repository, soundtrackEntry.TvdbId, ScraperName.Tvdb, Models.Common.ItemType.TVShow);
+                    item = ScraperIdsController.Instance.GetItemByScraperId(repository, soundtrackEntry.TvdbId, ScraperName.TheTvdb, Renvetec.Models.Common.ItemType.TVShow);
                 }
             }
             return repository.ItemRepository.UpdateSoundtrackItemIfExistsAndChild(soundtrackEntry.SoundtrackId, item);

@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Practices.ServiceLocation;
 using Renvetec.DataAccessLayer.Repositories;
-using Renvetec.BusinessLayer.Common;
 
 namespace Renvetec.BusinessLayer.Soundtracks
 {

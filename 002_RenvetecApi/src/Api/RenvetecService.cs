@@ -13,7 +13,6 @@ using Renvetec.BusinessLayer;
 using Renvetec.BusinessLayer.Api;
 using Renvetec.BusinessLayer.BrowsingHelpers;
 using Renvetec.BusinessLayer.Saga;
-using Renvetec.BusinessLayer.SmbConnection;
 using Renvetec.BusinessLayer.Tasks;
 using Renvetec.Common;
 using Renvetec.DataAccessLayer.Repositories;
@@ -54,7 +53,7 @@ namespace Renvetec.Api
         public FolderInfoResult Any(FolderInfoRequest folderInfoRequest)
         {
             var folderInfoResult = new FolderInfoResult();
-            if (RenvetecController.ServerRuntimeType == ServerRuntimeType.Osx)
+            if (RenvetecController.ServerRuntimeType == ServerRuntimeType.MacOs)
             {
                 folderInfoResult.ErrorCode = ErrorCode.SystemError;
                 return folderInfoResult;
@@ -126,7 +125,7 @@ namespace Renvetec.Api
             try
             {
                 if (foldersRequest.Path != null) foldersRequest.Path = foldersRequest.Path.Normalize();
-                if (RenvetecController.ServerRuntimeType == ServerRuntimeType.Osx)
+                if (RenvetecController.ServerRuntimeType == ServerRuntimeType.MacOs)
                 {
                     folderResult.ErrorCode = ErrorCode.BadRequest;
                     return folderResult;
@@ -162,7 +161,7 @@ namespace Renvetec.Api
 
             try
             {
-                if (RenvetecController.ServerRuntimeType == ServerRuntimeType.Osx)
+                if (RenvetecController.ServerRuntimeType == ServerRuntimeType.MacOs)
                 {
                     filesResult.ErrorCode = ErrorCode.BadRequest;
                     return filesResult;
@@ -261,7 +260,7 @@ namespace Renvetec.Api
             var result = new ServerMountResult
             {
                 MountedPath = null,
-                MountErrorCode = MountErrorCode.NoError.ToString(),
+                MountErrorCode = MountErrorCode.Mounted.ToString(),
                 ErrorCode = ApiKeyHelper.CheckApiKey(mountRequest.ApiKey, new[] { ApiKeys.Unity })
             };
 
@@ -271,7 +270,7 @@ namespace Renvetec.Api
             var pathHelper = LogManager.Current.GetInstance<IPathHelper>();
             try
             {
-                var res = pathHelper.Mount(new Folder
+                var res = pathHelper.Mount(new Renvetec.Models.Folder
                 {
                     Host = mountRequest.Host,
                     Path = mountRequest.Path,
@@ -284,7 +283,7 @@ namespace Renvetec.Api
             catch (Exception)
             {
                 result.MountedPath = null;
-                result.MountErrorCode = MountErrorCode.NoError.ToString();
+                result.MountErrorCode = MountErrorCode.Mounted.ToString();
                 result.ErrorCode = ErrorCode.SystemError;
             }
 
@@ -417,6 +416,7 @@ namespace Renvetec.Api
             }
         }
 
+#if RENVETEC_DUPLICATE_ENDPOINTS // the fuller copy of this endpoint is built (README)
         public async Task<AllActivatedGroupResult> Any(AllActivatedGroupRequest allActivatedGroupRequest)
         {
             var regardeAlaTeleAsGroup = new AllActivatedGroupResult();
@@ -467,6 +467,7 @@ namespace Renvetec.Api
                 return regardeAlaTeleAsGroup;
             }
         }
+#endif
 
         public ScanMediasResult Any(ScanMediasRequest scanMediasRequest)
         {

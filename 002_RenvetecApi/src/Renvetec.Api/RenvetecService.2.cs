@@ -25,6 +25,7 @@ using Renvetec.DataAccessLayer.Repositories;
 using Renvetec.Framework;
 using Renvetec.Models;
 using Renvetec.ScraperIdsManagement;
+using Renvetec.BusinessLayer.Tasks;
 
 namespace Renvetec.Api
 {
@@ -511,7 +512,7 @@ namespace Renvetec.Api
                         case DeleteType.Item:
                             idToRefresh = repository.ItemRepository.Delete(deleteItemRequest.Id, true);
                             break;
-                        case DeleteType.Saga:
+                        case DeleteType.Category:
                             repository.CategoryRepository.Delete(deleteItemRequest.Id);
                             break;
                     }

@@ -14,7 +14,6 @@ using Renvetec.Api.Common.UdpMessage;
 using Renvetec.BusinessLayer;
 using Renvetec.BusinessLayer.Analyse;
 using Renvetec.BusinessLayer.Api;
-using Renvetec.BusinessLayer.Authentication;
 using Renvetec.BusinessLayer.Cloud;
 using Renvetec.BusinessLayer.Collections;
 using Renvetec.BusinessLayer.RecurringTasks;
@@ -540,7 +539,7 @@ namespace Renvetec.Api
 					case CheckUpdateEnum.UpDownLoaded:
 						downloadVersionResult.ErrorCode = ErrorCode.UpgradeUpDownLoaded;
 						break;
-					case CheckUpdateEnum.UpToDate:
+					case CheckUpdateEnum.IsAlreadyUpToDate:
 						downloadVersionResult.ErrorCode = ErrorCode.Success;
 						break;
 					default:

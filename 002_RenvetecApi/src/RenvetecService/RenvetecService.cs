@@ -4,7 +4,6 @@ using ServiceStack.Logging;
 using System;
 using System.Collections.Generic;
 using Renvetec.Api.Common;
-using Renvetec.Api.Common.Converters;
 using Renvetec.Api.Common.Results;
 using RenvetecBLL = Renvetec.BusinessLayer.Api;
 using System.IO;
@@ -17,23 +16,16 @@ using Renvetec.Models;
 using Renvetec.Security.Licence;
 using Renvetec.Api.Common.Requests;
 using Renvetec.BusinessLayer.Api;
-using Renvetec.BusinessLayer.MediaApi;
 using Renvetec.BusinessLayer.Collections;
-using Renvetec.Api.Common.Repositories;
 using Renvetec.BusinessLayer.Stats;
 using Renvetec.Common.Database;
-using Renvetec.Common.MediaApi;
-using Renvetec.Framework.MediaApi;
-using Renvetec.BusinessLayer.MediaApi.Settings;
-using Renvetec.BusinessLayer.Exceptions;
 using Renvetec.Models.Common;
 using Renvetec.DataAccessLayer;
-using Renvetec.Api.Common.Shared;
-using Renvetec.Common.Api;
-using Renvetec.BusinessLayer.MediaApi.AccessToken;
 using Renvetec.BusinessLayer.Tasks;
 using Renvetec.BusinessLayer.RenvetecNAS;
 using Newtonsoft.Json;
+using Folder = Renvetec.Models.Folder;
+using FolderType = Renvetec.Models.Common.FolderType;
 
 namespace Renvetec.Api
 {
@@ -69,7 +61,7 @@ namespace Renvetec.Api
 
                     result.TechnicalInfo = forceTechnicalInfoRequest.TechnicalInfo;
 
-                    if (forceTechnicalInfoRequest.TechnicalInfo.TechnicalInfoType == TechnicalInfoTypeEnum.TrueMediaInfo)
+                    if (forceTechnicalInfoRequest.TechnicalInfo.TechnicalInfoType == TechnicalInfoTypeEnum.TrueInfo)
                     {
                         var trueMediaInfo = repository.VideoRepository.GetTrueMediaInfos(forceTechnicalInfoRequest.Id);
                         bool isAlreadyExists = trueMediaInfo != null;
@@ -109,7 +101,7 @@ namespace Renvetec.Api
                     var trueMediaInfo = repository.VideoRepository.GetTrueMediaInfos(setTechnicalInfoRequest.Id);
                     var isAlreadyExists = trueMediaInfo != null;
 
-                    if (setTechnicalInfoRequest.TechnicalInfo != null && setTechnicalInfoRequest.TechnicalInfo.TechnicalInfoType == TechnicalInfoTypeEnum.TrueMediaInfo)
+                    if (setTechnicalInfoRequest.TechnicalInfo != null && setTechnicalInfoRequest.TechnicalInfo.TechnicalInfoType == TechnicalInfoTypeEnum.TrueInfo)
                     {
                         if (!isAlreadyExists)
                         {
@@ -495,8 +487,8 @@ namespace Renvetec.Api
                     // Fonction de test pour Renvetec-NAS
                     if (RenvetecNASHelper.IsRenvetecNAS())
                     {
-                        repository.SettingsRepository.AddFolder(new Folder { Id = System.Guid.NewGuid(), Path = "\\\\" + Environment.MachineName + "\\Videos\\Movies", Type = FolderType.Movies, Host = Environment.MachineName, Domain = Environment.UserDomainName,  UserName = null, UserPassword = null, StorageId = Guid.Empty });
-                        repository.SettingsRepository.AddFolder(new Folder { Id = System.Guid.NewGuid(), Path = "\\\\" + Environment.MachineName + "\\Videos\\TVShows", Type = FolderType.TVShows, Host = Environment.MachineName, Domain = Environment.UserDomainName, UserName = null, UserPassword = null, StorageId = Guid.Empty });
+                        repository.SettingsRepository.AddFolder(new Folder { Id = System.Guid.NewGuid(), Path = "\\\\" + Environment.MachineName + "\\Videos\\Movies", Type = FolderType.Movie, Host = Environment.MachineName, Domain = Environment.UserDomainName,  UserName = null, UserPassword = null, StorageId = Guid.Empty });
+                        repository.SettingsRepository.AddFolder(new Folder { Id = System.Guid.NewGuid(), Path = "\\\\" + Environment.MachineName + "\\Videos\\TVShows", Type = FolderType.TVShow, Host = Environment.MachineName, Domain = Environment.UserDomainName, UserName = null, UserPassword = null, StorageId = Guid.Empty });
                         
                         try
                         {

@@ -1469,6 +1469,12 @@ namespace Renvetec.Api.Common.Helpers{
 		{
 		}
 
+		public CloudServerAttributionHelper(string cloudFormat, string oldCloudFormat)
+		{
+			_cloudFormat = cloudFormat;
+			_oldCloudFormat = oldCloudFormat;
+		}
+
 		public List<string> GetCloudServersUrlList(Version serverVersion)
 		{
 			var servers = new List<String>();

@@ -42,7 +42,6 @@ namespace Renvetec.BusinessLayer
         private bool _hasStarted;
 
         public static RenvetecController Instance { get; set; }
-        protected NetworkAnalyse Network;
 
         #endregion Members
 

@@ -20,8 +20,6 @@ using Renvetec.BusinessLayer.Fill;
 using Renvetec.Common;
 using Renvetec.Common.Core;
 using Renvetec.Common.Database;
-using Renvetec.Common.Languages;
-using Renvetec.Common.Request;
 using Renvetec.DataAccessLayer.Repositories;
 using Renvetec.Framework;
 using Renvetec.Models;
@@ -35,7 +33,6 @@ using ServerRuntimeType = Renvetec.Api.Common.UdpMessage.ServerRuntimeType;
 using Renvetec.BusinessLayer.Scrap;
 using Renvetec.BusinessLayer.Analyse;
 
-using Renvetec.Models.PluginEntities;
 using Renvetec.BusinessLayer.Scrap.Pictures;
 using Renvetec.Api.Common.Results;
 using BestTechnicalInfoResult = Renvetec.Api.Common.Results.BestTechnicalInfoResult;
@@ -44,25 +41,20 @@ using Renvetec.Models.Configuration;
 using Renvetec.BusinessLayer.Mutualisation;
 using Renvetec.Common.Scrap.Scraper;
 using Renvetec.Common.Scrap.Scraper.Pictures;
-using Renvetec.Common.Scrap.Scraper.TVShowEpisode;
 
-using Renvetec.Framework.Threading;
 
 using Renvetec.BusinessLayer.Models.Nfo;
 
-using Renvetec.BusinessLayer.AudioTracks;
 using Renvetec.BusinessLayer.AnimatedBackgrounds;
 using Renvetec.BusinessLayer.Soundtracks;
 using Renvetec.ScraperIdsManagement;
-using Renvetec.MediaApi.Models;
 using Microsoft.Win32.SafeHandles;
-using Renvetec.BusinessLayer.Scrap.Nfo;
 using ScraperName = Renvetec.Models.Common.ScraperName;
-using Renvetec.MediaInfo;
-using Renvetec.BusinessLayer.Analyse.External;
-using Renvetec.BusinessLayer.Analyse.Plugins;
+using FolderType = Renvetec.Models.Common.FolderType;
+using PictureType = Renvetec.Common.Core.PictureType;
+using Group = Renvetec.Common.Core.Group;
+using LinkType = Renvetec.Api.Common.LinkType;
 
-using Renvetec.Common.Scrap.Scraper.Category;
 
 
 
@@ -335,7 +327,7 @@ namespace Renvetec.BusinessLayer
             switch (folderType)
             {
                 case FolderType.Movie:
-                case FolderType.Mixed:
+                case FolderType.Custom:
                     if (mediaScrappedHistory.MediaToScrap.ItemType != ItemType.Movie && mediaScrappedHistory.MediaToScrap.ItemType != ItemType.Custom /*pour le scrap manuel*/)
                     {
                         return false;
@@ -398,7 +390,7 @@ namespace Renvetec.BusinessLayer
 
         private async Task<ScanAnalyseResult> ScrapNewCustomVideo(MediaScrappedHistory mediaScrappedHistory)
         {
-            mediaScrappedHistory.ScraperName = Renvetec.Models.Common.ScraperName.None;
+            mediaScrappedHistory.ScraperName = Renvetec.Models.Common.ScraperName.Unknown;
             mediaScrappedHistory.MediaToScrap.ItemType = ItemType.Custom;
             mediaScrappedHistory.MediaToScrap.TitleCleaner = null;// on n'a pas besoin de nettoyer le titre car on à déjà un bon titre
             mediaScrappedHistory.MediaToScrap.Init();
@@ -571,7 +563,7 @@ namespace Renvetec.BusinessLayer
             }
 
             this._renvetecService.Any(
-                new Api.Common.Requests.SetScasErrorRequest
+                new Renvetec.Api.Common.Requests.SetScasErrorRequest
                 {
                     ApiKey = ApiKeys.LocalServer,
                     AuthKey = _userPath.UserId,
@@ -846,7 +838,7 @@ namespace Renvetec.BusinessLayer
         private async Task<Item> CreateNewTvShow(MediaScrappedHistory mediaScrappedHistory, Repository repository, ITVShow newSerie)
         {
             mediaScrappedHistory.AddLog(string.Format("Création de la série id={0} title={1}", newSerie.Id, newSerie.Title));
-            Api.Common.ScraperName api;
+            Renvetec.Api.Common.ScraperName api;
             if (!Enum.TryParse(ScraperName.Renvetec.ToString(), out api))
             {
                 return null;
@@ -1185,7 +1177,7 @@ namespace Renvetec.BusinessLayer
             return episodes;
         }
 
-        private async Task ProcessWithTechnicalInfo(Api.Common.PutVideo putVideo)
+        private async Task ProcessWithTechnicalInfo(PutVideo putVideo)
         {
             await this.ProcessWithTechnicalInfo(putVideo.Hash, putVideo.TechnicalInfo);
             
@@ -1254,7 +1246,7 @@ namespace Renvetec.BusinessLayer
                 }
             }
 
-            var bestPictureUri = folderPictureContext.SelectBest(uriCollected.ToArray(), this.Culture, PictureType.Picture);
+            var bestPictureUri = folderPictureContext.SelectBest(uriCollected.ToArray(), this.Culture, PictureType.Poster);
 
             if (bestPictureUri != null)
             {
@@ -1303,7 +1295,7 @@ namespace Renvetec.BusinessLayer
                 }
             }
 
-            var bestPictureUri = backdropPictureContext.SelectBest(uriCollected.ToArray(), this.Culture, PictureType.Background);
+            var bestPictureUri = backdropPictureContext.SelectBest(uriCollected.ToArray(), this.Culture, PictureType.Backdrop);
 
             if (bestPictureUri != null)
             {

@@ -1,4 +1,8 @@
+using System;
+using System.Globalization;
 using System.IO;
+using System.Linq;
+using System.Text;
 
 namespace Renvetec.Framework
 {
@@ -51,6 +55,36 @@ namespace Renvetec.Framework
                 candidate = Path.Combine(folder, string.Format("{0} ({1}){2}", name, i, extension));
             }
             return candidate;
+        }
+    
+        /// <summary>
+        /// Is the path in the video share of a Renvetec NAS (\\host\Videos\Movies or \\host\Videos\TVShows)
+        /// </summary>
+        public static bool IsFolderInRenvetecNas(string path)
+        {
+            if (string.IsNullOrEmpty(path) || !path.StartsWith(@"\\"))
+                return false;
+
+            var parts = path.Split(new[] { '\\' }, StringSplitOptions.RemoveEmptyEntries);
+            return parts.Length >= 4
+                && parts[1].Equals("Videos", StringComparison.OrdinalIgnoreCase)
+                && (parts[2].Equals("Movies", StringComparison.OrdinalIgnoreCase) || parts[2].Equals("TVShows", StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// A title that can name a file or a folder: no accents, no character that a path refuses, single spaces
+        /// </summary>
+        public static string NormalizeAndCleanTitle(string title)
+        {
+            if (title == null)
+                return null;
+
+            var withoutAccents = new string(title.Normalize(NormalizationForm.FormD)
+                .Where(c => CharUnicodeInfo.GetUnicodeCategory(c) != UnicodeCategory.NonSpacingMark)
+                .ToArray()).Normalize(NormalizationForm.FormC);
+            var invalids = Path.GetInvalidFileNameChars().Concat(new[] { '\\', '/', ':', '*', '?', '"', '<', '>', '|' }).ToArray();
+            var cleaned = new string(withoutAccents.Select(c => invalids.Contains(c) ? ' ' : c).ToArray());
+            return string.Join(" ", cleaned.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
         }
     }
 }

@@ -88,6 +88,14 @@ namespace Renvetec.Models
         public DbSet<SearchPeople> SearchPeople { get; set; }
         public DbSet<StreamableVideo> StreamableVideo { get; set; }
 
+        /// <summary>
+        /// The groups (sagas and custom groups) among the items
+        /// </summary>
+        public IQueryable<Item> Groups
+        {
+            get { return Items.Where(item => item.Type == Common.ItemType.CustomGroup); }
+        }
+
         public int ExecuteSqlCommand(SqlCommandLog sqlCommandLog)
         {
             var sqlParameters = new List<object>();
@@ -174,6 +182,17 @@ namespace Renvetec.Models
             {
                 LogFormater.LogMessage(LogType.Error, "" , "", ex, new List<string> {"Command : " + command?.CommandText});
             }
+        }
+    }
+
+    public static class QueryableExtension
+    {
+        /// <summary>
+        /// A page of the query, and the total number of its elements
+        /// </summary>
+        public static IQueryable<T> GetSubElements<T>(this IQueryable<T> query, int start, int take, out int total) where T : class
+        {
+            return Entities.GetSubElements(query, start, take, out total);
         }
     }
 }

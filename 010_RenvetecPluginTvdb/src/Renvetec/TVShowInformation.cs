@@ -9,8 +9,7 @@ using Renvetec.Api.Common;
 using Renvetec.Common;
 using Renvetec.Common.Core;
 using Renvetec.Framework;
-using Renvetec.Plugin.TheTVDB.Models.Login;
-using Renvetec.Plugin.TheTVDB.Models.Search;
+using PictureType = Renvetec.Common.Core.PictureType;
 
 namespace Renvetec.Plugin.TheTVDB
 {
@@ -165,18 +164,18 @@ namespace Renvetec.Plugin.TheTVDB
 
                     if (getBackgropPriority != GetPriority.No && type == "fanart")
                     {
-                        pictype = PictureType.Background;
+                        pictype = PictureType.Backdrop;
                         isPrefered = getBackgropPriority == GetPriority.High;
                     }
                     else if (getfolderPriority != GetPriority.No && type == "poster")
                     {
-                        pictype = PictureType.Folder;
+                        pictype = PictureType.Poster;
                         isPrefered = getfolderPriority == GetPriority.High;
                     }
                     else if (getseasonPriority != GetPriority.No && type == "season" && subType == "season")
                     {
                         season = XmlConvert.ToInt32(GetNodeValue("Season", imageElement));
-                        pictype = PictureType.Folder;
+                        pictype = PictureType.Poster;
                         isPrefered = getseasonPriority == GetPriority.High;
                     }
                     else

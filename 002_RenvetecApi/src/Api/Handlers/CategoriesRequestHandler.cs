@@ -2,12 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Renvetec.Api.Common;
-using Renvetec.Api.Common.Handlers;
 using Renvetec.Api.Common.Requests;
 using Renvetec.Api.Common.Results;
 using Renvetec.BusinessLayer;
 using Renvetec.DataAccessLayer.Repositories;
 using Renvetec.Models.Common;
+using ItemType = Renvetec.Api.Common.ItemType;
+using CategoryType = Renvetec.Models.Common.CategoryType;
+using ModuleActionType = Renvetec.Models.Common.ModuleActionType;
 
 namespace Renvetec.Api.Handlers
 {
@@ -35,7 +37,7 @@ namespace Renvetec.Api.Handlers
                     {
                         Id = categoryModel.Id,
                         Name = categoryModel.Name,
-                        Type = categoryModel.Type,
+                        Type = (Renvetec.Api.Common.CategoryType)categoryModel.Type,
                         IconHash = categoryModel.IconHash,
                         BackIconHash = categoryModel.BackIconHash,
                         BackRollOverIconHash = categoryModel.BackRollOverIconHash,
@@ -66,9 +68,9 @@ namespace Renvetec.Api.Handlers
                 var userPaths = new Renvetec.BusinessLayer.UserPaths(categoryRequest.AuthKey, categoryRequest.Collection);
                 using (var repository = new Repository(userPaths))
                 {
-                    var createdCategory = repository.CategoryRepository.CreateCategory(categoryRequest.NameCategory, repository.CategoryRepository.GetLastPosition() + 1, CategoryType.CustomCategory, categoryRequest.IconHashCategory,null,null);
+                    var createdCategory = repository.CategoryRepository.CreateCategory(categoryRequest.NameCategory, repository.CategoryRepository.GetLastPosition() + 1, CategoryType.Custom, categoryRequest.IconHashCategory,null,null);
                     short modulePosition = (short)(repository.ModuleRepository.GetLastModulePosition() + 1);
-                    repository.ModuleRepository.CreateOrResetModule(createdCategory.Id, DateTime.MinValue, ref modulePosition, true,false,true, ModuleActionType.Unknown);
+                    repository.ModuleRepository.CreateOrResetModule(createdCategory.Id, DateTime.MinValue, ref modulePosition, true,false,true, ModuleActionType.None);
                     repository.SaveChanges();
 
                     result.ErrorCode = ErrorCode.Success;

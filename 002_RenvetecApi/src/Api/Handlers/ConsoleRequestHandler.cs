@@ -8,6 +8,7 @@ using Renvetec.Api.Common.Requests;
 using Renvetec.BusinessLayer;
 using Renvetec.BusinessLayer.Cloud;
 using Renvetec.Common;
+using Renvetec.Api.Common.UdpMessage;
 
 namespace Renvetec.Api.Handlers
 {

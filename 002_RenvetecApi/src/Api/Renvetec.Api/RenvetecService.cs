@@ -13,42 +13,22 @@ using Renvetec.Api;
 using Renvetec.Api.Common;
 using Renvetec.Api.Common.Helpers;
 using Renvetec.Api.Common.Requests;
-using Renvetec.Api.Common.Requests.ImportExportData;
-using Renvetec.Api.Common.Requests.ModeratedMetadataEditing;
-using Renvetec.Api.Common.Requests.PluginSpecific.ExternalInfos;
-using Renvetec.Api.Common.Requests.Search;
 using Renvetec.Api.Common.Results;
-using Renvetec.Api.Common.Results.MlmsaEditing;
 using Renvetec.BusinessLayer;
 using Renvetec.BusinessLayer.Cloud;
-using Renvetec.BusinessLayer.Extensions;
-using Renvetec.BusinessLayer.MediaApi;
-using Renvetec.BusinessLayer.Plugins;
-using Renvetec.BusinessLayer.Plugins.ExternalInfo;
-using Renvetec.BusinessLayer.Plugins.Translation;
 using Renvetec.BusinessLayer.Scrap;
-using Renvetec.BusinessLayer.Search;
 using Renvetec.BusinessLayer.Security;
 using Renvetec.BusinessLayer.Tasks;
-using Renvetec.BusinessLayer.WebServices.Common;
 using Renvetec.Common;
-using Renvetec.Common.Extensions;
-using Renvetec.Common.Url;
-using Renvetec.DataAccessLayer.Common.Anomalies;
-using Renvetec.DataAccessLayer.Common.Common.ModeratedCatalogs;
-using Renvetec.DataAccessLayer.Extensions;
-using Renvetec.DataAccessLayer.Helpers;
 using Renvetec.DataAccessLayer.Repositories;
-using Renvetec.DataAccessLayer.Models;
 using Renvetec.Framework;
-using Renvetec.MediaApi;
 using Renvetec.Models;
 using Renvetec.Models.Common;
-using Renvetec.Plugin.TMDB.Translate;
 using Renvetec.ScraperIdsManagement;
 using Renvetec.Security;
 using Renvetec.WebInterface;
-using Renvetec.WebInterface.Controllers;
+using ItemType = Renvetec.Models.Common.ItemType;
+using SeenState = Renvetec.Models.Common.SeenState;
 
 namespace Renvetec.Api
 {
@@ -57,7 +37,7 @@ namespace Renvetec.Api
     /// </summary>
     public partial class RenvetecService : Service, IRenvetecService
     {
-        public async Task<SetSeenStateResult> DoAsyncWork(SetSeenStateRequest setSeenStateRequest)
+        public async Task<SetSeenStateResult> Any(SetSeenStateRequest setSeenStateRequest)
         {
             var result = new SetSeenStateResult();
             var taskManager = new LocalTaskManager();
@@ -83,11 +63,11 @@ namespace Renvetec.Api
                                 ids.AddRange(await changeStateTask.DoWorkAsync(id, SeenState.Seen));
                         }
 
-                        ids.AddRange(await changeStateTask.DoWorkAsync(setSeenStateRequest.ItemId, setSeenStateRequest.State));
+                        ids.AddRange(await changeStateTask.DoWorkAsync(setSeenStateRequest.ItemId, (SeenState)setSeenStateRequest.State));
                         buttonsToRefresh = ids.ToArray().Distinct().ToArray();
                     }
                     else
-                        buttonsToRefresh = await changeStateTask.DoWorkAsync(setSeenStateRequest.ItemId, setSeenStateRequest.State);
+                        buttonsToRefresh = await changeStateTask.DoWorkAsync(setSeenStateRequest.ItemId, (SeenState)setSeenStateRequest.State);
 
                     repository.SaveChanges();
                     // Le scan et le scrap peuvent supprimer un élément et il faut donc continuer sans mettre à jour le bouton "VU", etc...
@@ -111,7 +91,7 @@ namespace Renvetec.Api
         /// </summary>
         /// <param name="searchPictureRequest">The searchPictureRequest</param>
         /// <returns>SearchPictureResult</returns>
-        public async Task<SearchPictureResult> DoAsyncWork(SearchPictureRequest searchPictureRequest)
+        public async Task<SearchPictureResult> Any(SearchPictureRequest searchPictureRequest)
         {
             var errorCode = ApiKeyHelper.CheckApiKey(searchPictureRequest.ApiKey, ApiKeys.Unity);
             try
@@ -125,11 +105,11 @@ namespace Renvetec.Api
 
                 switch (searchPictureRequest.PictureType)
                 {
-                    case PictureType.Cover:
+                    case PictureType.ItemPoster:
                         var changePictureTask = new ChangePictureTask(userPaths, searchPictureRequest.ItemId);
                         searchEntities = await changePictureTask.GetFolderPictureResult();
                         break;
-                    case PictureType.Background:
+                    case PictureType.ItemBackground:
                         var changeBackdropTask = new ChangePictureTask(userPaths, searchPictureRequest.ItemId);
                         searchEntities = await changeBackdropTask.GetBackdropPictureResult();
                         break;
@@ -154,7 +134,7 @@ namespace Renvetec.Api
         /// </summary>
         /// <param name="request">The request</param>
         /// <returns>CancelScasTaskResult</returns>
-        public async Task<CancelScasTaskResult> DoAsyncWork(CancelScasTaskRequest request)
+        public async Task<CancelScasTaskResult> Any(CancelScasTaskRequest request)
         {
             CancelScasTaskResult result = new CancelScasTaskResult();
             try
@@ -180,7 +160,7 @@ namespace Renvetec.Api
             return result;
         }
 
-        public async Task<ServerAttributionResult> DoAsyncWork(ServerAttributionRequest request)
+        public async Task<ServerAttributionResult> Any(ServerAttributionRequest request)
         {
             var result = new ServerAttributionResult();
             try
@@ -198,7 +178,7 @@ namespace Renvetec.Api
             return result;
         }
 
-        public async Task<TitleByItemIdResult> DoAsyncWork(TitleByItemIdRequest request)
+        public async Task<TitleByItemIdResult> Any(TitleByItemIdRequest request)
         {
             var result = new TitleByItemIdResult();
             try
@@ -224,7 +204,7 @@ namespace Renvetec.Api
             return result;
         }
 
-        public async Task<SetIsAnimatedBackgroundEnabledResult> DoAsyncWork(SetIsAnimatedBackgroundEnabledRequest setIsAnimatedBackgroundEnabledRequest)
+        public async Task<SetIsAnimatedBackgroundEnabledResult> Any(SetIsAnimatedBackgroundEnabledRequest setIsAnimatedBackgroundEnabledRequest)
         {
             var result = new SetIsAnimatedBackgroundEnabledResult();
 

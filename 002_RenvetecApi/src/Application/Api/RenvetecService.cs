@@ -9,7 +9,6 @@ using Renvetec.Api.Common.Requests;
 using Renvetec.Api.Common.Results;
 using Renvetec.Api.Handlers;
 using Renvetec.BusinessLayer;
-using Renvetec.BusinessLayer.RewriteUrlEngine;
 using Renvetec.BusinessLayer.Tasks;
 using Renvetec.Common;
 using Renvetec.Common.Cloud;

@@ -29,6 +29,8 @@ namespace Renvetec.Api
     using Scraper = Renvetec.Models.Scraper;
     using ScraperName = Renvetec.Models.Common.ScraperName;
     using Video = Renvetec.Models.Video;
+    using ItemType = Renvetec.Api.Common.ItemType;
+    using LinkType = Renvetec.Api.Common.LinkType;
 
     public partial class RenvetecService : Service, IRenvetecService
     {
@@ -95,7 +97,7 @@ namespace Renvetec.Api
         /// </summary>
         /// <param name="putItemRequest">The request.<see cref="PutItemRequest"/></param>
         /// <returns>The result with the identifiers of the new items<see cref="PutItemResult"/></returns>
-        public async Task<PutItemResult> Put(PutItemRequest putItemRequest)
+        public async Task<PutItemResult> Any(PutItemRequest putItemRequest)
         {
             var newItemsId = new List<Guid>();
             var putItemResult = new PutItemResult();
@@ -119,8 +121,8 @@ namespace Renvetec.Api
                             Creation = new DateTime(putItem.Creation, DateTimeKind.Utc),
                             Modification = new DateTime(putItem.Modification, DateTimeKind.Utc),
                             PosterHash = putItem.Poster,
-                            SeenState = putItem.SeenState,
-                            Type = putItem.Type,
+                            SeenState = (Renvetec.Models.Common.SeenState)putItem.SeenState,
+                            Type = (Renvetec.Models.Common.ItemType)putItem.Type,
                             Position = putItem.Position,
                             IsAllowedForChildren = false,
                             DefaultSoundtrackId = putItem.DefaultSoundtrackId,
@@ -144,7 +146,7 @@ namespace Renvetec.Api
                                     ParentId = putLink.ParentId,
                                     ChildId = putLink.ChildId,
                                     Position = putLink.Position,
-                                    Type = putLink.Type
+                                    Type = (Renvetec.Models.Common.LinkType)putLink.Type
                                 };
                             repository.LinkRepository.CreateLink(link);
                         }
@@ -246,7 +248,7 @@ namespace Renvetec.Api
                     repository.SaveChanges();
 
                     var changeStateTask = new ChangeStateTask(repository);
-                    await changeStateTask.DoWorkAsync(putItem.Id, putItem.SeenState);
+                    await changeStateTask.DoWorkAsync(putItem.Id, (Renvetec.Models.Common.SeenState)putItem.SeenState);
 
                     repository.SaveChanges();
                 }

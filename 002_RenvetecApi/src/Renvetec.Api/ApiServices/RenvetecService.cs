@@ -5,40 +5,22 @@ using System.Runtime.InteropServices;
 using Microsoft.Practices.ServiceLocation;
 using ServiceStack;
 using Renvetec.Api.Common;
-using Renvetec.Api.Properties;
 using Renvetec.BusinessLayer;
 using Renvetec.BusinessLayer.Api;
 using Renvetec.BusinessLayer.Cache;
 using Renvetec.BusinessLayer.Collections;
-using Renvetec.BusinessLayer.Helpers;
-using Renvetec.BusinessLayer.InfoMigration;
 using Renvetec.BusinessLayer.Models;
 using Renvetec.DataAccessLayer.Repositories;
 using Renvetec.Models;
-using ZConfigurator = Renvetec.Api.Configuration.ConfigurationBase;
 using Renvetec.Api.Common.Requests;
 using Renvetec.Api.Common.Results;
-using Renvetec.BusinessLayer.Logger;
-using Renvetec.BusinessLayer.Medias;
-using Renvetec.BusinessLayer.Medias.Local;
 using Renvetec.BusinessLayer.RecurringTasks;
 using Renvetec.BusinessLayer.Scrap;
-using Renvetec.BusinessLayer.Scrap.ScrapIds;
 using Renvetec.BusinessLayer.Tasks;
-using Renvetec.Plugin.Tmdb;
 using Renvetec.Common;
 using Renvetec.Framework;
-using Renvetec.MediaApi;
-using Renvetec.MediaApi.Models;
 using Renvetec.ScraperIdsManagement;
-using Renvetec.ScraperIdsManagement.ScraperIdsManagers;
 
-using Renvetec.BusinessLayer.Notification;
-using Renvetec.BusinessLayer.Station;
-using Renvetec.BusinessLayer.Tasks.Progress.Steps;
-using Renvetec.BusinessLayer.Utilities;
-using Renvetec.DataAccessLayer.Database;
-using Renvetec.BusinessLayer.WebInterface;
 using Renvetec.Api.Common.Results;
 using Renvetec.Api.Common.Requests;
 using System.Collections.Generic;
@@ -140,7 +122,7 @@ namespace Renvetec.Api
                     foreach (var singleError in setScasErrorRequest.Errors)
                     {
                         Renvetec.Models.Common.ItemType itemType = Renvetec.Models.Common.ItemType.Movie;
-                        if (singleError.Type == Api.Common.ItemType.TVEpisode)
+                        if (singleError.Type == Api.Common.ItemType.TVShowEpisode)
                             itemType = Renvetec.Models.Common.ItemType.TVShowEpisode;
 
 
@@ -508,7 +490,7 @@ namespace Renvetec.Api
                     result.ImdbId = idsGenericItem.ImdbId;
                     result.TheTvdbId = idsGenericItem.TheTvdbId;
                     result.TmdbId = idsGenericItem.TmdbId;
-                    result.ZMediaDbId = idsGenericItem.ZMediaDbId;
+                    result.ZMediaDbId = (int?)idsGenericItem.ZMediaDbId;
                     result.ErrorCode = ErrorCode.Success;
                 }
 

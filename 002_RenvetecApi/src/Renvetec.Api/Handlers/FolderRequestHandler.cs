@@ -72,7 +72,7 @@ namespace Renvetec.Api.Handlers
             {
                 var filesFolder = shares.Cast<Share>().Where(k => k.ShareType == ShareType.STYPE_DISKTREE && !k.NetName.EndsWith("$")).Select(k => k.NetName).ToArray();
                 error = shares.GetResultat();
-                return filesFolder.Select(folder => FolderInfo.Create(folder, computerName + separator + folder, FolderInfoType.SharedFolder)).ToArray();
+                return filesFolder.Select(folder => FolderInfo.Create(folder, computerName + separator + folder, FolderInfoType.Share)).ToArray();
             }
             return new FolderInfo[0];
         }
@@ -97,7 +97,7 @@ namespace Renvetec.Api.Handlers
 
                 var folderInfo = new FileInfo(directory);
 
-                folders.Add(FolderInfo.Create(folderInfo.Name, directory, FolderInfoType.Directory));
+                folders.Add(FolderInfo.Create(folderInfo.Name, directory, FolderInfoType.Folder));
             }
             return folders.ToArray();
         }
@@ -131,7 +131,7 @@ namespace Renvetec.Api.Handlers
 
                 var trimDevice = SplitAndTrim(device);
 
-                devices.Add(FolderInfo.Create(trimDevice, @"\\" + trimDevice, FolderInfoType.Machine));
+                devices.Add(FolderInfo.Create(trimDevice, @"\\" + trimDevice, FolderInfoType.Device));
             }
             return devices.ToArray();
         }
@@ -148,7 +148,7 @@ namespace Renvetec.Api.Handlers
                         continue;
                     devicesTrim.Add(SplitAndTrim(devices[i].ToString()));
                 }
-                return devicesTrim.Distinct().Select(k => FolderInfo.Create(k, k, FolderInfoType.Drive)).ToArray();
+                return devicesTrim.Distinct().Select(k => FolderInfo.Create(k, k, FolderInfoType.LocalDrives)).ToArray();
             }
             catch (Exception error)
             {

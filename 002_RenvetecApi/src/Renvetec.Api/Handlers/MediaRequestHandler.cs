@@ -71,19 +71,19 @@ namespace Renvetec.Api.Handlers
 
                 mediaResult.MediaInfo.Id = dbItem.Id;
                 mediaResult.MediaInfo.Title = dbItem.Title;
-                mediaResult.MediaInfo.AdditionalItem = dbItem.AdditionalItem;
+                mediaResult.MediaInfo.AdditionalItem = (Renvetec.Api.Common.AdditionalItemType)dbItem.AdditionalItem;
                 mediaResult.MediaInfo.Background = dbItem.BackgroundHash;
 
                 switch (dbItem.Type)
                 {
-                    case ItemType.Custom:
+                    case ItemType.Movie:
                         mediaResult.MediaInfo.Type = Common.MediaType.Movie;
                         break;
                     case ItemType.TVShowEpisode:
-                        mediaResult.MediaInfo.Type = Common.MediaType.TvShow;
+                        mediaResult.MediaInfo.Type = Common.MediaType.TVShowEpisode;
                         break;
                     case ItemType.Documentary:
-                        mediaResult.MediaInfo.Type = Common.MediaType.Clip;
+                        mediaResult.MediaInfo.Type = Common.MediaType.Custom;
                         break;
                     default:
                         break;

@@ -25,13 +25,13 @@ namespace Renvetec.Api.Handlers
                     Module[] modules;
                     switch (modulesRequest.ModuleRequestSubSet)
                     {
-                        case ModuleRequestSubSet.Activated:
+                        case ModuleRequestSubSet.EnabledModules:
                             modules = repository.ModuleRepository.GetModulesByDisabled(false);
                             break;
-                        case ModuleRequestSubSet.Disabled:
+                        case ModuleRequestSubSet.DisabledModules:
                             modules = repository.ModuleRepository.GetModulesByDisabled(true);
                             break;
-                        case ModuleRequestSubSet.ShowcaseAble:
+                        case ModuleRequestSubSet.ModuleMustBeAbleToBeInShowcase:
                             modules = repository.ModuleRepository.GetModulesShowcasable();
                             break;
                         default:
@@ -40,12 +40,12 @@ namespace Renvetec.Api.Handlers
                     foreach (Module module in modules)
                     {
                         if (!modulesRequest.IsExplorerAndMusicEnabled &&
-                            (module.Action == ModuleActionType.Explorer || module.Action == ModuleActionType.Music))
+                            (module.Action == Renvetec.Models.Common.ModuleActionType.Files || module.Action == Renvetec.Models.Common.ModuleActionType.Music))
                         {
                             continue;
                         }
                             
-                        if (!modulesRequest.IsTrinnovEnabled && module.Action == ModuleActionType.Trinnov)
+                        if (!modulesRequest.IsTrinnovEnabled && module.Action == Renvetec.Models.Common.ModuleActionType.Trinnov)
                         {
                             continue;
                         }
@@ -62,7 +62,7 @@ namespace Renvetec.Api.Handlers
                                 {
                                     Id = category.Id,
                                     Icon = category.IconHash,
-                                    Action = module.Action,
+                                    Action = (ModuleActionType)module.Action,
                                     Text = category.Name,
                                     IsDisabled = module.IsDisabled,
                                     IsLegacy = module.IsLegacy,
@@ -77,7 +77,7 @@ namespace Renvetec.Api.Handlers
                             {
                                 Id = button.Id,
                                 Icon = button.IconHash,
-                                Action = module.Action,
+                                Action = (ModuleActionType)module.Action,
                                 Text = string.IsNullOrEmpty(button.Text) ? button.Uid + "." + button.Vid : button.Text,
                                 IsDisabled = module.IsDisabled,
                                 IsLegacy = module.IsLegacy,
@@ -109,14 +109,14 @@ namespace Renvetec.Api.Handlers
                     Module module = repository.ModuleRepository.GetShowcaseModule();
                     if (module != null)
                     {
-                        Button button = repository.ModuleRepository.GetAssociatedButton(module);
+                        Renvetec.Models.Button button = repository.ModuleRepository.GetAssociatedButton(module);
                         if (button != null)
                         {
                             moduleShowcaseResult.ModuleShowcase = new ModuleButton
                                 {
                                     Id = button.Id,
                                     Icon = button.IconHash,
-                                    Action = ModuleActionType.Button,
+                                    Action = ModuleActionType.StartMenu,
                                     Text = string.IsNullOrEmpty(button.Text) ? button.Uid + "." + button.Vid : button.Text,
                                     IsDisabled = module.IsDisabled,
                                     IsLegacy = module.IsLegacy,
@@ -135,7 +135,7 @@ namespace Renvetec.Api.Handlers
                                     {
                                         Id = category.Id,
                                         Icon = category.IconHash,
-                                        Action = ModuleActionType.Category,
+                                        Action = ModuleActionType.StartCategory,
                                         Text = category.Name,
                                         IsDisabled = module.IsDisabled,
                                         IsLegacy = module.IsLegacy,

@@ -7,6 +7,7 @@ using Microsoft.Practices.ServiceLocation;
 
 using ServiceStack.Logging;
 
+using ServiceStack;
 using Renvetec.Api.Common;
 using Renvetec.Api.Common.Requests;
 using Renvetec.Api.Common.Results;
@@ -15,20 +16,14 @@ using Renvetec.BusinessLayer;
 using Renvetec.BusinessLayer.Api;
 using Renvetec.BusinessLayer.AnimatedBackgrounds;
 using Renvetec.BusinessLayer.Collections;
-using Renvetec.BusinessLayer.Commands;
-using Renvetec.BusinessLayer.Medias;
-using Renvetec.BusinessLayer.Softwares;
 using Renvetec.BusinessLayer.Soundtracks;
 using Renvetec.BusinessLayer.Tasks;
 using Renvetec.Common;
-using Renvetec.Common.Api;
 using Renvetec.Common.Const;
 using Renvetec.Common.Database;
-using Renvetec.Common.Medias;
 using Renvetec.DataAccessLayer.Repositories;
 using Renvetec.Framework;
 using Renvetec.Models;
-using Renvetec.Models.Common.CollectionsStats;
 using Renvetec.Plugin.TMDB;
 using Renvetec.Security;
 
@@ -348,6 +343,7 @@ namespace Renvetec.Api
                 }
             }
 
+#if RENVETEC_DUPLICATE_ENDPOINTS // the fuller copy of this endpoint is built (README)
         public async Task<CancelScasTaskResult> Any(CancelScasTaskRequest request)
             {
             CancelScasTaskResult result = new CancelScasTaskResult();
@@ -373,7 +369,9 @@ namespace Renvetec.Api
                 return result;
                 }
             }
+#endif
 
+#if RENVETEC_DUPLICATE_ENDPOINTS // the fuller copy of this endpoint is built (README)
         public async Task<ServerAttributionResult> Any(ServerAttributionRequest request)
             {
             var result = new ServerAttributionResult {ErrorCode = ErrorCode.Unknown};
@@ -390,7 +388,9 @@ namespace Renvetec.Api
 
             return await ServerAttributionHelper.ServerAttribution(request);
             }
+#endif
 
+#if RENVETEC_DUPLICATE_ENDPOINTS // the fuller copy of this endpoint is built (README)
         public async Task<TitleByItemIdResult> Any(TitleByItemIdRequest request)
             {
             TitleByItemIdResult result = new TitleByItemIdResult();
@@ -411,6 +411,7 @@ namespace Renvetec.Api
                 return result;
                 }
             }
+#endif
 
         #endregion
 
@@ -465,6 +466,7 @@ namespace Renvetec.Api
                 }
             }
 
+#if RENVETEC_DUPLICATE_ENDPOINTS // the fuller copy of this endpoint is built (README)
         public async Task<SetIsAnimatedBackgroundEnabledResult> Any(SetIsAnimatedBackgroundEnabledRequest setIsAnimatedBackgroundEnabledRequest)
             {
             SetIsAnimatedBackgroundEnabledResult result = new SetIsAnimatedBackgroundEnabledResult();
@@ -472,6 +474,7 @@ namespace Renvetec.Api
             result.ErrorCode = ErrorCode.Unknown;
             return result;
             }
+#endif
 
         #endregion
         }

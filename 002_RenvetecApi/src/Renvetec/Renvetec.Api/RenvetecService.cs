@@ -19,8 +19,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Renvetec.Api.Common.Requests;
-using Renvetec.Common.Extensions;
-using Renvetec.DataAccessLayer.Repositories.CommandModels;
 using Renvetec.BusinessLayer.Scrap;
 using Microsoft.Practices.ServiceLocation;
 using ModelItemType = Renvetec.Models.Common.ItemType;
@@ -192,6 +190,7 @@ namespace Renvetec.Api
         /// prise en compte d'un put pour une bdd
         /// </summary>
         /// <returns></returns>
+#if RENVETEC_DUPLICATE_ENDPOINTS // the fuller copy of this endpoint is built (README)
         public async Task<PutItemResult> Any(PutItemRequest putItemRequest)
         {
             var putItemResult = new PutItemResult { ErrorCode = ApiKeyHelper.CheckApiKey(putItemRequest.ApiKey, ApiKeys.Device, ApiKeys.Unity) };
@@ -223,6 +222,7 @@ namespace Renvetec.Api
                 return putItemResult;
             }
         }
+#endif
 
         /// <summary>
         /// Set la propriété AllowedForChildren d'un item
@@ -259,6 +259,7 @@ namespace Renvetec.Api
         /// </summary>
         /// <param name="setSeenStateRequest"></param>
         /// <returns></returns>
+#if RENVETEC_DUPLICATE_ENDPOINTS // the fuller copy of this endpoint is built (README)
         public async Task<SetSeenStateResult> Any(SetSeenStateRequest setSeenStateRequest)
         {
             var setSeenStateResult = new SetSeenStateResult { ErrorCode = ApiKeyHelper.CheckApiKey(setSeenStateRequest.ApiKey, ApiKeys.Remote, ApiKeys.Device, ApiKeys.Unity) };
@@ -285,6 +286,7 @@ namespace Renvetec.Api
                 return setSeenStateResult;
             }
         }
+#endif
 
         /// <summary>
         /// Post un Edit
@@ -306,10 +308,10 @@ namespace Renvetec.Api
                     var editTask = new EditTask(repository, editRequest.Media);
                     bool editIsActivatedForUser = false;
                     //Items de type video/movie/episode
-                    if (editRequest.Media.Type == MediaType.Movie || editRequest.Media.Type == MediaType.Video)
+                    if (editRequest.Media.Type == MediaType.Movie || editRequest.Media.Type == MediaType.Custom)
                         editIsActivatedForUser = editTask.EditVideoOrEpisode();
 
-                    else if (editRequest.Media.Type == MediaType.Episode)
+                    else if (editRequest.Media.Type == MediaType.TVShowEpisode)
                         editIsActivatedForUser = editTask.EditVideoOrEpisode();
 
                     //Si le edit a été fait sur un compte, envoi une notification
@@ -375,6 +377,7 @@ namespace Renvetec.Api
         /// </summary>
         /// <param name="searchPictureRequest"></param>
         /// <returns></returns>
+#if RENVETEC_DUPLICATE_ENDPOINTS // the fuller copy of this endpoint is built (README)
         public async Task<SearchPictureResult> Any(SearchPictureRequest searchPictureRequest)
         {
             var searchPictureResult = new SearchPictureResult();
@@ -411,6 +414,7 @@ namespace Renvetec.Api
                 return searchPictureResult;
             }
         }
+#endif
         
         /// <summary>
         /// Change la picture d'une picture
@@ -432,7 +436,7 @@ namespace Renvetec.Api
                     var userPaths = new UserPaths(changePictureRequest.AuthKey, changePictureRequest.Collection);
                     
                     string hash = "";
-                    if (changePictureRequest.PictureType == PictureType.Poster || changePictureRequest.PictureType == PictureType.Background)
+                    if (changePictureRequest.PictureType == PictureType.ItemPoster || changePictureRequest.PictureType == PictureType.ItemBackground)
                     {
                         if (changePictureRequest.Url != null)
                         {
@@ -587,7 +591,7 @@ namespace Renvetec.Api
                     listTagInformation.Add($"item id : {item?.Id} Title : {item?.Title} Type : {item?.Type}");
 
                     //Check si l'item est bien un episode
-                    if (item.Type != ModelItemType.Episode)
+                    if (item.Type != ModelItemType.TVShowEpisode)
                     {
                         nextEpisodeResult.ErrorCode = ErrorCode.IsNotAnEpisode;
                         return nextEpisodeResult;

@@ -39,7 +39,7 @@ namespace Renvetec.Api.Common.Results
 
         #endregion
 
-        public static FolderInfo Create(string name, string path, FolderInfoType folderInfoType, BrowseStorageMethod browseStorageMethod, string displayName = null)
+        public static FolderInfo Create(string name, string path, FolderInfoType folderInfoType, BrowseStorageMethod browseStorageMethod = BrowseStorageMethod.FromUnity, string displayName = null)
         {
             return new FolderInfo()
             {

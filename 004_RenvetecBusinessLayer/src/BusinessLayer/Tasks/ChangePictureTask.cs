@@ -18,6 +18,7 @@ using Renvetec.Common.Database;
 using Renvetec.DataAccessLayer.Repositories;
 using Renvetec.Models;
 using Renvetec.Models.Common;
+using LinkType = Renvetec.Models.Common.LinkType;
 using Renvetec.Plugin.TMDB;
 using Renvetec.ScraperIdsManagement;
 using ItemType = Renvetec.Models.Common.ItemType;
@@ -75,7 +76,7 @@ namespace Renvetec.BusinessLayer.Tasks
 
                     }
                     break;
-                case ItemType.Film:
+                case ItemType.Movie:
                     _scrapers = settingScrap.MoviePictureScraper;
                     var scraper = ScraperIdsController.Instance.GetScraperByItemId(repository, itemGuid);
                     var video = repository.VideoRepository.GetVideo(itemGuid);
@@ -124,16 +125,16 @@ namespace Renvetec.BusinessLayer.Tasks
 
                 foreach (var urlCollected in pictureUrls.UriCollected)
                 {
-                    if (urlCollected.PictureType == CorePictureType.Poster && ((_group.Type == ApiItemType.Season && urlCollected.Season == _group.Season) || (_group.Type != ApiItemType.Season && urlCollected.Season == 0) || _group.Type == ApiItemType.Episode))
+                    if (urlCollected.PictureType == CorePictureType.Poster && ((_group.Type == ApiItemType.TVShowSeason && urlCollected.Season == _group.Season) || (_group.Type != ApiItemType.TVShowSeason && urlCollected.Season == 0) || _group.Type == ApiItemType.TVShowEpisode))
                     {
-                        if (_group.Type == ApiItemType.Episode && urlCollected.Episode == null)
+                        if (_group.Type == ApiItemType.TVShowEpisode && urlCollected.Episode == null)
                             continue;
                         ApiScraperName scrapName;
                         if (Enum.TryParse(scraper.Name.ToString(), out scrapName))
                         {
                             var pictureResult = new PictureResult
                             {
-                                PictureType = urlCollected.PictureType,
+                                PictureType = (PictureType)urlCollected.PictureType,
                                 Season = urlCollected.Season,
                                 Uri = urlCollected.Uri,
                                 PreviewUri = urlCollected.PreviewUri,
@@ -160,14 +161,14 @@ namespace Renvetec.BusinessLayer.Tasks
 
                 foreach (var urlCollected in pictureUrls.UriCollected)
                 {
-                    if (urlCollected.PictureType == CorePictureType.Background)
+                    if (urlCollected.PictureType == CorePictureType.Backdrop)
                     {
                         ApiScraperName scrapName;
                         if (Enum.TryParse(scraper.Name.ToString(), out scrapName))
                         {
                             var pictureResult = new PictureResult
                             {
-                                PictureType = urlCollected.PictureType,
+                                PictureType = (PictureType)urlCollected.PictureType,
                                 Season = urlCollected.Season,
                                 Uri = urlCollected.Uri,
                                 PreviewUri = urlCollected.PreviewUri,
@@ -184,7 +185,7 @@ namespace Renvetec.BusinessLayer.Tasks
             return result;
         }
 
-        public static async Task<string> GetHash(Renvetec.DataAccessLayer.Repositories.IUserPaths userPaths, string url, bool forceDownload)
+        public static async Task<string> GetHash(Renvetec.DataAccessLayer.Repositories.IUserPaths userPaths, string url, bool forceDownload = false)
         {
             var down = new ActionDownloadPicture(userPaths);
 
@@ -212,10 +213,10 @@ namespace Renvetec.BusinessLayer.Tasks
         {
             switch (pictureType)
             {
-                case PictureType.Poster:
+                case PictureType.ItemPoster:
                     repository.ItemRepository.GetItem(itemId).PosterHash = hash;
                     break;
-                case PictureType.Background:
+                case PictureType.ItemBackground:
                     repository.ItemRepository.GetItem(itemId).BackgroundHash = hash;
                     break;
             }
@@ -231,7 +232,7 @@ namespace Renvetec.BusinessLayer.Tasks
                 string videoType;
                 switch (item.Type)
                 {
-                    case ItemType.Film:
+                    case ItemType.Movie:
                         videoType = "Films";
                         break;
                     case ItemType.TVShow:
@@ -285,10 +286,10 @@ namespace Renvetec.BusinessLayer.Tasks
             if (scraperName == ScraperName.Unknown)
                 return null;
 
-            if (scraperName == ScraperName.Tmdb && item.Type == ItemType.Film) // conversion id tmdb -> tt
+            if (scraperName == ScraperName.Tmdb && item.Type == ItemType.Movie) // conversion id tmdb -> tt
             {
                 var client = new RenvetecClient();
-                var response = await client.GetScraperId(idvalue, ScraperIdType.Tmdb, ScraperIdType.Imdb);
+                var response = await client.GetScraperId(idvalue, ScraperIdType.TMDB, ScraperIdType.IMDB);
                 if (response != null && response.ErrorCode == ErrorCode.Success)
                     idvalue = response.ScraperIdValueResult;
             }
@@ -306,7 +307,7 @@ namespace Renvetec.BusinessLayer.Tasks
             using (var dbx = new Dropbox.Api.DropboxClient("YOUR_DROPBOX_ACCESS_TOKEN"))
             {
                 string dbPath;
-                if (type == PictureType.Poster)
+                if (type == PictureType.ItemPoster)
                     dbPath = string.Format("/PersonalPictures/{0}/Poster/{1}", videoType, fileName);
                 else
                     dbPath = string.Format("/PersonalPictures/{0}/Background/{1}", videoType, fileName);

@@ -5,6 +5,7 @@ namespace Renvetec.BusinessLayer.Tasks
         None,
         Succeed,
         Failed,
+        NotAvailable,
 	    BadVersionServer
     }
 }

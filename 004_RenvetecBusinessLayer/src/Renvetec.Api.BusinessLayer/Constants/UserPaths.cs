@@ -11,7 +11,6 @@ namespace Renvetec.BusinessLayer
 
     using Microsoft.Practices.ServiceLocation;
 
-    using Renvetec.BusinessLayer.Technology.Repositories;
     using Renvetec.Common;
     using Renvetec.DataAccessLayer.Repositories;
     using ServiceStack.Logging;
@@ -29,7 +28,7 @@ namespace Renvetec.BusinessLayer
 
         #region ctor
 
-        public UserPaths(Guid userId, string collection)
+        public UserPaths(Guid userId, string collection = null)
         {
             this.UserId = userId;
             this._collection = string.IsNullOrWhiteSpace(collection) ? UserPaths.DefautCollectionName : collection;

@@ -49,7 +49,7 @@ namespace Renvetec.BusinessLayer.Scrap
             get { return SeasonEpisodeNumbers != null && SeasonEpisodeNumbers.Any(); }
         }
 
-        public MediaToScrap(string id, string title, string year, string saisonNumberAndEpisodeNumber, string databasePath, string contextualPath, ItemType itemType, string hash, long size, TitleCleaner titleCleaner, TechnicalInfo technicalInfo)
+        public MediaToScrap(string id, string title, string year, string saisonNumberAndEpisodeNumber, string databasePath, string contextualPath, ItemType itemType, string hash = null, long size = 0, TitleCleaner titleCleaner = null, TechnicalInfo technicalInfo = null)
         {
             Id = id;
             Title = title;

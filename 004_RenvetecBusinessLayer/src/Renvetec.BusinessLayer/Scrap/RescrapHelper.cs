@@ -15,6 +15,8 @@ using Renvetec.DataAccessLayer.Repositories;
 using Renvetec.Framework;
 using Renvetec.Models;
 using Renvetec.Models.Common;
+using FolderType = Renvetec.Models.Common.FolderType;
+using LinkType = Renvetec.Models.Common.LinkType;
 
 namespace Renvetec.BusinessLayer.Scrap
 {
@@ -178,11 +180,11 @@ namespace Renvetec.BusinessLayer.Scrap
             if (currentFolder == null) return;
             switch (currentFolder.Type)
             {
-                case FolderType.Movies:
-                    repository.MediaScasErrorRepository.AddMediaScasError(databasePath, Models.Common.ItemType.Movie, hash);
+                case FolderType.Movie:
+                    repository.MediaScasErrorRepository.AddMediaScasError(databasePath, Renvetec.Models.Common.ItemType.Movie, hash);
                     break;
-                case FolderType.TvShows:
-                    repository.MediaScasErrorRepository.AddMediaScasError(databasePath, Models.Common.ItemType.TVShowEpisode, hash);
+                case FolderType.TVShow:
+                    repository.MediaScasErrorRepository.AddMediaScasError(databasePath, Renvetec.Models.Common.ItemType.TVShowEpisode, hash);
                     break;
             }
         }
@@ -274,7 +276,7 @@ namespace Renvetec.BusinessLayer.Scrap
                                 taskitem.Info = episodeVideo.Path;
                                 TechnicalInfo technical = GetTechnicalInfoFromVideo(episodeVideo);
                                 var scanAnalyseResult = await scas.ManualScrap(episodeVideo.Path,
-                                        episodeVideo.Hash, Api.Common.ItemType.Episode, seching, 100, technical,
+                                        episodeVideo.Hash, Renvetec.Api.Common.ItemType.TVShowEpisode, seching, 100, technical,
                                         mediaScrappedHistory);
                                 if (scanAnalyseResult == null)
                                 {
@@ -365,7 +367,7 @@ namespace Renvetec.BusinessLayer.Scrap
                             Creation = DateTime.UtcNow.Ticks,
                             Id = Guid.NewGuid(),
                             Title = rescrapToEmptyRequest.Title,
-                            Type = Api.Common.ItemType.Other
+                            Type = Renvetec.Api.Common.ItemType.Unknown
                         };
                         putItemRequest.PutVideo = new PutVideo
                         {

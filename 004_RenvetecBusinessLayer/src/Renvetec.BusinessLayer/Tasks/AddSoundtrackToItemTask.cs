@@ -1,4 +1,5 @@
 using System;
+using Renvetec.Api.Common.UdpMessage;
 using System.Threading.Tasks;
 using Renvetec.Api.Common;
 using Renvetec.Api.Common.Requests;
@@ -6,7 +7,6 @@ using Renvetec.BusinessLayer.Api;
 using Renvetec.BusinessLayer.Soundtracks;
 using Renvetec.DataAccessLayer.Repositories;
 using Renvetec.Models;
-using Renvetec.Models.Common.Interfaces;
 using Renvetec.ScraperIdsManagement;
 
 namespace Renvetec.BusinessLayer.Tasks
@@ -44,7 +44,7 @@ namespace Renvetec.BusinessLayer.Tasks
 
             AddSoundtrackToItemAndChild(addSoundtrackToItemRequest, repository, itemIdToAssociate, soundtrackId);
 
-            if (RenvetecController.ServerRuntimeType != UdpMessage.ServerRuntimeType.Unknown)
+            if (RenvetecController.ServerRuntimeType != ServerRuntimeType.Unknown)
             {
                 Task.Run(() =>
                 {
@@ -62,9 +62,9 @@ namespace Renvetec.BusinessLayer.Tasks
 
             switch (addSoundtrackToItemRequest.ButtonType)
             {
-                case ButtonType.TvShow:
-                case ButtonType.Season:
-                case ButtonType.Episode:
+                case ButtonType.TVShow:
+                case ButtonType.TVShowSeason:
+                case ButtonType.TVShowEpisode:
                     // add soundtrack to childrens
                     repository.ItemRepository.AddSoundtrackToItemChild(itemIdToAssociate, soundtrackId);
                     break;
@@ -80,10 +80,10 @@ namespace Renvetec.BusinessLayer.Tasks
             Guid itemIdToAssociate;
             switch (addSoundtrackToItemRequest.ButtonType)
             {
-                case ButtonType.Season:
+                case ButtonType.TVShowSeason:
                     itemIdToAssociate = repository.ItemRepository.GetTvShowIdFromSeasonId(addSoundtrackToItemRequest.ButtonGuid);
                     break;
-                case ButtonType.Episode:
+                case ButtonType.TVShowEpisode:
                     itemIdToAssociate = repository.ItemRepository.GetTvShowIdFromEpisodeId(addSoundtrackToItemRequest.ButtonGuid);
                     break;
                 default:

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Text;
 using Renvetec.Api.Common;
 using Renvetec.Api.Common.Requests;
-using Renvetec.Api.Common.Responses;
-using Renvetec.Common.Providers;
 using Renvetec.DataAccessLayer.Repositories;
 
 namespace Renvetec.BusinessLayer.Tasks
@@ -55,8 +53,8 @@ namespace Renvetec.BusinessLayer.Tasks
             var entityItem = _repository.ItemRepository.GetItem(_mediaInfo.Id);
             var entityVideo = _repository.VideoRepository.GetVideo(_mediaInfo.Id);
 
-            entityItem.SeenState = _mediaInfo.SeenState;
-            entityItem.AdditionalItem = _mediaInfo.AdditionalItem;
+            entityItem.SeenState = (Renvetec.Models.Common.SeenState)_mediaInfo.SeenState;
+            entityItem.AdditionalItem = (Renvetec.Models.Common.AdditionalItemType)_mediaInfo.AdditionalItem;
             _repository.ItemRepository.SetItemTitle(entityItem, _mediaInfo.Title);
 
             entityVideo.Rating100 = _mediaInfo.Rating100;
@@ -170,7 +168,7 @@ namespace Renvetec.BusinessLayer.Tasks
                 }
             }
 
-            if (_mediaInfo.Type == MediaType.Episode)
+            if (_mediaInfo.Type == MediaType.TVShowEpisode)
             {
                 _repository.ItemRepository.GetIdTvShow(_mediaInfo.Id);
             }

@@ -32,10 +32,10 @@ namespace Renvetec.BusinessLayer.Tasks
                 case Renvetec.Api.Common.ItemType.Movie:
                     type = Renvetec.Models.Common.ItemType.Movie;
                     break;
-                case Renvetec.Api.Common.ItemType.VideoFile:
-                    type = Renvetec.Models.Common.ItemType.VideoFile;
+                case Renvetec.Api.Common.ItemType.Custom:
+                    type = Renvetec.Models.Common.ItemType.Custom;
                     break;
-				case Renvetec.Api.Common.ItemType.Episode:
+				case Renvetec.Api.Common.ItemType.TVShowEpisode:
 					type = Renvetec.Models.Common.ItemType.TVShowEpisode;
 					break;
                 default:
@@ -93,7 +93,7 @@ namespace Renvetec.BusinessLayer.Tasks
                     // Les éléments obtenus contiennent à minima la même balise de lancement, donc ok.
                     idsToUpdate = new List<Guid>() { idsToUpdate.First() };
                     break;
-                case Renvetec.Models.Common.ItemType.VideoFile:
+                case Renvetec.Models.Common.ItemType.Custom:
                     // Les éléments obtenus contiennent à minima la même balise de lancement, donc ok.
                     idsToUpdate = new List<Guid>() { idsToUpdate.First() };
                     break;

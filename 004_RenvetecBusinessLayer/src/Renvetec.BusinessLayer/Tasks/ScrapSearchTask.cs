@@ -8,11 +8,11 @@ using Renvetec.BusinessLayer.Mutualisation;
 using Renvetec.BusinessLayer.Scrap;
 using Renvetec.Common;
 using Renvetec.Common.Database;
-using Renvetec.Common.Providers;
 using Renvetec.Common.Scrap;
 using Renvetec.Common.Scrap.Scraper;
 using Renvetec.DataAccessLayer.Repositories;
 using Renvetec.Models.Common;
+using ItemType = Renvetec.Api.Common.ItemType;
 
 
 namespace Renvetec.BusinessLayer.Tasks
@@ -32,7 +32,7 @@ namespace Renvetec.BusinessLayer.Tasks
         private bool _isRescrap;
         private SettingScrap _settingScrap;
 
-        public ScrapSearchTask(UserPaths userPaths, ItemType itemType, string id, string title, bool isRescrap)
+        public ScrapSearchTask(UserPaths userPaths, ItemType itemType, string id, string title, bool isRescrap = false)
         {
             this._userPaths = userPaths;
             this._itemType = itemType;
@@ -54,7 +54,7 @@ namespace Renvetec.BusinessLayer.Tasks
                     case ItemType.Movie:
                     case ItemType.TVShow:
                     case ItemType.TVShowEpisode:
-                    case ItemType.VideoFile:
+                    case ItemType.Custom:
                         break;
                     case ItemType.MediaFile:
                     case ItemType.Photo:
@@ -78,7 +78,7 @@ namespace Renvetec.BusinessLayer.Tasks
                     switch (_itemType)
                     {
                         case ItemType.Movie:
-                        case ItemType.VideoFile:
+                        case ItemType.Custom:
                             IMovieScraper scraperId1 = _settingScrap.MovieScraper;
                             dataFound = await ReAnalyseMovie(mediaScrappedHistory, scraperId1);
                             break;

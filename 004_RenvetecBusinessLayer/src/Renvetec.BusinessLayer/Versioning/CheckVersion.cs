@@ -1,4 +1,5 @@
 using System;
+using Renvetec.Api.Common.UdpMessage;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -30,14 +31,14 @@ namespace Renvetec.BusinessLayer.Versioning
 
                 switch (RenvetecController.ServerRuntimeType)
                 {
-                    case UdpMessage.ServerRuntimeType.Windows:
-                    case UdpMessage.ServerRuntimeType.V4:
+                    case ServerRuntimeType.MicrosoftWindows:
+                    case ServerRuntimeType.V4:
                         availableVersion = client.GetAvailableVersion("Windows");
                         break;
-                    case UdpMessage.ServerRuntimeType.Mac:
+                    case ServerRuntimeType.MacOs:
                         availableVersion = client.GetAvailableVersion("OSX");
                         break;
-                    case UdpMessage.ServerRuntimeType.Docker:
+                    case ServerRuntimeType.Docker:
                         availableVersion = client.GetAvailableVersion("Docker");
                         break;
                     default:
@@ -58,14 +59,14 @@ namespace Renvetec.BusinessLayer.Versioning
 
                 switch (RenvetecController.ServerRuntimeType)
                 {
-                    case UdpMessage.ServerRuntimeType.Windows:
-                    case UdpMessage.ServerRuntimeType.V4:
+                    case ServerRuntimeType.MicrosoftWindows:
+                    case ServerRuntimeType.V4:
                         Uri = $"https://downloads.example/download/server-win-v{lastVersionString}.exe";
                         break;
-                    case UdpMessage.ServerRuntimeType.Mac:
+                    case ServerRuntimeType.MacOs:
                         Uri = $"https://downloads.example/download/server-osx-v{lastVersionString}.dmg";
                         break;
-                    case UdpMessage.ServerRuntimeType.Docker:
+                    case ServerRuntimeType.Docker:
                         Uri = $"https://downloads.example/download/Docker/server-docker-v{lastVersionString}.tar.gz";
                         break;
                 }

@@ -7,7 +7,6 @@ using Renvetec.Api.Common.Requests;
 using Renvetec.Api.Common.Results;
 using Renvetec.BusinessLayer.Soundtracks;
 using Renvetec.BusinessLayer.Tasks;
-using Renvetec.DataAccessLayer.Managers;
 using Renvetec.DataAccessLayer.Repositories;
 using Renvetec.Models;
 using Renvetec.Models.Common;
@@ -62,12 +61,12 @@ namespace Renvetec.BusinessLayer.Saga
 			if (collection != null)
 			{
 				//Create saga attribute
-				var newScraper = new Models.Scraper()
+				var newScraper = new Renvetec.Models.Scraper()
 				{
 					Id = Guid.NewGuid(),
 					ItemId = result.Id,
 					ScraperId = collection.Id,
-					ScraperName = ScraperName.TheTvDb.ToString()
+					ScraperName = ScraperName.TheTvdb.ToString()
 				};
 
 				repository.VideoRepository.CreateScraper(newScraper);
@@ -98,7 +97,7 @@ namespace Renvetec.BusinessLayer.Saga
 		/// <summary>
 		/// Add the soundtrack allocated to the saga to the item.
 		/// </summary>
-		private void AddSoundtrackToSaga(Repository repository, Item item, Models.Scraper scraperInfo)
+		private void AddSoundtrackToSaga(Repository repository, Item item, Renvetec.Models.Scraper scraperInfo)
 		{
 			var apiItemType = ScraperIdsController.Instance.GetApiCommonItemTypeFromModelItemType(item.Type);
 			var itemIds = ScraperIdsController.Instance.GetScraperIds(scraperInfo.ScraperId, apiItemType,
@@ -214,12 +213,12 @@ namespace Renvetec.BusinessLayer.Saga
 					}
 					else
 					{
-						var newScraper = new Models.Scraper()
+						var newScraper = new Renvetec.Models.Scraper()
 						{
 							Id = Guid.NewGuid(),
 							ItemId = setGroupSagaRequest.GroupId,
 							ScraperId = collection.Id,
-							ScraperName = ScraperName.TheTvDb.ToString()
+							ScraperName = ScraperName.TheTvdb.ToString()
 						};
 						repository.VideoRepository.CreateScraper(newScraper);
 					}

@@ -1,4 +1,5 @@
 using System.Linq;
+using Renvetec.DataAccessLayer.Filters;
 using Renvetec.Models;
 using Renvetec.Models.Common;
 
@@ -6,6 +7,14 @@ namespace Renvetec.DataAccessLayer.Repositories
 {
 	public partial class MenuRepository
 	{
+		/// <summary>
+		/// Items of the source that pass the filter, as ItemEx
+		/// </summary>
+		public IQueryable<ItemEx> Queryable(Filter<Item> filter, IQueryable<Item> source)
+		{
+			return Queryable(new[] { filter }, source, Renvetec.Api.Common.QueryableCallType.Classic);
+		}
+
 		/// <summary>
 		/// Items as ItemEx, where an episode is titled with the name of its TV show
 		/// and shown with its background (the still of the episode) as poster

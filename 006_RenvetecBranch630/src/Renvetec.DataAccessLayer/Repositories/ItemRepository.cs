@@ -115,7 +115,7 @@ namespace Renvetec.DataAccessLayer.Repositories
             return idList.ToArray();
         }
 
-        public Item[] GetActivatedGroupChilds(Guid id, LinkType childWanted)
+        public Item[] GetActivatedGroupChilds(Guid id, LinkType childWanted = LinkType.GroupToItem)
         {
             return (from link in this.Entities.Links
                 join c in this.Entities.Items on link.ChildId equals c.Id

@@ -24,7 +24,8 @@ namespace Renvetec.Models.Common
         Documentary,
         MovieEpisode,
         Game,
-        Music
+        Music,
+        Person
     }
 
     public enum LinkType
@@ -90,6 +91,6 @@ namespace Renvetec.Models.Common
     public enum AdditionalItemType
     {
         UnhandledValue = -1,
-        Default = 0
+        Default = -2
     }
 }

@@ -2,6 +2,9 @@ namespace Renvetec.Api.Common
 {
     public enum AdditionalItemType
     {
+        // Stored edition not analysed yet, and plain edition (as the collections store them)
+        UnhandledValue = -1,
+        Default = -2,
         None = 0,
 
         Bonus = 1,

@@ -9,6 +9,13 @@ namespace Renvetec.Api.Common
         CustomGroup = 5,
         Custom = 6,
         Playlist = 8,
-        Unknown = 9
+        Unknown = 9,
+        // Kinds of other Renvetec products that the shared code names; no item of this server has them
+        Photo = 10,
+        MediaFile,
+        File,
+        Folder,
+        VideoYouTube,
+        Music
     }
 }

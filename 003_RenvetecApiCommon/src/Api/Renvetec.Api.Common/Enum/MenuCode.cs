@@ -19,5 +19,6 @@ namespace Renvetec.Api.Common
         YourStreamer,
         MireVideo,
         Trinnov,
+        RestoreBackAndShowButtons,
     }
 }

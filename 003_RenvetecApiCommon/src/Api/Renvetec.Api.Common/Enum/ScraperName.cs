@@ -7,6 +7,7 @@ namespace Renvetec.Api.Common
         Imdb,
         TheTvdb,
         ZMediaDb,
-        ZPictureDb
+        ZPictureDb,
+        Renvetec
     }
 }

@@ -35,3 +35,14 @@ namespace Renvetec.Api.Common.NAS
         public StatisticsObject Statistics { get; set; }
     }
 }
+
+namespace Renvetec.Api.Common.NAS
+{
+    /// <summary>
+    /// The content of the autorip information file: the rips in progress
+    /// </summary>
+    public class RipsInProgressContainer
+    {
+        public System.Collections.Generic.List<RipsInProgress> Rips { get; set; }
+    }
+}

@@ -3,7 +3,6 @@ using System.Globalization;
 using System.Linq;
 using Renvetec.BusinessLayer.Pictures;
 using Renvetec.Common.Core;
-using Renvetec.Common.Picture;
 using Renvetec.DataAccessLayer.Repositories;
 
 namespace Renvetec.BusinessLayer.Scrap.Pictures
@@ -38,7 +37,7 @@ namespace Renvetec.BusinessLayer.Scrap.Pictures
             list = list.Except(localeEqualToUserLangOrderbyRating).ToArray();
 
 
-            if (pictureType == PictureType.Fanart )
+            if (pictureType == PictureType.Backdrop )
             {
                 var localeFrenchOrderbyCoufidenceThenByRating = list.Where(k => k.CulturesName.Any(c => string.IsNullOrEmpty(c))).OrderBy(k => k.ScraperPriority).ThenBy(k => k.Rating).ToArray();
 

@@ -5,10 +5,8 @@ using System.Linq;
 using Renvetec.BusinessLayer.Pictures;
 using Renvetec.Common.Core;
 using ServiceStack.Logging;
-using Renvetec.Common.Picture;
 using Renvetec.DataAccessLayer.Repositories;
 using Renvetec.Framework;
-using Renvetec.Plugin.Movie;
 using Microsoft.Practices.ServiceLocation;
 using Renvetec.Api.Common.UdpMessage;
 
@@ -35,7 +33,7 @@ namespace Renvetec.BusinessLayer.Scrap.Pictures
         /// <returns>Best picture selected.</returns>
         public override IPictureResult SelectBest(IPictureResult[] pictures, CultureInfo culture, PictureType pictureType)
         {
-            pictures = pictures.Where(k => k.PictureType == PictureType.Fanart).ToArray();
+            pictures = pictures.Where(k => k.PictureType == PictureType.Backdrop).ToArray();
             return base.SelectBest(pictures, culture, pictureType);
         }
 

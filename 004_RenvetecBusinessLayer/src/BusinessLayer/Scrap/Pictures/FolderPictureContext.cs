@@ -7,10 +7,8 @@ using ServiceStack.Logging;
 using Renvetec.Api.Common.UdpMessage;
 using Renvetec.BusinessLayer.Pictures;
 using Renvetec.Common.Core;
-using Renvetec.Common.Picture;
 using Renvetec.DataAccessLayer.Repositories;
 using Renvetec.Framework;
-using Renvetec.Plugin.Movie;
 
 namespace Renvetec.BusinessLayer.Scrap.Pictures
 {

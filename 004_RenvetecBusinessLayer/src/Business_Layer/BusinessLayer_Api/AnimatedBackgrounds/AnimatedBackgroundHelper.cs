@@ -8,7 +8,6 @@ namespace Renvetec.BusinessLayer.AnimatedBackgrounds
     using Renvetec.Api.Common.Results;
     using Renvetec.BusinessLayer.Api;
     using Renvetec.DataAccessLayer.Repositories;
-    using Renvetec.MediaApi.Models;
     using Renvetec.Models;
     using Renvetec.ScraperIdsManagement;
 

@@ -35,7 +35,7 @@ namespace Renvetec.BusinessLayer.Pictures
 			switch (type)
 			{
 				case Movie:
-				case Video:
+				case Custom:
 					await Precalcule(backgroundHash,
 					new Size() { Width = 1280, Height = 720 },
 					new Size() { Width = 1920, Height = 1080 },
@@ -43,7 +43,7 @@ namespace Renvetec.BusinessLayer.Pictures
 					);
 					break;
 
-				case Serie:
+				case TVShow:
 					await Precalcule(backgroundHash,
 					new Size() { Width = 1280, Height = 720 },
 					new Size() { Width = 1920, Height = 1080 },
@@ -63,7 +63,7 @@ namespace Renvetec.BusinessLayer.Pictures
 			switch (type)
 			{
 				case Movie:
-				case Video:
+				case Custom:
 					if (theme == "Default")
 					{
 						await Precalcule(posterHash, new Size() { Width = 255, Height = 410 }, new Size() { Width = 460, Height = 685 });
@@ -73,7 +73,7 @@ namespace Renvetec.BusinessLayer.Pictures
 						await Precalcule(posterHash, new Size() { Width = 205, Height = 307 }, new Size() { Width = 480, Height = 720 });
 					}
 					break;
-				case Serie:
+				case TVShow:
 					if (theme == "Default")
 					{
 						await Precalcule(posterHash, new Size() { Width = 255, Height = 410 });
@@ -83,7 +83,7 @@ namespace Renvetec.BusinessLayer.Pictures
 						await Precalcule(posterHash, new Size() { Width = 205, Height = 307 });
 					}
 					break;
-				case Season:
+				case TVShowSeason:
 					if (theme == "Default")
 					{
 						await Precalcule(posterHash, new Size() { Width = 255, Height = 410 });
@@ -93,7 +93,7 @@ namespace Renvetec.BusinessLayer.Pictures
 						await Precalcule(posterHash, new Size() { Width = 205, Height = 307 });
 					}
 					break;
-				case Episode:
+				case TVShowEpisode:
 					if (theme == "Default")
 					{
 						await Precalcule(posterHash, new Size() { Width = 280, Height = 184 }, new Size() { Width = 470, Height = 270 });

@@ -9,6 +9,7 @@ namespace Renvetec.BusinessLayer.Api
         Admin = 1,
         Server = 2,
         User = 4,
-        Anonymous = 8
+        Anonymous = 8,
+        Private = 16
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using Renvetec.Common;
-using Renvetec.DataAccessLayer.Context;
 
 namespace Renvetec.BusinessLayer.Stats
 {

@@ -7,6 +7,9 @@ namespace Renvetec.BusinessLayer.Versioning
         UACRequired,
         IsAlreadyUpToDate,
         Failed,
+        UserCancel,
+        CantGetFileFromAllLocation,
+        UpDownLoaded,
         None
     }
 }

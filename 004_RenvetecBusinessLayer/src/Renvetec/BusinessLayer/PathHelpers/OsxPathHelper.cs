@@ -11,6 +11,7 @@ using Renvetec.Api.Common;
 using Renvetec.DataAccessLayer.Repositories;
 using Renvetec.Framework;
 using Renvetec.Models;
+using Folder = Renvetec.Models.Folder;
 using Directory = System.IO.Directory;
 
 namespace Renvetec.BusinessLayer.PathHelpers

@@ -5,6 +5,7 @@ using Renvetec.Api.Common;
 using Renvetec.DataAccessLayer.Repositories;
 using Renvetec.Framework;
 using Renvetec.Models;
+using Folder = Renvetec.Models.Folder;
 using System.Net;
 
 namespace Renvetec.BusinessLayer.PathHelpers

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Api = Renvetec.Api.Common;
 using Api1 = Renvetec.Api.Common.Requests;
 using Microsoft.Practices.ServiceLocation;
 using ServiceStack.Logging;
@@ -15,11 +14,12 @@ using Renvetec.Common.Core;
 using Renvetec.Framework;
 using Renvetec.DataAccessLayer.Repositories;
 using Renvetec.Common.Scrap.Scraper;
-using Renvetec.Api.Common.Extension;
 using ScraperName = Renvetec.Models.Common.ScraperName;
 
 namespace Renvetec.BusinessLayer.Fill
 {    
+    using Api = Renvetec.Api.Common;
+
     public class FillMovieHelper
     {
         private readonly UserPaths _userPath;
@@ -45,7 +45,7 @@ namespace Renvetec.BusinessLayer.Fill
             if (!string.IsNullOrEmpty(nfo.Id))
             {
                 Api.ScraperName apiNameEnum;
-                if (Enum.TryParse(ScraperName.RenvetecDb.ToString(), out apiNameEnum))                
+                if (Enum.TryParse(ScraperName.Renvetec.ToString(), out apiNameEnum))                
                     newScraper = new Api.PutScraper
                     {
                         Id = Guid.NewGuid(),

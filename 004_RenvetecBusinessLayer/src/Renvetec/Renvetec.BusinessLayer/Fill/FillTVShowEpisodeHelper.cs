@@ -22,7 +22,7 @@ namespace Renvetec.BusinessLayer.Fill
             _userPath = userPath;
         }
 
-        internal PutItem FillItemSaison(Guid uniqueId, long creation, Api.Common.ItemType type, long modification, string title)
+        internal PutItem FillItemSaison(Guid uniqueId, long creation, ItemType type, long modification, string title)
         {
             return new PutItem
                    {
@@ -44,12 +44,12 @@ namespace Renvetec.BusinessLayer.Fill
                                 {
                                     Id = uniqueId,
                                     Creation = creation,
-                                    Type = Api.Common.ItemType.TvShowEpisode,
+                                    Type = Renvetec.Api.Common.ItemType.TVShowEpisode,
                                     Modification = modification,
                                     SeenState = SeenState.Unseen,
                                 };
 
-            Api.Common.ScraperName apiNameEnum;
+            Renvetec.Api.Common.ScraperName apiNameEnum;
             if (!string.IsNullOrEmpty(tvEpisodeInfo.Id) && Enum.TryParse(tvshowScraperName.ToString(), out apiNameEnum)) // scraper id is required to create backdrop id in dapi (internet proxy)
             {
                 newScraper = new PutScraper
@@ -65,7 +65,7 @@ namespace Renvetec.BusinessLayer.Fill
             try
             {
                 if (mediaScrappedHistory.MediaToScrap.ContextualPath != null 
-                    && RenvetecController.ServerRuntimeType != Api.Common.UdpMessage.ServerRuntimeType.None)
+                    && RenvetecController.ServerRuntimeType != Renvetec.Api.Common.UdpMessage.ServerRuntimeType.None)
                 {
                     var dir = Path.GetDirectoryName(mediaScrappedHistory.MediaToScrap.ContextualPath);
                     if (File.Exists(Path.Combine(dir, "backdrop.jpg")))
@@ -85,7 +85,7 @@ namespace Renvetec.BusinessLayer.Fill
             try
             {
                 if (mediaScrappedHistory.MediaToScrap.ContextualPath != null
-                    && RenvetecController.ServerRuntimeType != Api.Common.UdpMessage.ServerRuntimeType.None)
+                    && RenvetecController.ServerRuntimeType != Renvetec.Api.Common.UdpMessage.ServerRuntimeType.None)
                 {
                     var dir = Path.GetDirectoryName(mediaScrappedHistory.MediaToScrap.ContextualPath);
                     if (File.Exists(Path.Combine(dir, "folder.jpg")))

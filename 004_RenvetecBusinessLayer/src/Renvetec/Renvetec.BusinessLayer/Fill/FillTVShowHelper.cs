@@ -1,8 +1,9 @@
 using System;
-using Api = Renvetec.Api.Common;
 
 namespace Renvetec.BusinessLayer.Fill
 {
+    using Api = Renvetec.Api.Common;
+
     public class FillTVShowHelper
     {
         internal Api.PutItem FillItemTvShow(Guid uniqueId, long creation, Api.ItemType type, long modification)

@@ -16,7 +16,7 @@ namespace Renvetec.BusinessLayer.Migration
 
         protected override async void DoWork()
         {
-            CreateTable<Models.Folder>();
+            CreateTable<Renvetec.Models.Folder>();
             Repository.SaveChanges();
 
             foreach (var folder in Repository.Entities.Folders)

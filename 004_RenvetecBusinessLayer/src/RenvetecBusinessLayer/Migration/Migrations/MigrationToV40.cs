@@ -21,7 +21,7 @@ namespace Renvetec.BusinessLayer.Migration
         {
             Repository.SettingsRepository.SetDictValue<String>(DatabaseParameters.MainMenuVariation, MainMenuVariation.Legacy.ToString());
 
-            CreateTable<Models.Module>();
+            CreateTable<Renvetec.Models.Module>();
             Repository.SaveChanges();
         }
     }

@@ -13,6 +13,10 @@ using System.Collections.Generic;
 using Renvetec.Models.Common;
 using System.Transactions;
 using Menu = Renvetec.Api.Common.Menu;
+using Settings = Renvetec.DataAccessLayer.DataAccessObjects.Settings;
+using Button = Renvetec.Api.Common.Button;
+using SeenState = Renvetec.Api.Common.SeenState;
+using AdditionalItemType = Renvetec.Api.Common.AdditionalItemType;
 
 namespace Renvetec.BusinessLayer.Scrap
 {
@@ -63,7 +67,7 @@ namespace Renvetec.BusinessLayer.Scrap
                         menuResult.ErrorCode = InitMenuFromItem(menu, menuRequest.ById, menuRequest.Start, menuRequest.Take, repository, settings, isAllowedForChildren);
                         break;
                     
-                    case MenuType.Cat: 
+                    case MenuType.Category: 
                         menuResult.ErrorCode = InitMenuFromCategory(menu, menuRequest.ById, menuRequest.Start, menuRequest.Take, repository, settings);
                         break;
                     
@@ -124,7 +128,7 @@ namespace Renvetec.BusinessLayer.Scrap
                 new ParentalFilter() 
             };
             var itemsquery = repository.MenuRepository.Queryable<Renvetec.Models.Item>(filters, 
-                repository.Entities.Items, QueryableCallType.Short);
+                repository.Entities.Items, QueryableCallType.Classic);
             
             int count; 
             itemsquery = itemsquery.GetSubElements(start, take, out count);

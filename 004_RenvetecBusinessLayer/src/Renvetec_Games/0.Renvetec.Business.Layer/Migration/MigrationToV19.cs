@@ -14,10 +14,10 @@ namespace Renvetec.BusinessLayer.Migration
             // Fix saga disabled
 
             // get all enabled games
-            var contentGames = Repository.Entities.Items.Where(ep => ep.Type == Models.Common.ItemType.Game && ep.IsDisabled == false);
+            var contentGames = Repository.Entities.Items.Where(ep => ep.Type == Renvetec.Models.Common.ItemType.Game && ep.IsDisabled == false);
 
             // get all sagas linked to the game
-            var sagas = new System.Collections.Generic.Dictionary<Guid, Models.Item>();
+            var sagas = new System.Collections.Generic.Dictionary<Guid, Renvetec.Models.Item>();
             foreach (var game in contentGames)
             {
                 // get saga link
@@ -31,7 +31,7 @@ namespace Renvetec.BusinessLayer.Migration
             }
 
             // get all sagas parents of each
-            var sagasParents = new System.Collections.Generic.Dictionary<Guid, Models.Item>();
+            var sagasParents = new System.Collections.Generic.Dictionary<Guid, Renvetec.Models.Item>();
             foreach (var saga in sagas.Values)
             {
                 saga.IsDisabled = false;

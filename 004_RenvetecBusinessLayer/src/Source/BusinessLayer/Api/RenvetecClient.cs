@@ -32,7 +32,7 @@ namespace Renvetec.BusinessLayer.Api
 
             Version versionFromWebsite;
             var wbf = ServiceLocator.Current.GetInstance<IWebRequestHelper>();
-            string versionString = wbf.GetStringUtf8(@"http://cloud-storage.example/download/cloud-version.txt", null, null, 30000, null, null);
+            string versionString = wbf.GetStringUtf8(Configuration.ConfigurationManager.Configuration.CloudVersionUrl, null, null, 30000, null, null);
             if (Version.TryParse(versionString, out versionFromWebsite))
             {
                 Version currentServerVersion = ServerVersion.GetVersion();

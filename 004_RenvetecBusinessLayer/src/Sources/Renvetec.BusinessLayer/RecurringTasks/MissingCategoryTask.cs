@@ -9,6 +9,7 @@ using Renvetec.DataAccessLayer.Repositories;
 using Renvetec.Framework;
 using Renvetec.Models;
 using Renvetec.Models.Common;
+using ScraperName = Renvetec.Models.Common.ScraperName;
 using Renvetec.ScraperIdsManagement;
 
 namespace Renvetec.BusinessLayer.RecurringTasks

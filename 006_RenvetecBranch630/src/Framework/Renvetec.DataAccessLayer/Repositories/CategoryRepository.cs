@@ -104,6 +104,31 @@ namespace Renvetec.DataAccessLayer.Repositories
         }
 
         /// <summary>
+        /// Number of the enabled movies of the 3D category.
+        /// </summary>
+        public int GetNbActiveMoviesIn3dCategory()
+        {
+            return GetNbActiveMoviesInCategory("Category._3D");
+        }
+
+        /// <summary>
+        /// Number of the enabled movies of the 4K category.
+        /// </summary>
+        public int GetNbActiveMoviesIn4kCategory()
+        {
+            return GetNbActiveMoviesInCategory("Category._4K");
+        }
+
+        private int GetNbActiveMoviesInCategory(string categoryName)
+        {
+            return (from category in this.Entities.Categories
+                    join itemCategory in this.Entities.ItemsCategories on category.Id equals itemCategory.CategoryId
+                    join item in this.Entities.Items on itemCategory.ItemId equals item.Id
+                    where category.Name == categoryName && item.Type == ItemType.Movie && !item.IsDisabled
+                    select item.Id).Distinct().Count();
+        }
+
+        /// <summary>
         /// Gets the video categories.
         /// </summary>
         /// <returns>

@@ -14,11 +14,10 @@ using Renvetec.Common.Core;
 using Renvetec.Common.Scrap;
 using Renvetec.Common.Scrap.Scraper;
 using Renvetec.Framework;
-using Renvetec.MediaApi.Models;
 using Renvetec.Models.Common;
 using Renvetec.ScraperIdsManagement;
-using Renvetec.ServerParameters;
 using ItemType = Renvetec.Api.Common.ItemType;
+using ScraperName = Renvetec.Models.Common.ScraperName;
 
 namespace Renvetec.Plugin.IMDB
 {
@@ -27,7 +26,7 @@ namespace Renvetec.Plugin.IMDB
         public int CacheDurationDays { get; set; } = 7;
 
         private readonly INfoFactory _nfoFactory;
-        public const ScraperName ConstName = ScraperName.IMDB;
+        public const ScraperName ConstName = ScraperName.Imdb;
 
         public ImdbScraper()
         {
@@ -223,7 +222,7 @@ namespace Renvetec.Plugin.IMDB
         {
             var result = new List<SearchResultEntity>();
 
-            IdsGenericItem scraperId = ScraperIdsController.Instance.GetScraperIds(id, ItemType.Movie, ScraperName.themoviedb);
+            IdsGenericItem scraperId = ScraperIdsController.Instance.GetScraperIds(id, ItemType.Movie, ScraperName.Tmdb);
             if (scraperId == null)
                 return result.ToArray();
 

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Renvetec.Plugin.TheTVDB.Models.Login;
 
 namespace Renvetec.Plugin.TheTVDB.Models.Actors
 {

@@ -82,7 +82,7 @@ namespace Renvetec.Plugin.TheTVDB
             {
                 Id = Id.ToString(),
                 Title = SeriesName,
-                ItemType = Api.Common.ItemType.TV_SHOW,
+                ItemType = Api.Common.ItemType.TVShow,
                 Poster = Poster,
                 Year = FirstAired?.Length >= 4 ? FirstAired?.Substring(0,4) : ""
             };

@@ -47,7 +47,7 @@ namespace Renvetec.Plugin.TheTVDB
             var result = new SearchResultEntity
             {
                 Id = Id.ToString(),
-                ItemType = Api.Common.ItemType.TV_SHOW,
+                ItemType = Api.Common.ItemType.TVShow,
                 Poster = Poster,
                 Title = SeriesName,
                 Year = FirstAired?.Length >= 4? FirstAired?.Substring(0,4) : ""

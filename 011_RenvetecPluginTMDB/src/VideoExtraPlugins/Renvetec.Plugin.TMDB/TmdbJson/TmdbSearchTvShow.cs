@@ -2,6 +2,8 @@ using Newtonsoft.Json;
 using Renvetec.Api.Common;
 using Renvetec.Common.Scrap;
 using Renvetec.Models.Common;
+using ItemType = Renvetec.Api.Common.ItemType;
+using ScraperName = Renvetec.Models.Common.ScraperName;
 
 namespace Renvetec.Plugin.TMDB.TmdbJson
 {
@@ -25,10 +27,10 @@ namespace Renvetec.Plugin.TMDB.TmdbJson
             SearchResultEntity searchResultEntity = new SearchResultEntity();
             searchResultEntity.Id = Id.ToString();
             searchResultEntity.ItemType = ItemType.TVShow;
-            searchResultEntity.Poster = !string.IsNullOrWhiteSpace(PosterPath) ? "http://image.tmdb.org/t/p/w300"+PosterPath : null;
+            searchResultEntity.Poster = TmdbSettings.ImageUri(TmdbSettings.PosterSearchSize, PosterPath);
             searchResultEntity.Title = Name;
             searchResultEntity.Year = FirstAirDate?.Length >= 4 ?  FirstAirDate?.Substring(0, 4) : "";
-            searchResultEntity.ScraperName = ScraperName.TMDB;
+            searchResultEntity.ScraperName = ScraperName.Tmdb;
             return searchResultEntity;
         }
     }

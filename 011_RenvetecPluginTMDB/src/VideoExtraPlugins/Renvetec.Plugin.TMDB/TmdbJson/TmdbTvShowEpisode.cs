@@ -47,9 +47,9 @@ namespace Renvetec.Plugin.TMDB.TmdbJson
             episode.Aired = AirDate;
             if (Crew != null)
             {
-                episode.Directors.AddRange(Crew.Select(c => c.Name).ToList());
+                episode.Directors.AddRange(Crew.Where(c => c != null && c.Job == "Director" && !string.IsNullOrEmpty(c.Name)).Select(c => c.Name).ToList());
             }
-            episode.Picture = string.Format("{0}/w400{1}", "http://image.tmdb.org/t/p/", StillPath);
+            episode.Picture = TmdbSettings.ImageUri(TmdbSettings.StillSize, StillPath);
             episode.Plot = Overview;
             episode.Rating10 = VoteAverage;
 
@@ -58,7 +58,10 @@ namespace Renvetec.Plugin.TMDB.TmdbJson
                 {
                     if (actor != null && !string.IsNullOrEmpty(actor.Name))
                     {
-                        episode.AddActor(nfoFactory.CreateActor(actor.Name));
+                        var guest = nfoFactory.CreateActor(actor.Name);
+                        guest.Role = actor.Character;
+                        guest.Thumb = TmdbSettings.ImageUri(TmdbSettings.ProfileSize, actor.ProfilePath);
+                        episode.AddActor(guest);
                     }
                 }
             }

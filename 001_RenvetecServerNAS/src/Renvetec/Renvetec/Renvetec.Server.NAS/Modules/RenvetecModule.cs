@@ -16,12 +16,10 @@ using Renvetec.Common.Cache;
 using Renvetec.Common.Cloud;
 using ISqlCacheRepository = Renvetec.Models.Configuration.ISqlCacheRepository;
 using LocalSqlCacheRepository = Renvetec.Models.Configuration.LocalSqlCacheRepository;
-using Renvetec.Models.Core;
 using Renvetec.Common.Core;
 using Renvetec.BusinessLayer.Models.Nfo;
 using ServiceStack;
 using Renvetec.Api;
-using Renvetec.BusinessLayer.Core;
 
 namespace Renvetec.Server.NAS.Modules
 {

@@ -1,5 +1,7 @@
 using Renvetec.Api.Common;
 using Renvetec.Models.Common;
+using ItemType = Renvetec.Api.Common.ItemType;
+using ScraperName = Renvetec.Models.Common.ScraperName;
 
 namespace Renvetec.BusinessLayer.Mutualisation
 {

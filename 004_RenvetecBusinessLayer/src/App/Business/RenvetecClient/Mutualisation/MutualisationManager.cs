@@ -13,6 +13,8 @@ using Renvetec.Common;
 using Renvetec.DataAccessLayer.Repositories;
 using Renvetec.Framework;
 using Renvetec.Models.Common;
+using ItemType = Renvetec.Api.Common.ItemType;
+using ScraperName = Renvetec.Models.Common.ScraperName;
 
 namespace Renvetec.BusinessLayer.Mutualisation
 {
@@ -129,7 +131,7 @@ namespace Renvetec.BusinessLayer.Mutualisation
         private async Task MutualiseEpisodeNumber(MediaScrappedHistory mediaScrappedHistory)
         {
             if (!mediaScrappedHistory.IsScanAuto &&
-                mediaScrappedHistory.MediaToScrap.ItemType == ItemType.TVShowSeason &&
+                mediaScrappedHistory.MediaToScrap.ItemType == ItemType.TVShowEpisode &&
                 mediaScrappedHistory.MediaToScrap.HasAnySeasonEpisodeNumber)
             {
                 var result =
@@ -149,8 +151,8 @@ namespace Renvetec.BusinessLayer.Mutualisation
             if (Culture.TwoLetterISOLanguageName != "en")
                 return;
 
-            if (mediaScrappedHistory.MediaToScrap.ItemType != ItemType.Custom &&
-                mediaScrappedHistory.MediaToScrap.ItemType != ItemType.TVShowSeason)
+            if (mediaScrappedHistory.MediaToScrap.ItemType != ItemType.Movie &&
+                mediaScrappedHistory.MediaToScrap.ItemType != ItemType.TVShowEpisode)
                 return;
 
             foreach (var information in mediaScrappedHistory.InformationToMutualize)
@@ -219,14 +221,14 @@ namespace Renvetec.BusinessLayer.Mutualisation
                 var mediaType = Renvetec.Api.Common.MediaType.Movie;
                 switch (information.Type)
                 {
-                    case ItemType.Custom:
+                    case ItemType.Movie:
                         mediaType = Renvetec.Api.Common.MediaType.Movie;
                         break;
-                    case ItemType.MovieCollection:
-                        mediaType = Renvetec.Api.Common.MediaType.Undetermined;
+                    case ItemType.Custom:
+                        mediaType = Renvetec.Api.Common.MediaType.Custom;
                         break;
-                    case ItemType.TVShowSeason:
-                        mediaType = Renvetec.Api.Common.MediaType.TvShow;
+                    case ItemType.TVShowEpisode:
+                        mediaType = Renvetec.Api.Common.MediaType.TVShowEpisode;
                         break;
                     default:
                         continue;
@@ -254,13 +256,13 @@ namespace Renvetec.BusinessLayer.Mutualisation
                 switch (result.Type)
                 {
                     case Renvetec.Api.Common.MediaType.Movie:
+                        mediascrappedHistory.MediaToScrap.ItemType = ItemType.Movie;
+                        break;
+                    case Renvetec.Api.Common.MediaType.TVShowEpisode:
+                        mediascrappedHistory.MediaToScrap.ItemType = ItemType.TVShowEpisode;
+                        break;
+                    case Renvetec.Api.Common.MediaType.Custom:
                         mediascrappedHistory.MediaToScrap.ItemType = ItemType.Custom;
-                        break;
-                    case Renvetec.Api.Common.MediaType.TvShow:
-                        mediascrappedHistory.MediaToScrap.ItemType = ItemType.TVShowSeason;
-                        break;
-                    case Renvetec.Api.Common.MediaType.Undetermined:
-                        mediascrappedHistory.MediaToScrap.ItemType = ItemType.MovieCollection;
                         break;
                 }
 

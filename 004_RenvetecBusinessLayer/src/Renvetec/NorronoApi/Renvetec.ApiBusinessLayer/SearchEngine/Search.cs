@@ -6,6 +6,7 @@ using Renvetec.DataAccessLayer.Repositories;
 using Renvetec.Framework;
 using Renvetec.Models;
 using Renvetec.Models.Common;
+using ItemType = Renvetec.Models.Common.ItemType;
 
 namespace Renvetec.BusinessLayer.SearchEngine
 {
@@ -39,7 +40,7 @@ namespace Renvetec.BusinessLayer.SearchEngine
                     databaseResults = GroupByWordAndRoleType(RoleType.Director, searchWords);
                     break;
 
-                case SearchType.Musics:
+                case SearchType.Albums:
                     _resultDb = repository.ItemRepository.SearchAlbum(_wordSearch);
                     databaseResults = ForReturn();
                     break;
@@ -59,7 +60,7 @@ namespace Renvetec.BusinessLayer.SearchEngine
                     databaseResults = ForReturn();
                     break;
 
-                case SearchType.Playlist:
+                case SearchType.Playlists:
                     _resultDb = repository.ItemRepository.SearchPlaylist(_wordSearch);
                     databaseResults = ForReturn();
                     break;
@@ -162,7 +163,7 @@ namespace Renvetec.BusinessLayer.SearchEngine
                     searchObjects.Add(searchObj);
             }
 
-            var listIdForEpisode = searchItems.Select(s => s.Value).Where(s => s.ButtonType == ButtonType.Episode).ToList();
+            var listIdForEpisode = searchItems.Select(s => s.Value).Where(s => s.ButtonType == ButtonType.TVShowEpisode).ToList();
             var titleOfTvShows = repository.ItemRepository.GetTitleTvShowsfromEpisodes(listIdForEpisode.Select(s => s.Id));
 
             foreach (var searchItem in listIdForEpisode)

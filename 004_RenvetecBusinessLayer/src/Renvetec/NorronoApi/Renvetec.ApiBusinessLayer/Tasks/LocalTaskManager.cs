@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ServiceStack;
 using Renvetec.Api.Common;
-using Renvetec.BusinessLayer.Pipe;
 
 namespace Renvetec.BusinessLayer.Tasks
 {

@@ -1,6 +1,5 @@
 using Microsoft.Practices.ServiceLocation;
 using System;
-using Renvetec.BusinessLayer.Pipe;
 
 namespace Renvetec.BusinessLayer.Tasks
 {

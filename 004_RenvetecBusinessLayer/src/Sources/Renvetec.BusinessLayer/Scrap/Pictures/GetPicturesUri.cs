@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Practices.ServiceLocation;
 using Renvetec.Common.Core;
-using Renvetec.Common.Core.Client;
 using Renvetec.Common.Scrap.Scraper.Pictures;
 using Renvetec.Models.Common;
 using IPictureResult = Renvetec.Common.Core.IPictureResult;

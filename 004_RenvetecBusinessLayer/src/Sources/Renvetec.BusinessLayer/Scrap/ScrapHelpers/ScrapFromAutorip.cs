@@ -34,7 +34,7 @@ namespace Renvetec.BusinessLayer.Scrap.ScrapHelpers
                 if (string.IsNullOrWhiteSpace(autoripInfo.Id))
                     return null;
 
-                var scraperIds = ScraperIdsController.Instance.GetScraperIds(autoripInfo.Id, itemType, Renvetec.Models.Common.ScraperName.TMDB);
+                var scraperIds = ScraperIdsController.Instance.GetScraperIds(autoripInfo.Id, itemType, Renvetec.Models.Common.ScraperName.Tmdb);
                 return scraperIds?.ZMediaDbId?.ToString();
             }
             catch (Exception e)

@@ -1,0 +1,13 @@
+using System;
+
+namespace Renvetec.Api.Common.Requests
+{
+    public class ConsiderManualChoiceRequest : IRequest
+    {
+        public Guid ApiKey { get; set; }
+        public Guid AuthKey { get; set; }
+        public string IdScraper { get; set; }
+        public string Hash { get; set; }
+        public ItemType ItemType { get; set; }
+    }
+}

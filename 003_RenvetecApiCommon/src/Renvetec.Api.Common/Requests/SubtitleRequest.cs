@@ -1,0 +1,13 @@
+using System;
+
+namespace Renvetec.Api.Common.Requests
+{
+    public class SubtitleRequest : IRequest
+    {
+        public Guid ApiKey { get; set; }
+        public Guid AuthKey { get; set; }
+        public string Collection { get; set; }
+        public Guid ItemId { get; set; }
+        public ItemType ItemType { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Globalization;
+
+namespace Renvetec.Framework
+{
+    public static class FloatHelper
+    {
+        public static bool TryParse(string text, out float result)
+        {
+            result = 0;
+            if (string.IsNullOrEmpty(text))
+            {
+                return false;
+            }
+            return float.TryParse(text.Replace(',', '.'), NumberStyles.Float, CultureInfo.GetCultureInfo("en-US"), out result);
+        }
+    }
+}
