@@ -385,7 +385,7 @@ namespace Renvetec.Api
 
 		CheckDatabaseResult TestCredential(CheckDatabaseRequest checkDatabaseRquest, CheckDatabaseResult result, UserPaths userPaths, Repository db)
 		{
-			var cloudKey = db.SettingsRepository.GetDictValue(DatabaseParameters.CloudSubscriberKey);
+			var cloudKey = db.SettingsRepository.GetDictValue(DatabaseParameters.UserId);
 
 			if (checkDatabaseRquest.AuthKey != Guid.Parse(cloudKey))
 			{

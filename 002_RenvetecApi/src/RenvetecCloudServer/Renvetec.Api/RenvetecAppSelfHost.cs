@@ -50,7 +50,7 @@ namespace Renvetec.Api
             base.Dispose();
         }
 
-        public void OnEndRequest()
+        public override void OnEndRequest(IRequest request = null)
         {
             var guid = (Guid?)ServiceStack.RequestContext.Instance.Items["StatEntry"];
 
@@ -60,7 +60,7 @@ namespace Renvetec.Api
                 statHelper.Update(guid.Value);
             }
 
-            base.OnEndRequest();
+            base.OnEndRequest(request);
         }
 
 

@@ -67,7 +67,9 @@ namespace Renvetec.DataAccessLayer.Repositories
 		#region filters
 		public void SetFilters(Guid menuId, string value)
 		{
-			var menu = Entities.Menus.Where(a => a.Id == menuId).Select(a => a.Filters).FirstOrDefault();
+			var menu = Entities.Menus.Where(a => a.Id == menuId).FirstOrDefault();
+			if (menu != null)
+				menu.Filters = value;
 		}
 
 		public string GetFilters(Guid menuId)
