@@ -5,14 +5,17 @@ using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading;
 using Renvetec.BusinessLayer;
+using Renvetec.StandIns;
 using ServiceStack;
 using Xunit;
 
 namespace Renvetec.Tests
 {
     /// <summary>
-    /// The server started as Program.Main starts it, with its data folder in a temporary folder and its port
-    /// (in Configuration.xml) free on this machine. One server for all the tests of the collection.
+    /// The server started as Program.Main starts it, with its data folder in a temporary folder, its port
+    /// (in Configuration.xml) free on this machine, and the hosts of the outside servers pointing at the stand-ins
+    /// of stubs/ on loopback (the cloud, and TMDB with the catalogue Data/tmdb-catalogue.json).
+    /// One server for all the tests of the collection.
     /// </summary>
     public class ServerFixture : IDisposable
     {
@@ -21,6 +24,8 @@ namespace Renvetec.Tests
         public string DataFolder { get; }
         public string BaseUrl { get; }
         public HttpClient Http { get; } = new HttpClient { Timeout = TimeSpan.FromSeconds(120) };
+        public CloudStandIn Cloud { get; } = new CloudStandIn();
+        public TmdbStandIn Tmdb { get; }
 
         public ServerFixture()
         {
@@ -29,9 +34,18 @@ namespace Renvetec.Tests
             DataFolder = Path.Combine(root, "Renvetec");
             Directory.CreateDirectory(DataFolder);
 
+            var cloud = Cloud.Start(0);
+            Tmdb = new TmdbStandIn(Path.Combine(AppContext.BaseDirectory, "Data", "tmdb-catalogue.json"));
+            var tmdb = Tmdb.Start(0);
+            var cloudHost = new Uri(cloud).Authority;
+
             var port = FreePort();
             File.WriteAllText(Path.Combine(DataFolder, "Configuration.xml"),
-                "<?xml version=\"1.0\"?><Configuration><Port>" + port + "</Port></Configuration>");
+                "<?xml version=\"1.0\"?><Configuration><Port>" + port + "</Port>" +
+                "<CloudServerHostFormat>" + cloudHost + "</CloudServerHostFormat><OldCloudServerHostFormat>" + cloudHost + "</OldCloudServerHostFormat>" +
+                "<CloudVersionUrl>" + cloud + "download/cloud-version.txt</CloudVersionUrl><SharingApiUrl>" + cloud + "api/1.1/json/app/</SharingApiUrl>" +
+                "<PictureCdnUrl>" + cloud + "pictures/</PictureCdnUrl><DownloadsUrl>" + cloud + "download/</DownloadsUrl>" +
+                "<TmdbApiUrl>" + tmdb + "</TmdbApiUrl><TmdbImageUrl>" + Tmdb.ImageBaseUrl + "</TmdbImageUrl><ImdbUrl>" + cloud + "imdb/</ImdbUrl></Configuration>");
             BaseUrl = "http://127.0.0.1:" + port + "/";
 
             var main = typeof(LocalRenvetecController).Assembly.EntryPoint;
@@ -80,6 +94,8 @@ namespace Renvetec.Tests
         public void Dispose()
         {
             RenvetecController.Instance?.StopService();
+            Tmdb.Dispose();
+            Cloud.Dispose();
         }
     }
 

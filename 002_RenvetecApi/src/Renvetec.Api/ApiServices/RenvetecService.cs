@@ -224,7 +224,7 @@ namespace Renvetec.Api
 
                             backupTask.CurrentValue = 20 + (int)memory;
                             // ajout de l'appui sur le cdn
-                            var dataArray = webRequestHelper.GetData("http://cdn.media-library.example/pictures/" + hash);
+                            var dataArray = webRequestHelper.GetData(BusinessLayer.Configuration.ConfigurationManager.Configuration.PictureCdnUrl + hash);
                             if (dataArray == null)
                             {
                                 continue;

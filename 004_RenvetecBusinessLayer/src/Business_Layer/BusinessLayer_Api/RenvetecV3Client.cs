@@ -11,7 +11,7 @@ namespace Renvetec.BusinessLayer.Api
     public static class RenvetecV3Client
     {
         #region Url
-        private const string SecurityCloudUrlJson = "http://media-cloud.example/api/1.1/json/YOUR_APP_ID/";
+        private static string SecurityCloudUrlJson => Configuration.ConfigurationManager.Configuration.SharingApiUrl;
         #endregion
 
         public static async Task<ShareWithResult> ShareWith(Guid authKey, string email, string collection)

@@ -1,5 +1,6 @@
 using System;
 using Renvetec.Api.Common.UdpMessage;
+using Renvetec.BusinessLayer.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -61,13 +62,13 @@ namespace Renvetec.BusinessLayer.Versioning
                 {
                     case ServerRuntimeType.MicrosoftWindows:
                     case ServerRuntimeType.V4:
-                        Uri = $"https://downloads.example/download/server-win-v{lastVersionString}.exe";
+                        Uri = $"{ConfigurationManager.Configuration.DownloadsUrl}server-win-v{lastVersionString}.exe";
                         break;
                     case ServerRuntimeType.MacOs:
-                        Uri = $"https://downloads.example/download/server-osx-v{lastVersionString}.dmg";
+                        Uri = $"{ConfigurationManager.Configuration.DownloadsUrl}server-osx-v{lastVersionString}.dmg";
                         break;
                     case ServerRuntimeType.Docker:
-                        Uri = $"https://downloads.example/download/Docker/server-docker-v{lastVersionString}.tar.gz";
+                        Uri = $"{ConfigurationManager.Configuration.DownloadsUrl}Docker/server-docker-v{lastVersionString}.tar.gz";
                         break;
                 }
                 

@@ -18,6 +18,7 @@ using Renvetec.Models.Common;
 using Renvetec.ScraperIdsManagement;
 using ItemType = Renvetec.Api.Common.ItemType;
 using ScraperName = Renvetec.Models.Common.ScraperName;
+using ConfigurationManager = Renvetec.BusinessLayer.Configuration.ConfigurationManager;
 
 namespace Renvetec.Plugin.IMDB
 {
@@ -40,7 +41,7 @@ namespace Renvetec.Plugin.IMDB
 
         private async Task<String> GetImdbMovieDetail(string id, string language)
         {
-            var url = "https://www.imdb.com/title/" + id + "/";
+            var url = ConfigurationManager.Configuration.ImdbUrl + "title/" + id + "/";
             var reader = ServiceLocator.Current.GetInstance<IWebRequestHelper>();
             var cache = ServiceLocator.Current.GetInstance<IWebCache>();
             var responseNode = await cache.Get(url, TimeSpan.FromDays(CacheDurationDays), k => reader.GetDataAsync(url, null, null, 30000, null, new Dictionary<HttpRequestHeader, string>
@@ -55,7 +56,7 @@ namespace Renvetec.Plugin.IMDB
 
         public async Task<SearchResultEntity[]> SearchMovieByTitleAsync(string title, string year, string language, bool includeAdult)
         {
-            var url = $"https://www.imdb.com/find?q={(!string.IsNullOrEmpty(year) ? HttpUtility.UrlEncode(title + " (" + year + ")") : HttpUtility.UrlEncode(title))}&s=tt&ttype=ft&ref_=fn_ft";
+            var url = $"{ConfigurationManager.Configuration.ImdbUrl}find?q={(!string.IsNullOrEmpty(year) ? HttpUtility.UrlEncode(title + " (" + year + ")") : HttpUtility.UrlEncode(title))}&s=tt&ttype=ft&ref_=fn_ft";
             var reader = ServiceLocator.Current.GetInstance<IWebRequestHelper>();
             var cache = ServiceLocator.Current.GetInstance<IWebCache>();
             var responseNode = await cache.Get(url, TimeSpan.FromDays(CacheDurationDays), k => reader.GetDataAsync(url, null, null, 30000, null, null));
