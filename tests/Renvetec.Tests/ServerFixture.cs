@@ -21,6 +21,7 @@ namespace Renvetec.Tests
     {
         public const string Unity = "00000000-0000-0000-0000-000000000003";
 
+        private readonly string _root;
         public string DataFolder { get; }
         public string BaseUrl { get; }
         public HttpClient Http { get; } = new HttpClient { Timeout = TimeSpan.FromSeconds(120) };
@@ -29,7 +30,7 @@ namespace Renvetec.Tests
 
         public ServerFixture()
         {
-            var root = Path.Combine(Path.GetTempPath(), "renvetec-tests-" + Guid.NewGuid().ToString("N"));
+            var root = _root = Path.Combine(Path.GetTempPath(), "renvetec-tests-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", root);
             DataFolder = Path.Combine(root, "Renvetec");
             Directory.CreateDirectory(DataFolder);
@@ -96,6 +97,7 @@ namespace Renvetec.Tests
             RenvetecController.Instance?.StopService();
             Tmdb.Dispose();
             Cloud.Dispose();
+            if (Environment.GetEnvironmentVariable("RENVETEC_KEEP_TEST_DATA") == null) try { Directory.Delete(_root, true); } catch (IOException) { }
         }
     }
 

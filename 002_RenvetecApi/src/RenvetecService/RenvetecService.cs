@@ -479,7 +479,7 @@ namespace Renvetec.Api
 
                     if (initDatabaseRequest.Language != null)
                     {
-                        repository.SettingsRepository.SetDictValue(DatabaseParameters.LanguageAccount, initDatabaseRequest.Language);
+                        repository.SettingsRepository.SetDictValue(DatabaseParameters.Language, initDatabaseRequest.Language);
                     }
 
                     repository.SettingsRepository.SetDictValue(DatabaseParameters.Licence, licenceManager.Licence);

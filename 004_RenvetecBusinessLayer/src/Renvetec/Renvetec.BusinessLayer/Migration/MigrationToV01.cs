@@ -46,7 +46,7 @@ namespace Renvetec.BusinessLayer.Migration
             if (cultureSaved == null)
                 cultureSaved = new CultureInfo("en-US");
         
-            Repository.SettingsRepository.SetDictValue(DatabaseParameters.RENVETEC_LANGUAGE, cultureSaved.Name);
+            Repository.SettingsRepository.SetDictValue(DatabaseParameters.Language, cultureSaved.Name);
             Repository.SettingsRepository.SetDictValue(DatabaseParameters.RENVETEC_SKIN, "Default");
 
             Repository.SettingsRepository.SetDictValue(DatabaseParameters.THETVDB_POSTERS_SCRAPER, LegacyScraperName.TheTvDb.ToString());
