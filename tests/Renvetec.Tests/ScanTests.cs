@@ -57,16 +57,6 @@ namespace Renvetec.Tests
                 Thread.Sleep(250);
         }
 
-        private PutItemResult PutMovie(Guid id, string title, string path, string hash)
-        {
-            return _server.Post<PutItemResult>("PutItem", new PutItemRequest
-            {
-                ApiKey = Guid.Parse(ServerFixture.Unity), AuthKey = _authKey, Collection = "Default",
-                PutItem = new PutItem { Id = id, Title = title, Type = ItemType.Movie, Creation = DateTime.UtcNow.Ticks, Modification = DateTime.UtcNow.Ticks, SeenState = SeenState.Unseen },
-                PutVideo = new PutVideo { Id = id, Path = path, Hash = hash, TechnicalInfo = new TechnicalInfo() }
-            });
-        }
-
         [Fact]
         public void AMovieFileThatTheCloudDoesNotKnowLandsInTheScanErrors()
         {
@@ -87,7 +77,7 @@ namespace Renvetec.Tests
         public void AMovieWrittenByPutItemIsListedAndAKnownFileIsRelocated()
         {
             var id = Guid.NewGuid();
-            Assert.Equal(ErrorCode.Success, PutMovie(id, "Amélie", ShareFolder + @"\old\Amelie.mkv", "fedcba9876543210").ErrorCode);
+            Assert.Equal(ErrorCode.Success, _server.PutMovie(_authKey, id, "Amélie", ShareFolder + @"\old\Amelie.mkv", "fedcba9876543210").ErrorCode);
             Assert.Equal(ShareFolder + @"\old\Amelie.mkv", Assert.Single(_server.Get<MediaListResult>("MediaList", _query).Medias).Path);
 
             // The same file (same hash) found at another path is relocated, not added again

@@ -4,6 +4,9 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading;
+using Renvetec.Api.Common;
+using Renvetec.Api.Common.Requests;
+using Renvetec.Api.Common.Results;
 using Renvetec.BusinessLayer;
 using Renvetec.StandIns;
 using ServiceStack;
@@ -90,6 +93,17 @@ namespace Renvetec.Tests
             var content = new StringContent(request.ToJson(), System.Text.Encoding.UTF8, "application/json");
             var json = Http.PostAsync(BaseUrl + "api/1.2/" + name, content).Result.Content.ReadAsStringAsync().Result;
             return json.FromJson<T>();
+        }
+
+        /// <summary>A movie with its video, written as a client writes it</summary>
+        public PutItemResult PutMovie(Guid authKey, Guid id, string title, string path, string hash)
+        {
+            return Post<PutItemResult>("PutItem", new PutItemRequest
+            {
+                ApiKey = Guid.Parse(Unity), AuthKey = authKey, Collection = "Default",
+                PutItem = new PutItem { Id = id, Title = title, Type = ItemType.Movie, Creation = DateTime.UtcNow.Ticks, Modification = DateTime.UtcNow.Ticks, SeenState = SeenState.Unseen },
+                PutVideo = new PutVideo { Id = id, Path = path, Hash = hash, TechnicalInfo = new TechnicalInfo() }
+            });
         }
 
         public void Dispose()

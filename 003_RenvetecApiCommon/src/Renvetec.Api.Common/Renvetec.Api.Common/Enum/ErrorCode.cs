@@ -53,7 +53,6 @@ namespace Renvetec.Api.Common
         PaypalError,
         WrongParameter,
         NotEnoughVirtualCurrency,
-        Success,
         Error,
         Unknown,
         Exception,
@@ -61,7 +60,6 @@ namespace Renvetec.Api.Common
         SystemError,
         ServerError,
         FatalError,
-        Undefined,
         BadRequest,
         NotImplemented,
         FunctionNotSupported,
@@ -84,6 +82,9 @@ namespace Renvetec.Api.Common
         NotAvailableOnEmulatedServerRuntimeType,
         UpgradeCantGetFileFromAllLocation,
         UpgradeUpDownLoaded,
-        UpgradeUserCancel
+        UpgradeUserCancel,
+        // The other spellings of None (no error) in the callers
+        Success = None,
+        Undefined = None
     }
 }

@@ -439,6 +439,7 @@ namespace Renvetec.DataAccessLayer.Repositories
                     childToGet = LinkType.TVShowToEpisode;
                     break;
                 case ItemType.Movie:
+                case ItemType.CustomGroup:
                     childToGet = LinkType.GroupToItem;
                     break;
                 default:

@@ -1,0 +1,119 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Collections.Generic;
+using ImageMagick;
+using Renvetec.Api.Common;
+using Renvetec.Api.Common.Requests;
+using Renvetec.Api.Common.Results;
+using Xunit;
+
+namespace Renvetec.Tests
+{
+    /// <summary>
+    /// The endpoints of a collection's library (jobs 6 to 12), over HTTP, on movies written by PutItem
+    /// </summary>
+    [Collection("Server")]
+    public class LibraryTests
+    {
+        private readonly ServerFixture _server;
+        private readonly Guid _authKey = Guid.NewGuid();
+        private readonly Guid _apiKey = Guid.Parse(ServerFixture.Unity);
+        private readonly string _query;
+        private readonly Guid _first = Guid.NewGuid();
+        private readonly Guid _second = Guid.NewGuid();
+
+        public LibraryTests(ServerFixture server)
+        {
+            _server = server;
+            _query = "ApiKey=" + ServerFixture.Unity + "&AuthKey=" + _authKey + "&Collection=Default";
+            Assert.Equal(ErrorCode.Success, _server.PutMovie(_authKey, _first, "Alien", @"\\nas\films\Alien.mkv", "1111111111111111").ErrorCode);
+            Assert.Equal(ErrorCode.Success, _server.PutMovie(_authKey, _second, "Aliens", @"\\nas\films\Aliens.mkv", "2222222222222222").ErrorCode);
+        }
+
+        private Media[] Medias()
+        {
+            return _server.Get<MediaListResult>("MediaList", _query).Medias.Select(k => new Media { Id = k.Id, Path = k.Path }).ToArray();
+        }
+
+        [Fact]
+        public void AnEditedTitleIsSavedAndADeletedItemLeavesTheList()
+        {
+            var edit = _server.Post<ErrorCodeResult>("Edit", new EditRequest { ApiKey = _apiKey, AuthKey = _authKey, Collection = "Default", Media = new Media { Id = _first, Title = "Alien, le huitième passager", Type = MediaType.Movie, TechnicalInfo = new TechnicalInfo() } });
+            Assert.Equal(ErrorCode.Success, edit.ErrorCode);
+            var search = _server.Get<SearchResult>("Search", _query + "&Type=Movie&Word=huitième");
+            Assert.Contains(search.Items.SelectMany(k => k.values), k => k.Id == _first);
+
+            var delete = _server.Post<DeleteItemResult>("DeleteItem", new DeleteItemRequest { ApiKey = _apiKey, AuthKey = _authKey, Collection = "Default", Id = _second, CurrentActiveMenus = new Guid[0] });
+            Assert.Equal(ErrorCode.Success, delete.ErrorCode);
+            Assert.Equal(_first, Assert.Single(Medias()).Id);
+        }
+
+        [Fact]
+        public void PlaybackGivesThePathAndKeepsThePositionAndTheSeenState()
+        {
+            Assert.Equal(@"\\nas\films\Alien.mkv", _server.Get<PathMediaResult>("PathMedia", _query + "&Id=" + _first).Path);
+            var position = _server.Post<ErrorCodeResult>("SetPlaybackPosition", new SetPlaybackPositionRequest { ApiKey = _apiKey, AuthKey = _authKey, Collection = "Default", MediaId = _first, Position = 1234 });
+            Assert.Equal(ErrorCode.None, position.ErrorCode);
+
+            var seen = _server.Post<SetSeenStateResult>("SetSeenState", new SetSeenStateRequest { ApiKey = _apiKey, AuthKey = _authKey, Collection = "Default", ItemId = _first, SeenState = SeenState.Seen, State = SeenState.Seen, CurrentActiveMenus = new Guid[0] });
+            Assert.Equal(ErrorCode.Success, seen.ErrorCode);
+            using (var repository = new Renvetec.DataAccessLayer.Repositories.Repository(new Renvetec.BusinessLayer.UserPaths(_authKey, "Default")))
+            {
+                var item = repository.ItemRepository.GetItem(_first);
+                Assert.Equal(Renvetec.Models.Common.SeenState.Seen, item.SeenState);
+                Assert.Equal(1234, repository.ItemRepository.GetPlayInfo(_first, _authKey).Position);
+            }
+        }
+
+        [Fact]
+        public void APictureAskedAtASizeComesBackResized()
+        {
+            var pictures = Path.Combine(_server.DataFolder, _authKey.ToString(), "Default", "Pictures");
+            Directory.CreateDirectory(pictures);
+            using (var image = new MagickImage(MagickColors.Red, 400, 200))
+                image.Write(Path.Combine(pictures, "poster"), MagickFormat.Jpeg);
+
+            var response = _server.Http.GetAsync(_server.BaseUrl + "api/1.2/Picture?" + _query + "&Hash=poster&Width=100&Height=50").Result;
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            using (var resized = new MagickImage(response.Content.ReadAsByteArrayAsync().Result))
+            {
+                Assert.Equal(100u, resized.Width);
+                Assert.Equal(50u, resized.Height);
+            }
+            Assert.Equal(HttpStatusCode.BadRequest, _server.Http.GetAsync(_server.BaseUrl + "api/1.2/Picture?ApiKey=" + Guid.NewGuid() + "&AuthKey=" + _authKey + "&Collection=Default&Hash=poster").Result.StatusCode);
+        }
+
+        [Fact]
+        public void AModuleMovedKeepsItsNewPosition()
+        {
+            var modules = _server.Get<ModulesResult>("Modules", _query).Modules;
+            Assert.NotEmpty(modules);
+            var module = modules.First();
+            var moved = _server.Post<ErrorCodeResult>("ModulesPositions", new ModulesPositionsRequest { ApiKey = _apiKey, AuthKey = _authKey, Collection = "Default", Positions = new Dictionary<Guid, int> { { module.Id, 42 } } });
+            Assert.Equal(ErrorCode.Success, moved.ErrorCode);
+            Assert.Equal(42, _server.Get<ModulesResult>("Modules", _query).Modules.Single(k => k.Id == module.Id).Position);
+        }
+
+        [Fact]
+        public void ACategoryLinkEditedShowsInItemCategories()
+        {
+            var categories = _server.Get<CategoriesResult>("Categories", _query).ListOfCategories;
+            var category = categories.First();
+            var edit = _server.Post<ErrorCodeResult>("EditCategoryLinks", new EditCategoryLinksRequest { ApiKey = _apiKey, AuthKey = _authKey, Collection = "Default", ItemId = _first, Categories = new[] { category.Id } });
+            Assert.Equal(ErrorCode.Success, edit.ErrorCode);
+            Assert.Equal(new[] { category.Id }, _server.Get<ItemCategoriesResult>("ItemCategories", _query + "&ItemId=" + _first + "&Type=Movie").AssociatedCategories);
+        }
+
+        [Fact]
+        public void TwoMoviesGroupedIntoASagaAreListedAndABadApiKeyIsRefused()
+        {
+            var group = _server.Post<PutGroupResult>("PutGroup", new PutGroupRequest { ApiKey = _apiKey, AuthKey = _authKey, Collection = "Default", Title = "Alien", ItemsToAdd = new[] { _first, _second }, ItemsToRemove = new Guid[0], CurrentActiveMenusGuids = new Guid[0] });
+            Assert.Equal(ErrorCode.Success, group.ErrorCode);
+            Assert.Equal("Alien", Assert.Single(_server.Get<AllGroupResult>("AllGroup", _query).ListGroup, k => k.Id == group.GroupId).Title);
+
+            Assert.Equal(ErrorCode.BadApiKey, _server.Get<ModulesResult>("Modules", "ApiKey=" + Guid.NewGuid() + "&AuthKey=" + _authKey + "&Collection=Default").ErrorCode);
+        }
+    }
+}
