@@ -59,7 +59,7 @@ namespace Renvetec.Tests
                 Thread.Sleep(500);
         }
 
-        private bool IsAlive()
+        public bool IsAlive()
         {
             try
             {

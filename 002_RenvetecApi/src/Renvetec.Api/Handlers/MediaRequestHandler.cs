@@ -151,6 +151,7 @@ namespace Renvetec.Api.Handlers
             using (var repository = new Repository(userPaths))
             {
                 mediaTitlesResult.Titles = repository.ItemRepository.GetAllItemsTitle();
+                mediaTitlesResult.ErrorCode = ErrorCode.Success;
             }
             return mediaTitlesResult;
         }

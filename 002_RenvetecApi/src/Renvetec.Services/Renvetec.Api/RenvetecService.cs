@@ -87,7 +87,7 @@ namespace Renvetec.Api
 
                 using (var repository = new Repository(userPath))
                     {
-                    string langue = repository.SettingsRepository.GetDictValue(DatabaseParameters.LanguageUsedByMedias);
+                    string langue = repository.SettingsRepository.GetDictValue(DatabaseParameters.Language);
                     result.DefaultValue = (DefaultArticlesFilter.GetDefaultArticlesFiltersForLanguage(langue));
                     }
                 }

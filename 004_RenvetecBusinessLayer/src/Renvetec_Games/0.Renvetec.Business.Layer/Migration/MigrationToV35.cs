@@ -17,7 +17,7 @@ namespace Renvetec.BusinessLayer.Migration
             CreateTable<Item>();
 
             //recover value from default language config
-            String articlesForSorting = Repository.SettingsRepository.GetDictValue(Common.Database.DatabaseParameters.LangCode);
+            String articlesForSorting = Repository.SettingsRepository.GetDictValue(Common.Database.DatabaseParameters.Language);
 
             // update default values
             Repository.SettingsRepository.SetDictValue(Common.Database.DatabaseParameters.ArticleFilter, Common.Const.DefaultArticlesFilter.GetDefaultArticlesFiltersForLanguage(articlesForSorting));

@@ -11,6 +11,8 @@ using Renvetec.BusinessLayer.Soundtracks;
 using Renvetec.BusinessLayer.Stats;
 using Renvetec.BusinessLayer.Tasks;
 using Renvetec.BusinessLayer.Collections;
+using Renvetec.BusinessLayer.Cloud;
+using Renvetec.BusinessLayer.BrowsingHelpers;
 using Renvetec.Common;
 using Renvetec.Common.Cache;
 using Renvetec.Common.Cloud;
@@ -43,6 +45,8 @@ namespace Renvetec.Server.NAS.Modules
             Bind<IRequestPrivilegeHelper>().To<LocalRequestPrivilegeHelper>();
             //Api
             Bind<IRenvetecClient>().To<RenvetecClient>();
+            Bind<ICloudServiceHelper>().To<LocalCloudServiceHelper>();
+            Bind<IBrowsingHelper>().To<LocalBrowsingHelper>();
             Bind<IRenvetecAppHost>().To<RenvetecAppSelfHost>();
             Bind<IRenvetecService>().To<RenvetecService>();
 
