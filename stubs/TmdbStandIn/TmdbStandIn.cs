@@ -23,7 +23,8 @@
 //                 "posters": [image], "backdrops": [image], "cast": [ { "id", "name", "character", "profile_path" } ],
 //                 "crew": [ { "id", "name", "job", "department" } ],
 //                 "release_dates": [ { "iso_3166_1", "release_date": "yyyy-MM-dd", "type": 3, "certification" } ],
-//                 "translations": { "fr": { "title", "overview" } } } ],
+//                 "translations": { "fr": { "title", "overview" } },
+//                 "videos": [ { "id", "iso_639_1", "key", "name", "site": "YouTube", "size", "type": "Trailer" } ] } ],
 //   "collections": [ { "id", "name", "overview", "posters", "backdrops", "translations": { "fr": { "name", "overview" } } } ],
 //   "tv": [ { "id", "imdb_id", "tvdb_id", "name", "original_name", "original_language", "overview", "first_air_date", "status",
 //             "vote_average", "vote_count", "popularity", "genre_ids", "networks": [ { "id", "name" } ], "posters", "backdrops",
@@ -322,7 +323,7 @@ namespace Renvetec.StandIns
                         return null;
                     if (s.Count == 2)
                         return Appended(MovieDetails(movie, language), movie, q, language, "credits", "images", "release_dates", "external_ids");
-                    return s.Count == 3 ? Part(movie, s[2], q, language, "credits", "images", "release_dates", "external_ids") : null;
+                    return s.Count == 3 ? Part(movie, s[2], q, language, "credits", "images", "release_dates", "external_ids", "videos") : null;
                 }
                 case "tv" when s.Count >= 2:
                 {
@@ -424,6 +425,18 @@ namespace Renvetec.StandIns
                         result["logos"] = new JsonArray();
                     result["posters"] = Images(item, "posters", q, language);
                     return result;
+                }
+                case "videos":
+                {
+                    // include_video_language: the languages kept besides the asked one ("null" for the videos without one)
+                    var languages = new[] { language }.Concat((q.TryGetValue("include_video_language", out var include) ? include : "").Split(','))
+                        .Select(k => k.Split('-')[0]).ToArray();
+                    return new JsonObject
+                    {
+                        ["results"] = new JsonArray(Arr(item, "videos").OfType<JsonObject>()
+                            .Where(k => languages.Contains(Str(k, "iso_639_1") ?? "null"))
+                            .Select(k => k.DeepClone()).ToArray())
+                    };
                 }
                 case "release_dates":
                     return new JsonObject

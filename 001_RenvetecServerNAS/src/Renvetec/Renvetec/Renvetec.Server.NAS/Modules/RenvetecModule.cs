@@ -8,6 +8,7 @@ using Renvetec.BusinessLayer.Pictures;
 using Renvetec.BusinessLayer.Scan;
 using Renvetec.BusinessLayer.Security;
 using Renvetec.BusinessLayer.Soundtracks;
+using Renvetec.BusinessLayer.AnimatedBackgrounds;
 using Renvetec.BusinessLayer.Stats;
 using Renvetec.BusinessLayer.Tasks;
 using Renvetec.BusinessLayer.Collections;
@@ -39,6 +40,7 @@ namespace Renvetec.Server.NAS.Modules
             Bind<IPictureHelper>().To<ImageMagickPictureHelper>();
             Bind<IPictureManager>().To<LocalPictureManager>();
             Bind<ISoundtrackManager>().To<LocalSoundtrackManager>();
+            Bind<IAnimatedBackgroundManager>().To<LocalAnimatedBackgroundManager>();
             Bind<ICollectionManager>().To<LocalCollectionManager>();
             Bind<ISecurityHelper>().To<LocalSecurityHelper>();
             Bind<IStatHelper>().To<LocalStatHelper>();
