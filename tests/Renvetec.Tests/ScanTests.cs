@@ -90,6 +90,23 @@ namespace Renvetec.Tests
         }
 
         [Fact]
+        public void AFileCreatedAsAPersonalVideoGetsItsTechnicalInfoAndARemovedOneIsDisabled()
+        {
+            var media = CopyMedia("Holiday video.mkv", "abababababababab");
+            var created = _server.Post<CreateEmptyResult>("CreateEmpty", new CreateEmptyRequest { ApiKey = Guid.Parse(ServerFixture.Unity), AuthKey = _authKey, Collection = "Default", Path = media.Path, Hash = media.Hash, Title = "Holiday video", Type = ItemType.Custom, FileSize = media.Size, CurrentActiveMenus = new Guid[0] });
+            Assert.Equal(ErrorCode.Success, created.ErrorCode);
+
+            // Read from the file by libmediainfo
+            var button = Assert.Single(created.ButtonToRefresh).Button;
+            Assert.Equal("Holiday video", button.Text);
+            Assert.Equal("MKV", button.Container);
+            Assert.False(Assert.Single(_server.Get<MediaListResult>("MediaList", _query).Medias).IsDisabled);
+
+            Assert.Equal(ErrorCode.Success, _server.Post<ErrorCodeResult>("RemoveMedias", new RemoveMediasRequest { ApiKey = Guid.Parse(ServerFixture.Unity), AuthKey = _authKey, Collection = "Default", PathArray = new[] { media.Path } }).ErrorCode);
+            Assert.True(Assert.Single(_server.Get<MediaListResult>("MediaList", _query).Medias).IsDisabled);
+        }
+
+        [Fact]
         public void ACancelEmptiesTheQueueOfTheScan()
         {
             var scanManager = ServiceLocator.Current.GetInstance<IScanManager>();
