@@ -1,7 +1,8 @@
 // Plain stand-in for the vendor's cloud (the servers that RenvetecClient, RenvetecV3Client and the cloud attribution call),
 // on the ServiceStack stand-in's self-host. It stores nothing and computes no metadata: the attribution gives its own
 // address, the version file the cloud version, a licence is always refused, and every other call gets the plain
-// "nothing known" answer of its result ({"ErrorCode":"NotFound"}), an upload the "not done" one ({"ErrorCode":"Failed"}).
+// "nothing known" answer of its result ({"ErrorCode":"NotFound"}, with an empty TechnicalInfo for the best technical
+// info of a hash), an upload the "not done" one ({"ErrorCode":"Failed"}).
 using System;
 using System.Collections.Concurrent;
 using System.Net;
@@ -74,6 +75,8 @@ namespace Renvetec.StandIns
                     body = "{\"ErrorCode\":\"Success\",\"ServerAddress\":\"" + _cloud.BaseUrl + "\"}";
                 else if (path.EndsWith("/LicenceRequest", StringComparison.OrdinalIgnoreCase))
                     body = "{\"ErrorCode\":\"InvalidLicence\"}";
+                else if (path.EndsWith("/BestTechnicalInfoRequest", StringComparison.OrdinalIgnoreCase))
+                    body = "{\"ErrorCode\":\"NotFound\",\"TechnicalInfo\":{}}"; // nothing known of the hash: empty technical info
                 else if (path.IndexOf("Upload", StringComparison.OrdinalIgnoreCase) >= 0)
                     body = "{\"ErrorCode\":\"Failed\"}";
                 else

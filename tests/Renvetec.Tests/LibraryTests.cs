@@ -68,6 +68,18 @@ namespace Renvetec.Tests
         }
 
         [Fact]
+        public void ForcedTechnicalInfoIsKeptAndTheClientsOnlyFillsWhatIsMissing()
+        {
+            var forced = _server.Post<ForceTechnicalInfoResult>("ForceTechnicalInfo", new ForceTechnicalInfoRequest { ApiKey = _apiKey, AuthKey = _authKey, Collection = "Default", Id = _first, TechnicalInfo = new TechnicalInfo { VideoCodec = "HEVC" } });
+            Assert.Equal(ErrorCode.Success, forced.ErrorCode);
+
+            var set = _server.Post<SetTechnicalInfoResult>("SetTechnicalInfo", new SetTechnicalInfoRequest { ApiKey = _apiKey, AuthKey = _authKey, Collection = "Default", Id = _first, TechnicalInfo = new TechnicalInfo { VideoCodec = "AVC", Container = "MKV" } });
+            Assert.Equal(ErrorCode.Success, set.ErrorCode);
+            Assert.Equal("HEVC", set.TechnicalInfo.VideoCodec);
+            Assert.Equal("MKV", set.TechnicalInfo.Container);
+        }
+
+        [Fact]
         public void APictureAskedAtASizeComesBackResized()
         {
             var pictures = Path.Combine(_server.DataFolder, _authKey.ToString(), "Default", "Pictures");
