@@ -107,6 +107,22 @@ namespace Renvetec.Tests
         }
 
         [Fact]
+        public void AScanErrorKeptAsItIsBecomesAnUnknownItem()
+        {
+            var media = CopyMedia("Amelie.mkv", "cdcdcdcdcdcdcdcd");
+            var error = new MediaScasError { Path = media.Path, Type = ItemType.Movie, Hash = media.Hash };
+            Assert.Equal(ErrorCode.Success, _server.Post<ErrorCodeResult>("SetScasError", new SetScasErrorRequest { ApiKey = Guid.Parse(ServerFixture.Unity), AuthKey = _authKey, Collection = "Default", Errors = new[] { error } }).ErrorCode);
+            Assert.Equal(1, _server.Get<CountMediaScasErrorResult>("CountMediaScasError", _query).CountMedias);
+
+            var kept = _server.Post<RescrapToEmptyResult>("RescrapToEmpty", new RescrapToEmptyRequest { ApiKey = Guid.Parse(ServerFixture.Unity), AuthKey = _authKey, Collection = "Default", Path = media.Path, Hash = media.Hash, Type = ItemType.Movie, Title = "Amélie", FileSize = media.Size, CurrentActiveMenus = new Guid[0] });
+            Assert.Equal(ErrorCode.Success, kept.ErrorCode);
+            var button = Assert.Single(kept.ButtonToRefresh).Button;
+            Assert.Equal(ButtonType.Unknown, button.Type);
+            Assert.Equal("Amélie", button.Text);
+            Assert.Equal(0, _server.Get<CountMediaScasErrorResult>("CountMediaScasError", _query).CountMedias);
+        }
+
+        [Fact]
         public void ACancelEmptiesTheQueueOfTheScan()
         {
             var scanManager = ServiceLocator.Current.GetInstance<IScanManager>();

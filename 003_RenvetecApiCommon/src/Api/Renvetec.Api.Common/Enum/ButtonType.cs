@@ -21,6 +21,8 @@ namespace Renvetec.Api.Common
 		MireVideoElement,
 		FirstLetterMenu,
 		TrinnovFolder,
-		TrinnovVideoElement
+		TrinnovVideoElement,
+		// an item left unidentified (RescrapToEmpty), shown as it is
+		Unknown
 	}
 }
