@@ -79,6 +79,37 @@ namespace Renvetec.Tests
             Assert.Equal("MKV", set.TechnicalInfo.Container);
         }
 
+        private void PutTvItem(Guid id, string title, ItemType type, string path, params PutLink[] links)
+        {
+            var put = _server.Post<PutItemResult>("PutItem", new PutItemRequest
+            {
+                ApiKey = _apiKey, AuthKey = _authKey, Collection = "Default",
+                PutItem = new PutItem { Id = id, Title = title, Type = type, Creation = DateTime.UtcNow.Ticks, Modification = DateTime.UtcNow.Ticks, ItemLink = links },
+                PutVideo = path == null ? null : new PutVideo { Id = id, Path = path, Hash = id.ToString("N").Substring(0, 16), TechnicalInfo = new TechnicalInfo() }
+            });
+            Assert.Equal(ErrorCode.Success, put.ErrorCode);
+        }
+
+        [Fact]
+        public void NextEpisodeGivesTheFollowingEpisodeOfTheShowAndRefusesAMovie()
+        {
+            var show = Guid.NewGuid();
+            var season = Guid.NewGuid();
+            var episodes = new[] { Guid.NewGuid(), Guid.NewGuid() };
+            PutTvItem(show, "Kaamelott", ItemType.TVShow, null);
+            PutTvItem(season, "Livre I", ItemType.TVShowSeason, null, new PutLink { Id = Guid.NewGuid(), ParentId = show, ChildId = season, Position = 1, Type = LinkType.TVShowToSeason });
+            for (var i = episodes.Length - 1; i >= 0; i--)
+            {
+                PutTvItem(episodes[i], "Episode " + (i + 1), ItemType.TVShowEpisode, @"\\nas\series\Kaamelott 1x0" + (i + 1) + ".mkv",
+                    new PutLink { Id = Guid.NewGuid(), ParentId = season, ChildId = episodes[i], Position = i + 1, Type = LinkType.SeasonToEpisode },
+                    new PutLink { Id = Guid.NewGuid(), ParentId = show, ChildId = episodes[i], Position = 1001 + i, Type = LinkType.TVShowToEpisode });
+            }
+
+            Assert.Equal(episodes[1], _server.Get<NextEpisodeResult>("NextEpisode", _query + "&CurentEpisodeId=" + episodes[0]).NextEpisode.Id);
+            Assert.Equal(ErrorCode.ItemNotFound, _server.Get<NextEpisodeResult>("NextEpisode", _query + "&CurentEpisodeId=" + episodes[1]).ErrorCode);
+            Assert.Equal(ErrorCode.IsNotAnEpisode, _server.Get<NextEpisodeResult>("NextEpisode", _query + "&CurentEpisodeId=" + _first).ErrorCode);
+        }
+
         [Fact]
         public void APictureAskedAtASizeComesBackResized()
         {

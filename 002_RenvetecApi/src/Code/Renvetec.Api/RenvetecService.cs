@@ -221,7 +221,7 @@ namespace Renvetec.Api
 
                     if (putItem.Type == ItemType.TVShowEpisode)
                     {
-                        var seasonLink = putItem.ItemLink.Where(k => k.Type == LinkType.TVShowToSeason).FirstOrDefault();
+                        var seasonLink = putItem.ItemLink.Where(k => k.Type == LinkType.SeasonToEpisode).FirstOrDefault();
                         var season = repository.ItemRepository.GetItem(seasonLink.ParentId);
                         season.Creation = DateTime.UtcNow;
                         if (season.IsDisabled)

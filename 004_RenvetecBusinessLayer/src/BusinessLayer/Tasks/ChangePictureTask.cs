@@ -92,7 +92,7 @@ namespace Renvetec.BusinessLayer.Tasks
                     break;
                 case ItemType.TVShowSeason:
                     _scrapers = settingScrap.TvShowPictureScraper;
-                    var link1 = repository.LinkRepository.GetLinkByChild(itemGuid, LinkType.TVShowToEpisode);
+                    var link1 = repository.LinkRepository.GetLinkByChild(itemGuid, LinkType.TVShowToSeason);
                     var scraper3 = ScraperIdsController.Instance.GetScraperByItemId(repository, link1.ParentId);
                     group.ScraperId = scraper3.ScraperId;
                     group.ScraperName = scraper3.ScraperName;
@@ -100,9 +100,9 @@ namespace Renvetec.BusinessLayer.Tasks
                     break;
                 case ItemType.TVShowEpisode:
                     _scrapers = settingScrap.TvShowPictureScraper;
-                    var link3 = repository.LinkRepository.GetLinkByChild(itemGuid, LinkType.TVShowToSeason);
+                    var link3 = repository.LinkRepository.GetLinkByChild(itemGuid, LinkType.SeasonToEpisode);
                     group.Episode = link3.Position;
-                    var link2 = repository.LinkRepository.GetLinkByChild(link3.ParentId, LinkType.TVShowToEpisode);
+                    var link2 = repository.LinkRepository.GetLinkByChild(link3.ParentId, LinkType.TVShowToSeason);
                     group.Season = link2.Position;
                     var scraper4 = ScraperIdsController.Instance.GetScraperByItemId(repository, link2.ParentId);
                     var video1 = repository.VideoRepository.GetVideo(itemGuid);
