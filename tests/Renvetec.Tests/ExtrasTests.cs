@@ -71,6 +71,10 @@ namespace Renvetec.Tests
             var trailers = _server.Get<TrailersResult>("Trailers", _query + "&MediaId=" + _movie + "&MediaType=Movie");
             Assert.Equal(ErrorCode.Success, trailers.ErrorCode);
             Assert.Equal("vKQi3bBA1y8", Assert.Single(trailers.YoutubeTrailers).Key);
+
+            // The YouTube searches are kept by the cloud, which knows none
+            Assert.Equal(ErrorCode.Unknown, _server.Get<YoutubeStartSearchResult>("YoutubeStartSearch", _query + "&Language=en&ItemId=" + _movie).ErrorCode);
+            Assert.Contains(_server.Cloud.Requests, request => request.Contains("GetSavedYoutubeSearch"));
         }
 
         [Fact]

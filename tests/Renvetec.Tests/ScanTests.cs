@@ -74,6 +74,23 @@ namespace Renvetec.Tests
         }
 
         [Fact]
+        public void TheMovieScraperNamedByTheSettingsIsAsked()
+        {
+            using (var repository = new Repository(new UserPaths(_authKey, "Default")))
+            {
+                repository.SettingsRepository.SetDictValue(Renvetec.Common.Database.DatabaseParameters.MovieInfoScraper, "IMDB");
+                repository.SaveChanges();
+            }
+            var tmdbCalls = _server.Tmdb.Requests.Count;
+
+            Scan(CopyMedia("Alien (1979).mkv", "5555555555555555"));
+
+            Assert.Contains(_server.Cloud.Requests, request => request.StartsWith("/imdb/find"));
+            Assert.Equal(tmdbCalls, _server.Tmdb.Requests.Count);
+            Assert.Equal(1, _server.Get<CountMediaScasErrorResult>("CountMediaScasError", _query).CountMedias);
+        }
+
+        [Fact]
         public void AMovieWrittenByPutItemIsListedAndAKnownFileIsRelocated()
         {
             var id = Guid.NewGuid();
