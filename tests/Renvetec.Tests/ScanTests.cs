@@ -61,9 +61,9 @@ namespace Renvetec.Tests
         public void AMovieFileThatTheCloudDoesNotKnowLandsInTheScanErrors()
         {
             // TMDB finds the movie by the title of the file, but the cloud (the stand-in) knows no id for it
-            Scan(CopyMedia("The Matrix (1999).mkv", "0123456789abcdef"));
+            Scan(CopyMedia("The Matrix (1999) 1080p VOSTFR.mkv", "0123456789abcdef"));
 
-            Assert.Contains(_server.Tmdb.Requests, request => request.Contains("search/movie?query=the matrix"));
+            Assert.Contains(_server.Tmdb.Requests, request => request.Contains("search/movie?query=the matrix&year=1999&"));
             Assert.Equal(1, _server.Get<CountMediaScasErrorResult>("CountMediaScasError", _query).CountMedias);
             var error = Assert.Single(_server.Get<ScasMediaErrorListResult>("ScasMediaErrorList", _query + "&Take=10").MediaScasErrors);
             Assert.Equal("the matrix", error.Title);

@@ -91,7 +91,7 @@ namespace Renvetec.BusinessLayer
                 this._settingScrap = SettingScrapFactory.Create(repository);
 
                 var excludeWords = repository.SettingsRepository.GetDictValue(DatabaseParameters.ExcludedWords);
-                var keywordApply = repository.SettingsRepository.GetDictValue<bool>(DatabaseParameters.exclude_keywords_apply_to_nfo_results);
+                var keywordApply = repository.SettingsRepository.GetDictValue<bool>(DatabaseParameters.IsExcludeAtFirstFind);
                 _titleCleaner.InitFromString(excludeWords, keywordApply);
 
                 this.IncludeAdult = repository.SettingsRepository.GetDictValue<bool>(DatabaseParameters.IncludeAdult);
@@ -545,7 +545,7 @@ namespace Renvetec.BusinessLayer
             }
 
             repository.MediaScasErrorRepository.AddMediaScasError(mediaToScrapsError.MediaToScrap.DatabasePath, type, mediaToScrapsError.MediaToScrap.Hash);
-            repository.SettingsRepository.SetDictValue(DatabaseParameters.scas_error_changed, DateTime.UtcNow.Ticks);
+            repository.SettingsRepository.SetDictValue(DatabaseParameters.LastMediasScasErrorUpdate, DateTime.UtcNow.Ticks);
             repository.SaveChanges();
         }
 
@@ -678,7 +678,7 @@ namespace Renvetec.BusinessLayer
            
             try
             {
-                var rename = repository.SettingsRepository.GetDictValue<bool>(DatabaseParameters.automatic_file_rename);
+                var rename = repository.SettingsRepository.GetDictValue<bool>(DatabaseParameters.RenameFileOnNasWhenScan);
                 if (rename != true)
                 {
                     mediaScrappedHistory.AddLog(string.Format("L'utilisateur ne veut pas renommer bool={0}", rename));

@@ -55,8 +55,8 @@ namespace Renvetec.Api
                 var mediaScasList = new List<MediaScas>();
                 using (var repository = new Repository(userPaths))
                 {
-                    var titleCleanerConfiguration = repository.SettingsRepository.GetDictValue(DatabaseParameters.TitleCleanerRegexWords);
-                    var isTitleCleanerActivated = repository.SettingsRepository.GetDictValue<bool>(DatabaseParameters.TitleCleanerEnabled);
+                    var titleCleanerConfiguration = repository.SettingsRepository.GetDictValue(DatabaseParameters.ExcludedWords);
+                    var isTitleCleanerActivated = repository.SettingsRepository.GetDictValue<bool>(DatabaseParameters.IsExcludeAtFirstFind);
 
                     cleaner.InitFromString(titleCleanerConfiguration, isTitleCleanerActivated);
 

@@ -23,7 +23,7 @@ namespace Renvetec.BusinessLayer.Migration
             var titleCleaner = new TitleCleaner();
             var tab = defaultRemoveString.Split(new[] { " " }, StringSplitOptions.RemoveEmptyEntries);
             titleCleaner.AddExclusionList(tab, true);
-            Repository.SettingsRepository.SetDictValue(Common.Database.DatabaseParameters.ScanRemoveStrings, titleCleaner.GetExclusionListInString());
+            Repository.SettingsRepository.SetDictValue(Common.Database.DatabaseParameters.ExcludedWords, titleCleaner.GetExclusionListInString());
             Repository.SaveChanges();
         }
     }

@@ -248,7 +248,7 @@ namespace Renvetec.BusinessLayer.Saga
 
 			if (isAfterScrap)
 			{// Avoid create saga at startup scraping
-				if (!repository.SettingsRepository.GetDictValue<bool>(Common.Database.DatabaseParameters.AutoCreateSaga))
+				if (!repository.SettingsRepository.GetDictValue<bool>(Common.Database.DatabaseParameters.AddToSagaOnScrap))
 					return addToSagaResult;
 			}
 

@@ -19,7 +19,7 @@ namespace Renvetec.BusinessLayer.Migration
             Repository.SettingsRepository.SetDictValue(Common.Database.DatabaseParameters.RssComicImageSize, "Medium");
             Repository.SettingsRepository.SetDictValue(Common.Database.DatabaseParameters.RssComicFilterV2, false);
             Repository.SettingsRepository.SetDictValue(Common.Database.DatabaseParameters.LastRssDate, new System.DateTime(1601, 1, 1));
-            Repository.SettingsRepository.SetDictValue(Common.Database.DatabaseParameters.serverBluRayLaunchMenuBehaviour, BluRayLaunchMenuBehaviourEnum.Always.ToString());
+            Repository.SettingsRepository.SetDictValue(Common.Database.DatabaseParameters.BluRayMenuLaunchBehaviour, BluRayLaunchMenuBehaviourEnum.Always.ToString());
            
             Repository.SaveChanges();
         }

@@ -89,7 +89,7 @@ namespace Renvetec.DataAccessLayer.Repositories
 
         public string RemoveArticle(string title)
         {
-            var articlesString = Repository.SettingsRepository.GetDictValue(DatabaseParameters.ARTICLES_REMOVED);
+            var articlesString = Repository.SettingsRepository.GetDictValue(DatabaseParameters.ArticleFilter);
 
             if (string.IsNullOrEmpty(articlesString))
                 return title;

@@ -19,7 +19,7 @@ namespace Renvetec.BusinessLayer.Migration
         protected override void DoWork()
         {
             var exclusionString =
-                Repository.SettingsRepository.GetDictValue(DatabaseParameters.VideoNameCleanerExclusioinList);
+                Repository.SettingsRepository.GetDictValue(DatabaseParameters.ExcludedWords);
             var titleCleaner = new BusinessLayer.Scrap.TitleCleaner();
             if (exclusionString == null)
                 exclusionString = "";
@@ -31,7 +31,7 @@ namespace Renvetec.BusinessLayer.Migration
             titleCleaner.AddExclusionList(exclusionList);
 
             var setdon = titleCleaner.GetExclusionListInString();
-            Repository.SettingsRepository.SetDictValue(DatabaseParameters.VideoNameCleanerExclusioinList,
+            Repository.SettingsRepository.SetDictValue(DatabaseParameters.ExcludedWords,
                 titleCleaner.GetExclusionListInString());
 
 
