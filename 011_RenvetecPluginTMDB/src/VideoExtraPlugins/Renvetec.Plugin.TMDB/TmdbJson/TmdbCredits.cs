@@ -40,21 +40,4 @@ namespace Renvetec.Plugin.TMDB.TmdbJson
         [JsonProperty("profile_path")]
         public string ProfilePath { get; set; }
     }
-
-    /// <summary>
-    /// A guest star of an episode
-    /// </summary>
-    public class TmdbGuestStars
-    {
-        [JsonProperty("id")]
-        public int Id { get; set; }
-        [JsonProperty("name")]
-        public string Name { get; set; }
-        [JsonProperty("character")]
-        public string Character { get; set; }
-        [JsonProperty("profile_path")]
-        public string ProfilePath { get; set; }
-        [JsonProperty("order")]
-        public int Order { get; set; }
-    }
 }

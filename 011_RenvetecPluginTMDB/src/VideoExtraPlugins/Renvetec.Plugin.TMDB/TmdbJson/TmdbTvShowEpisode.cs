@@ -20,7 +20,7 @@ namespace Renvetec.Plugin.TMDB.TmdbJson
         [JsonProperty("air_date")]
         public string AirDate { get; set; }
         [JsonProperty("guest_stars")]
-        public TmdbGuestStars[] GuestStars { get; set; }
+        public TmdbCast[] GuestStars { get; set; }
         [JsonProperty("crew")]
         public TmdbCrew[] Crew { get; set; }
         [JsonProperty("overview")]
@@ -54,7 +54,7 @@ namespace Renvetec.Plugin.TMDB.TmdbJson
             episode.Rating10 = VoteAverage;
 
             if (GuestStars != null) {
-                foreach (TmdbGuestStars actor in GuestStars)
+                foreach (TmdbCast actor in GuestStars)
                 {
                     if (actor != null && !string.IsNullOrEmpty(actor.Name))
                     {
