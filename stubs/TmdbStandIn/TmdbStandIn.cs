@@ -646,6 +646,7 @@ namespace Renvetec.StandIns
             };
         }
 
+        /// <summary>The list item of the movie, with the fields of its details instead of genre_ids</summary>
         private JsonObject MovieDetails(JsonObject movie, string language)
         {
             JsonNode collection = null;
@@ -660,31 +661,18 @@ namespace Renvetec.StandIns
                     ["backdrop_path"] = MainPicture(collectionItem, "backdrop_path", "backdrops", language)
                 };
             }
-            return new JsonObject
-            {
-                ["adult"] = Bool(movie, "adult") ?? false,
-                ["backdrop_path"] = MainPicture(movie, "backdrop_path", "backdrops", language),
-                ["belongs_to_collection"] = collection,
-                ["budget"] = 0,
-                ["genres"] = Genres(movie),
-                ["homepage"] = "",
-                ["id"] = Int(movie, "id"),
-                ["imdb_id"] = Str(movie, "imdb_id"),
-                ["original_language"] = Str(movie, "original_language") ?? "en",
-                ["original_title"] = Str(movie, "original_title") ?? Str(movie, "title"),
-                ["overview"] = Localized(movie, "overview", language),
-                ["popularity"] = Num(movie, "popularity") ?? 0,
-                ["poster_path"] = MainPicture(movie, "poster_path", "posters", language),
-                ["release_date"] = Str(movie, "release_date") ?? "",
-                ["revenue"] = 0,
-                ["runtime"] = Int(movie, "runtime") ?? 0,
-                ["status"] = Str(movie, "status") ?? "Released",
-                ["tagline"] = "",
-                ["title"] = Localized(movie, "title", language),
-                ["video"] = false,
-                ["vote_average"] = Num(movie, "vote_average") ?? 0,
-                ["vote_count"] = Int(movie, "vote_count") ?? 0
-            };
+            var result = MovieListItem(movie, language);
+            result.Remove("genre_ids");
+            result["belongs_to_collection"] = collection;
+            result["budget"] = 0;
+            result["genres"] = Genres(movie);
+            result["homepage"] = "";
+            result["imdb_id"] = Str(movie, "imdb_id");
+            result["revenue"] = 0;
+            result["runtime"] = Int(movie, "runtime") ?? 0;
+            result["status"] = Str(movie, "status") ?? "Released";
+            result["tagline"] = "";
+            return result;
         }
 
         private JsonObject TvListItem(JsonObject show, string language)
@@ -708,55 +696,43 @@ namespace Renvetec.StandIns
             };
         }
 
+        /// <summary>The list item of the TV show, with the fields of its details instead of genre_ids</summary>
         private JsonObject TvDetails(JsonObject show, string language)
         {
             var seasons = Arr(show, "seasons").OfType<JsonObject>().OrderBy(k => Int(k, "season_number") ?? 0).ToList();
             var airDates = seasons.SelectMany(k => Arr(k, "episodes").OfType<JsonObject>()).Select(k => Str(k, "air_date")).Where(k => !string.IsNullOrEmpty(k)).OrderBy(k => k, StringComparer.Ordinal).ToList();
-            return new JsonObject
+            var result = TvListItem(show, language);
+            result.Remove("genre_ids");
+            result["created_by"] = new JsonArray();
+            result["episode_run_time"] = new JsonArray();
+            result["genres"] = Genres(show);
+            result["homepage"] = "";
+            result["in_production"] = Str(show, "status") == "Returning Series";
+            result["languages"] = new JsonArray(JsonValue.Create(Str(show, "original_language") ?? "en"));
+            result["last_air_date"] = airDates.LastOrDefault() ?? Str(show, "first_air_date");
+            result["networks"] = new JsonArray(Arr(show, "networks").OfType<JsonObject>().Select(k => (JsonNode)new JsonObject
             {
-                ["adult"] = false,
-                ["backdrop_path"] = MainPicture(show, "backdrop_path", "backdrops", language),
-                ["created_by"] = new JsonArray(),
-                ["episode_run_time"] = new JsonArray(),
-                ["first_air_date"] = Str(show, "first_air_date") ?? "",
-                ["genres"] = Genres(show),
-                ["homepage"] = "",
-                ["id"] = Int(show, "id"),
-                ["in_production"] = Str(show, "status") == "Returning Series",
-                ["languages"] = new JsonArray(JsonValue.Create(Str(show, "original_language") ?? "en")),
-                ["last_air_date"] = airDates.LastOrDefault() ?? Str(show, "first_air_date"),
-                ["name"] = Localized(show, "name", language),
-                ["networks"] = new JsonArray(Arr(show, "networks").OfType<JsonObject>().Select(k => (JsonNode)new JsonObject
-                {
-                    ["id"] = Int(k, "id"),
-                    ["logo_path"] = Str(k, "logo_path"),
-                    ["name"] = Str(k, "name"),
-                    ["origin_country"] = Str(k, "origin_country") ?? ""
-                }).ToArray()),
-                ["number_of_episodes"] = seasons.Where(k => Int(k, "season_number") > 0).Sum(k => Arr(k, "episodes").Count),
-                ["number_of_seasons"] = seasons.Count(k => Int(k, "season_number") > 0),
-                ["origin_country"] = new JsonArray(),
-                ["original_language"] = Str(show, "original_language") ?? "en",
-                ["original_name"] = Str(show, "original_name") ?? Str(show, "name"),
-                ["overview"] = Localized(show, "overview", language),
-                ["popularity"] = Num(show, "popularity") ?? 0,
-                ["poster_path"] = MainPicture(show, "poster_path", "posters", language),
-                ["seasons"] = new JsonArray(seasons.Select(k => (JsonNode)new JsonObject
-                {
-                    ["air_date"] = Str(k, "air_date"),
-                    ["episode_count"] = Arr(k, "episodes").Count,
-                    ["id"] = Int(k, "id"),
-                    ["name"] = Localized(k, "name", language) ?? "Season " + Int(k, "season_number"),
-                    ["overview"] = Localized(k, "overview", language),
-                    ["poster_path"] = MainPicture(k, "poster_path", "posters", language),
-                    ["season_number"] = Int(k, "season_number"),
-                    ["vote_average"] = Num(k, "vote_average") ?? 0
-                }).ToArray()),
-                ["status"] = Str(show, "status") ?? "Ended",
-                ["type"] = "Scripted",
-                ["vote_average"] = Num(show, "vote_average") ?? 0,
-                ["vote_count"] = Int(show, "vote_count") ?? 0
-            };
+                ["id"] = Int(k, "id"),
+                ["logo_path"] = Str(k, "logo_path"),
+                ["name"] = Str(k, "name"),
+                ["origin_country"] = Str(k, "origin_country") ?? ""
+            }).ToArray());
+            result["number_of_episodes"] = seasons.Where(k => Int(k, "season_number") > 0).Sum(k => Arr(k, "episodes").Count);
+            result["number_of_seasons"] = seasons.Count(k => Int(k, "season_number") > 0);
+            result["seasons"] = new JsonArray(seasons.Select(k => (JsonNode)new JsonObject
+            {
+                ["air_date"] = Str(k, "air_date"),
+                ["episode_count"] = Arr(k, "episodes").Count,
+                ["id"] = Int(k, "id"),
+                ["name"] = Localized(k, "name", language) ?? "Season " + Int(k, "season_number"),
+                ["overview"] = Localized(k, "overview", language),
+                ["poster_path"] = MainPicture(k, "poster_path", "posters", language),
+                ["season_number"] = Int(k, "season_number"),
+                ["vote_average"] = Num(k, "vote_average") ?? 0
+            }).ToArray());
+            result["status"] = Str(show, "status") ?? "Ended";
+            result["type"] = "Scripted";
+            return result;
         }
 
         private JsonObject SeasonDetails(JsonObject show, JsonObject season, string language)
