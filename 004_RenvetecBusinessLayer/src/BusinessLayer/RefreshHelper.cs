@@ -21,8 +21,16 @@ namespace Renvetec.BusinessLayer
             if (itemIds == null)
                 return buttons.ToArray();
 
+            // The ids shown by each menu, in their order (null: a menu without item filters)
             var menus = (currentActiveMenus ?? new Guid[0])
                 .Select(menuId => new { menuId, filters = GetItemFilters(repository, menuId) })
+                .Select(menu => new
+                {
+                    menu.menuId,
+                    ids = menu.filters == null ? null : repository.MenuRepository.Queryable(menu.filters, repository.Entities.Items, QueryableCallType.Classic)
+                        .Select(k => k.Id)
+                        .ToList()
+                })
                 .ToArray();
 
             foreach (var itemId in itemIds.Distinct())
@@ -35,14 +43,7 @@ namespace Renvetec.BusinessLayer
                 var actions = new List<RefreshAction>();
                 foreach (var menu in menus)
                 {
-                    var position = -1;
-                    if (menu.filters != null && itemEx != null)
-                    {
-                        var ids = repository.MenuRepository.Queryable(menu.filters, repository.Entities.Items, QueryableCallType.Classic)
-                            .Select(k => k.Id)
-                            .ToList();
-                        position = ids.IndexOf(itemId);
-                    }
+                    var position = menu.ids != null && itemEx != null ? menu.ids.IndexOf(itemId) : -1;
                     actions.Add(new RefreshAction { TargetMenuId = menu.menuId, IsInThisMenu = position >= 0, PositionInMenu = position });
                 }
 
