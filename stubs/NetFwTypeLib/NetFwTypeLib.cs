@@ -33,19 +33,6 @@ namespace NetFwTypeLib
         INetFwRules Rules { get; }
     }
 
-    public interface INetFwAuthorizedApplication
-    {
-        string Name { get; set; }
-        string ProcessImageFileName { get; set; }
-        bool Enabled { get; set; }
-    }
-
-    public interface INetFwAuthorizedApplications : IEnumerable
-    {
-        void Add(INetFwAuthorizedApplication app);
-        void Remove(string imageFileName);
-    }
-
     public interface INetFwOpenPort
     {
         string Name { get; set; }
@@ -63,7 +50,6 @@ namespace NetFwTypeLib
     {
         bool FirewallEnabled { get; set; }
         bool ExceptionsNotAllowed { get; set; }
-        INetFwAuthorizedApplications AuthorizedApplications { get; }
         INetFwOpenPorts GloballyOpenPorts { get; }
     }
 

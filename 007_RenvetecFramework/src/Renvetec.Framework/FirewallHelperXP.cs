@@ -1,6 +1,4 @@
 using System;
-using System.Collections;
-using System.IO;
 using NetFwTypeLib;
 
 namespace Renvetec.Framework
@@ -48,34 +46,9 @@ namespace Renvetec.Framework
             get { return IsFirewallInstalled && Profile.FirewallEnabled; }
         }
 
-        public bool AppAuthorizationsAllowed
+        private bool AppAuthorizationsAllowed
         {
             get { return IsFirewallInstalled && !Profile.ExceptionsNotAllowed; }
-        }
-
-        public void GrantAuthorization(string applicationFullPath, string appName, int protocol)
-        {
-            if (applicationFullPath == null)
-                throw new ArgumentNullException("applicationFullPath");
-            if (appName == null)
-                throw new ArgumentNullException("appName");
-            if (!File.Exists(applicationFullPath))
-                throw new FileNotFoundException("File does not exist", applicationFullPath);
-            if (!AppAuthorizationsAllowed)
-                throw new FirewallHelperException("Application exemptions are not allowed.");
-
-            if (HasAuthorization(applicationFullPath, protocol))
-                return;
-
-            Type tApp = Type.GetTypeFromProgID("HNetCfg.FwAuthorizedApplication", false);
-            var app = tApp == null ? null : (INetFwAuthorizedApplication)Activator.CreateInstance(tApp);
-            if (app == null)
-                throw new FirewallHelperException("Could not grant authorization: can't create INetFwAuthorizedApplication instance.");
-
-            app.Name = appName;
-            app.ProcessImageFileName = applicationFullPath;
-            app.Enabled = true;
-            Profile.AuthorizedApplications.Add(app);
         }
 
         public void GrantAuthorization(string appName, int port, int protocol)
@@ -100,15 +73,6 @@ namespace Renvetec.Framework
             Profile.GloballyOpenPorts.Add(openPort);
         }
 
-        public void RemoveAuthorization(string applicationFullPath)
-        {
-            if (applicationFullPath == null)
-                throw new ArgumentNullException("applicationFullPath");
-
-            if (HasAuthorization(applicationFullPath, 0))
-                Profile.AuthorizedApplications.Remove(applicationFullPath);
-        }
-
         public bool HasAuthorization(int port, int protocol)
         {
             foreach (INetFwOpenPort openPort in Profile.GloballyOpenPorts)
@@ -117,30 +81,6 @@ namespace Renvetec.Framework
                     return true;
             }
             return false;
-        }
-
-        public bool HasAuthorization(string applicationFullPath, int protocol)
-        {
-            if (applicationFullPath == null)
-                throw new ArgumentNullException("applicationFullPath");
-
-            foreach (string appPath in GetAuthorizedAppPaths(protocol))
-            {
-                if (appPath.ToLowerInvariant() == applicationFullPath.ToLowerInvariant())
-                    return true;
-            }
-            return false;
-        }
-
-        public ICollection GetAuthorizedAppPaths(int protocol)
-        {
-            var appPathList = new ArrayList();
-            foreach (INetFwAuthorizedApplication app in Profile.AuthorizedApplications)
-            {
-                if (app.Enabled)
-                    appPathList.Add(app.ProcessImageFileName);
-            }
-            return appPathList;
         }
     }
 }

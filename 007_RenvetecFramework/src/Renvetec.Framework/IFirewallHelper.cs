@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 
 namespace Renvetec.Framework
 {
@@ -7,13 +6,8 @@ namespace Renvetec.Framework
     {
         bool IsFirewallInstalled { get; }
         bool IsFirewallEnabled { get; }
-        bool AppAuthorizationsAllowed { get; }
-        void GrantAuthorization(string applicationFullPath, string appName, int protocol);
         void GrantAuthorization(string appName, int port, int protocol);
-        void RemoveAuthorization(string applicationFullPath);
         bool HasAuthorization(int port, int protocol);
-        bool HasAuthorization(string applicationFullPath, int protocol);
-        ICollection GetAuthorizedAppPaths(int protocol);
     }
 
     public class FirewallHelperException : Exception
