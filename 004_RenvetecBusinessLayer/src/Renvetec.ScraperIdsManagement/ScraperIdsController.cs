@@ -46,7 +46,7 @@ namespace Renvetec.ScraperIdsManagement
 
             if (repository != null)
             {
-                var item = repository.ItemRepository.ItemByScraperId(id, scraperName.ToString(), GetModelItemTypeFromApiCommonItemType(itemType));
+                var item = GetItemByScraperId(repository, id, scraperName, GetModelItemTypeFromApiCommonItemType(itemType));
                 if (item != null)
                     Merge(ids, GetIdsByItemId(repository, item.Id));
             }

@@ -78,7 +78,7 @@ namespace Renvetec.BusinessLayer.Scrap
             var linkType = item.Type == ItemType.TVShow ? LinkType.TVShowToSeason
                 : item.Type == ItemType.TVShowSeason ? LinkType.SeasonToEpisode
                 : LinkType.GroupToItem;
-            var children = repository.Entities.Links.Where(link => link.ParentId == id && link.Type == linkType).Select(link => link.ChildId);
+            var children = repository.ItemRepository.GetUnorderedActivatedChildsIds(id, linkType);
 
             Filter<Item>[] filters =
             {
