@@ -26,7 +26,7 @@ namespace Renvetec.Tests
         public AdminTests(ServerFixture server)
         {
             _server = server;
-            _query = "ApiKey=" + ServerFixture.Unity + "&AuthKey=" + _authKey + "&Collection=Default";
+            _query = ServerFixture.Query(_authKey);
             Assert.Equal(ErrorCode.Success, _server.PutMovie(_authKey, Guid.NewGuid(), "Alien", @"\\nas\films\Alien.mkv", "1111111111111111").ErrorCode);
         }
 

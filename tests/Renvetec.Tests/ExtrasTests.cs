@@ -26,7 +26,7 @@ namespace Renvetec.Tests
         public ExtrasTests(ServerFixture server)
         {
             _server = server;
-            _query = "ApiKey=" + ServerFixture.Unity + "&AuthKey=" + _authKey + "&Collection=Default";
+            _query = ServerFixture.Query(_authKey);
             Assert.Equal(ErrorCode.Success, _server.PutMovie(_authKey, _movie, "The Matrix", @"\\nas\films\Matrix.mkv", "3333333333333333").ErrorCode);
         }
 

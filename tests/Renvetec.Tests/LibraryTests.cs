@@ -27,7 +27,7 @@ namespace Renvetec.Tests
         public LibraryTests(ServerFixture server)
         {
             _server = server;
-            _query = "ApiKey=" + ServerFixture.Unity + "&AuthKey=" + _authKey + "&Collection=Default";
+            _query = ServerFixture.Query(_authKey);
             Assert.Equal(ErrorCode.Success, _server.PutMovie(_authKey, _first, "Alien", @"\\nas\films\Alien.mkv", "1111111111111111").ErrorCode);
             Assert.Equal(ErrorCode.Success, _server.PutMovie(_authKey, _second, "Aliens", @"\\nas\films\Aliens.mkv", "2222222222222222").ErrorCode);
         }

@@ -29,7 +29,7 @@ namespace Renvetec.Tests
         public ScanTests(ServerFixture server)
         {
             _server = server;
-            _query = "ApiKey=" + ServerFixture.Unity + "&AuthKey=" + _authKey + "&Collection=Default";
+            _query = ServerFixture.Query(_authKey);
             using (var repository = new Repository(new UserPaths(_authKey, "Default")))
             {
                 repository.SettingsRepository.AddFolder(new Renvetec.Models.Folder { Id = Guid.NewGuid(), Path = ShareFolder, Host = Dns.GetHostName(), Type = Renvetec.Models.Common.FolderType.Movie });

@@ -80,6 +80,12 @@ namespace Renvetec.Tests
             return port;
         }
 
+        /// <summary>The query string of a request of the Unity client on the collection Default of a user</summary>
+        public static string Query(Guid authKey)
+        {
+            return "ApiKey=" + Unity + "&AuthKey=" + authKey + "&Collection=Default";
+        }
+
         /// <summary>GET /api/1.2/{name}?{query} read as T</summary>
         public T Get<T>(string name, string query)
         {
