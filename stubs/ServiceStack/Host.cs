@@ -25,115 +25,9 @@ using ServiceStack.Web;
 
 namespace Funq
 {
-    /// <summary>A small IoC container: registrations by type, as instances or factories.</summary>
-    public class Container : IDisposable
+    /// <summary>The IoC container that the host hands to Configure: nothing is registered in it here, the host makes the services.</summary>
+    public class Container
     {
-        private readonly Dictionary<Type, Func<Container, object>> factories = new Dictionary<Type, Func<Container, object>>();
-        private readonly List<IDisposable> owned = new List<IDisposable>();
-        private readonly object gate = new object();
-
-        public void Register<TService>(TService instance)
-        {
-            lock (gate)
-                factories[typeof(TService)] = c => instance;
-        }
-
-        public void Register<TService>(Func<Container, TService> factory)
-        {
-            if (factory == null)
-                throw new ArgumentNullException(nameof(factory));
-            lock (gate)
-                factories[typeof(TService)] = c => factory(c);
-        }
-
-        /// <summary>Registers TService as one instance of TImplementation, created on first use.</summary>
-        public void RegisterAs<TImplementation, TService>() where TImplementation : TService
-        {
-            var lazy = new Lazy<object>(() => AutoWire(typeof(TImplementation)));
-            lock (gate)
-                factories[typeof(TService)] = c => lazy.Value;
-        }
-
-        public void RegisterAutoWired<TService>()
-        {
-            var lazy = new Lazy<object>(() => AutoWire(typeof(TService)));
-            lock (gate)
-                factories[typeof(TService)] = c => lazy.Value;
-        }
-
-        public bool Exists<TService>() => Exists(typeof(TService));
-
-        public bool Exists(Type type)
-        {
-            lock (gate)
-                return factories.ContainsKey(type);
-        }
-
-        public TService Resolve<TService>()
-        {
-            var value = TryResolve(typeof(TService));
-            if (value == null)
-                throw new ResolutionException(typeof(TService));
-            return (TService)value;
-        }
-
-        public TService TryResolve<TService>()
-        {
-            var value = TryResolve(typeof(TService));
-            return value == null ? default : (TService)value;
-        }
-
-        public object TryResolve(Type type)
-        {
-            Func<Container, object> factory;
-            lock (gate)
-                factories.TryGetValue(type, out factory);
-            return factory?.Invoke(this);
-        }
-
-        /// <summary>Creates the type with its widest constructor, resolving the arguments it can.</summary>
-        public object AutoWire(Type type)
-        {
-            var ctor = type.GetConstructors().OrderByDescending(c => c.GetParameters().Length).FirstOrDefault();
-            if (ctor == null)
-                return Activator.CreateInstance(type);
-            var args = ctor.GetParameters().Select(p => TryResolve(p.ParameterType)).ToArray();
-            var instance = ctor.Invoke(args);
-            if (instance is IDisposable disposable)
-                lock (gate)
-                    owned.Add(disposable);
-            return instance;
-        }
-
-        public void Dispose()
-        {
-            List<IDisposable> toDispose;
-            lock (gate)
-            {
-                toDispose = owned.ToList();
-                owned.Clear();
-                factories.Clear();
-            }
-            foreach (var disposable in toDispose)
-            {
-                try
-                {
-                    disposable.Dispose();
-                }
-                catch (Exception)
-                {
-                    // disposing on shutdown: nothing to do about it
-                }
-            }
-        }
-    }
-
-    public class ResolutionException : Exception
-    {
-        public ResolutionException(Type missingServiceType)
-            : base("Required dependency of type " + missingServiceType.FullName + " could not be resolved.")
-        {
-        }
     }
 }
 
@@ -237,7 +131,6 @@ namespace ServiceStack
 
         public static HostConfig Config => AppHost?.Config ?? HostConfig.Instance;
 
-        public static Funq.Container Container => AppHost?.Container;
 
         public static T GetPlugin<T>() where T : class, IPlugin => AppHost?.Plugins.OfType<T>().FirstOrDefault();
 
@@ -262,7 +155,7 @@ namespace ServiceStack
             Container = new Funq.Container();
             Plugins = new List<IPlugin>();
             RoutesTable = new ServiceRoutes();
-            ServiceController = new ServiceController(this);
+            ServiceController = new ServiceController();
             GlobalRequestFilters = new List<Action<IRequest, IResponse, object>>();
             GlobalResponseFilters = new List<Action<IRequest, IResponse, object>>();
             CustomErrorHttpHandlers = new Dictionary<HttpStatusCode, IServiceStackHandler>();
@@ -784,7 +677,6 @@ namespace ServiceStack
         {
             if (Instance == this)
                 Instance = null;
-            Container.Dispose();
         }
     }
 
@@ -1106,15 +998,9 @@ namespace ServiceStack.Host
         private static readonly ILog Log = LogManager.GetLogger(typeof(ServiceController));
         private static readonly string[] ActionNames = { "ANY", "GET", "POST", "PUT", "DELETE", "PATCH", "HEAD", "OPTIONS" };
 
-        private readonly ServiceStackHost host;
         private readonly Dictionary<Type, Dictionary<string, ServiceAction>> actions = new Dictionary<Type, Dictionary<string, ServiceAction>>();
         private readonly HashSet<Type> services = new HashSet<Type>();
         private readonly object gate = new object();
-
-        public ServiceController(ServiceStackHost host)
-        {
-            this.host = host;
-        }
 
         public IEnumerable<Type> RequestTypes
         {
@@ -1122,15 +1008,6 @@ namespace ServiceStack.Host
             {
                 lock (gate)
                     return actions.Keys.ToList();
-            }
-        }
-
-        public IEnumerable<Type> ServiceTypes
-        {
-            get
-            {
-                lock (gate)
-                    return services.ToList();
             }
         }
 
@@ -1205,7 +1082,7 @@ namespace ServiceStack.Host
         /// <summary>Runs the action on a new service instance; a Task result is awaited and its value returned.</summary>
         public async Task<object> ExecuteAsync(ServiceAction action, object requestDto, IRequest req)
         {
-            var service = CreateService(action.ServiceType);
+            var service = Activator.CreateInstance(action.ServiceType);
             try
             {
                 if (service is Service serviceBase)
@@ -1229,14 +1106,6 @@ namespace ServiceStack.Host
             {
                 (service as IDisposable)?.Dispose();
             }
-        }
-
-        private object CreateService(Type serviceType)
-        {
-            var fromContainer = host?.Container.TryResolve(serviceType);
-            if (fromContainer != null)
-                return fromContainer;
-            return Activator.CreateInstance(serviceType);
         }
 
         private static object GetTaskResult(Task task)
