@@ -159,7 +159,6 @@ namespace ServiceStack
             GlobalRequestFilters = new List<Action<IRequest, IResponse, object>>();
             GlobalResponseFilters = new List<Action<IRequest, IResponse, object>>();
             CustomErrorHttpHandlers = new Dictionary<HttpStatusCode, IServiceStackHandler>();
-            CatchAllHandlers = new List<Func<string, string, IServiceStackHandler>>();
         }
 
         public string ServiceName { get; }
@@ -173,7 +172,6 @@ namespace ServiceStack
         public List<Action<IRequest, IResponse, object>> GlobalRequestFilters { get; }
         public List<Action<IRequest, IResponse, object>> GlobalResponseFilters { get; }
         public Dictionary<HttpStatusCode, IServiceStackHandler> CustomErrorHttpHandlers { get; }
-        public List<Func<string, string, IServiceStackHandler>> CatchAllHandlers { get; }
         public bool IsInitialized { get; private set; }
 
         /// <summary>Called by <see cref="Init"/> first: routes, filters, plugins, config.</summary>
@@ -403,23 +401,6 @@ namespace ServiceStack
         protected virtual async Task ProcessNonServiceRequestAsync(IRequest req, IResponse res)
         {
             var pathInfo = req.PathInfo;
-
-            if (Config.EnableFeatures.Has(Feature.Metadata)
-                && string.Equals(pathInfo.TrimEnd('/'), "/metadata", StringComparison.OrdinalIgnoreCase))
-            {
-                WriteMetadata(res);
-                return;
-            }
-
-            foreach (var catchAll in CatchAllHandlers.ToList())
-            {
-                var handler = catchAll(req.Verb, pathInfo);
-                if (handler != null)
-                {
-                    await handler.ProcessRequestAsync(req, res, handler.RequestName);
-                    return;
-                }
-            }
 
             if (req.Verb == HttpMethods.Get || req.Verb == HttpMethods.Head)
             {
@@ -652,25 +633,6 @@ namespace ServiceStack
                 stream.CopyTo(res.OutputStream);
                 res.EndRequest();
             }
-        }
-
-        private void WriteMetadata(IResponse res)
-        {
-            var html = new StringBuilder();
-            html.Append("<!DOCTYPE html><html><head><title>").Append(WebUtility.HtmlEncode(ServiceName))
-                .Append(" Metadata</title></head><body><h1>").Append(WebUtility.HtmlEncode(ServiceName))
-                .Append("</h1><h2>Operations</h2><ul>");
-            foreach (var type in ServiceController.RequestTypes.OrderBy(t => t.Name))
-            {
-                html.Append("<li>").Append(WebUtility.HtmlEncode(type.Name));
-                foreach (var path in RoutesTable.GetPaths(type))
-                    html.Append(" <code>").Append(WebUtility.HtmlEncode(path)).Append("</code>");
-                html.Append("</li>");
-            }
-            html.Append("</ul></body></html>");
-            res.ContentType = MimeTypes.Html + "; charset=utf-8";
-            res.Write(html.ToString());
-            res.EndRequest();
         }
 
         public virtual void Dispose()
@@ -947,7 +909,6 @@ namespace ServiceStack.Host
             }
         }
 
-        public IEnumerable<string> GetPaths(Type requestType) => RestPaths.Where(p => p.RequestType == requestType).Select(p => p.Path);
 
         public Type FindRequestType(string name) =>
             RestPaths.Select(p => p.RequestType).FirstOrDefault(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase)
@@ -1001,15 +962,6 @@ namespace ServiceStack.Host
         private readonly Dictionary<Type, Dictionary<string, ServiceAction>> actions = new Dictionary<Type, Dictionary<string, ServiceAction>>();
         private readonly HashSet<Type> services = new HashSet<Type>();
         private readonly object gate = new object();
-
-        public IEnumerable<Type> RequestTypes
-        {
-            get
-            {
-                lock (gate)
-                    return actions.Keys.ToList();
-            }
-        }
 
         public void RegisterServicesIn(Assembly assembly)
         {

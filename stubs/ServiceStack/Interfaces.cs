@@ -33,8 +33,6 @@ namespace ServiceStack
         List<Action<IRequest, IResponse, object>> GlobalResponseFilters { get; }
         Dictionary<HttpStatusCode, IServiceStackHandler> CustomErrorHttpHandlers { get; }
 
-        /// <summary>Handlers asked, in order, for a path no route matched (null: not mine).</summary>
-        List<Func<string, string, IServiceStackHandler>> CatchAllHandlers { get; }
     }
 
     /// <summary>Route table: a path (may hold <c>{Name}</c> segments and a last <c>{Name*}</c>) for a request DTO type.</summary>
