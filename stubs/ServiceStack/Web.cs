@@ -127,14 +127,6 @@ namespace ServiceStack
                 return;
             httpRes.Close();
         }
-
-        public static void EndHttpHandlerRequest(this IResponse httpRes, bool skipHeaders = false, bool skipClose = false,
-            Action<IResponse> afterHeaders = null)
-        {
-            afterHeaders?.Invoke(httpRes);
-            if (!skipClose)
-                httpRes.EndRequest(skipHeaders);
-        }
     }
 
     public static class StreamWriteExtensions
