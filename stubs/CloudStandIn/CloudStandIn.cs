@@ -1,8 +1,11 @@
 // Plain stand-in for the vendor's cloud (the servers that RenvetecClient, RenvetecV3Client and the cloud attribution call),
-// on the ServiceStack stand-in's self-host. It stores nothing and computes no metadata: the attribution gives its own
-// address, the version file the cloud version, a licence is always refused, and every other call gets the plain
-// "nothing known" answer of its result ({"ErrorCode":"NotFound"}, with an empty TechnicalInfo for the best technical
-// info of a hash), an upload the "not done" one ({"ErrorCode":"Failed"}).
+// on the ServiceStack stand-in's self-host. It computes no metadata: the attribution gives its own address, the version
+// file the cloud version, a licence is always refused, and every other call gets the plain "nothing known" answer of its
+// result ({"ErrorCode":"NotFound"}, with an empty TechnicalInfo for the best technical info of a hash), an upload the
+// "not done" one ({"ErrorCode":"Failed"}).
+// But its id service (ScraperIdRequest), a small working replacement: a registry in memory that gives a TMDB, IMDB or
+// TheTVDB id its ZMediaDb id (a new number the first time, the same one after) and keeps the link; asked from ZMediaDb
+// to another kind, or from one kind to another, it answers the linked id, else NotFound.
 using System;
 using System.Collections.Concurrent;
 using System.Net;
@@ -15,6 +18,10 @@ namespace Renvetec.StandIns
     public class CloudStandIn : AppSelfHostBase
     {
         private readonly string _cloudVersion;
+        /// <summary>The id registry: "{kind}:{id}" -> ZMediaDb id, and "ZMediaDb:{id}" -> "{kind}:{id}" of each linked id</summary>
+        private readonly ConcurrentDictionary<string, string> _zMediaDbIds = new ConcurrentDictionary<string, string>();
+        private readonly ConcurrentDictionary<string, ConcurrentDictionary<string, string>> _linkedIds = new ConcurrentDictionary<string, ConcurrentDictionary<string, string>>();
+        private long _lastZMediaDbId;
 
         public CloudStandIn(string cloudVersion = "4.27.278")
             : base("Renvetec cloud stand-in")
@@ -49,6 +56,27 @@ namespace Renvetec.StandIns
             return BaseUrl;
         }
 
+        /// <summary>The id of the kind typeResult linked to the id of the kind typeRequest; a new ZMediaDb id for an id not yet known</summary>
+        private string ScraperId(string value, string typeRequest, string typeResult)
+        {
+            if (string.IsNullOrWhiteSpace(value) || string.IsNullOrWhiteSpace(typeRequest) || string.IsNullOrWhiteSpace(typeResult))
+                return null;
+            string zMediaDbId;
+            if (typeRequest == "ZMediaDb")
+                zMediaDbId = _linkedIds.ContainsKey(value) ? value : null;
+            else if (typeResult == "ZMediaDb")
+            {
+                zMediaDbId = _zMediaDbIds.GetOrAdd(typeRequest + ":" + value, key => System.Threading.Interlocked.Increment(ref _lastZMediaDbId).ToString());
+                _linkedIds.GetOrAdd(zMediaDbId, key => new ConcurrentDictionary<string, string>())[typeRequest] = value;
+            }
+            else
+                _zMediaDbIds.TryGetValue(typeRequest + ":" + value, out zMediaDbId);
+            if (zMediaDbId == null || typeResult == "ZMediaDb")
+                return zMediaDbId;
+            string result;
+            return _linkedIds[zMediaDbId].TryGetValue(typeResult, out result) ? result : null;
+        }
+
         private class CloudAnswers : IServiceStackHandler
         {
             private readonly CloudStandIn _cloud;
@@ -77,6 +105,11 @@ namespace Renvetec.StandIns
                     body = "{\"ErrorCode\":\"InvalidLicence\"}";
                 else if (path.EndsWith("/BestTechnicalInfoRequest", StringComparison.OrdinalIgnoreCase))
                     body = "{\"ErrorCode\":\"NotFound\",\"TechnicalInfo\":{}}"; // nothing known of the hash: empty technical info
+                else if (path.EndsWith("/ScraperIdRequest", StringComparison.OrdinalIgnoreCase))
+                {
+                    var id = _cloud.ScraperId(httpReq.QueryString["ScraperIdValueRequest"], httpReq.QueryString["ScraperIdTypeRequest"], httpReq.QueryString["ScraperIdTypeResult"]);
+                    body = id == null ? "{\"ErrorCode\":\"NotFound\"}" : "{\"ErrorCode\":\"Success\",\"ScraperIdValueResult\":\"" + id + "\"}";
+                }
                 else if (path.IndexOf("Upload", StringComparison.OrdinalIgnoreCase) >= 0)
                     body = "{\"ErrorCode\":\"Failed\"}";
                 else

@@ -5,7 +5,7 @@
 //   search/movie?query=&year=&primary_release_year=&include_adult=&language=&page=
 //   search/tv?query=&first_air_date_year=&language=&page=
 //   movie/{id}?language=&append_to_response=credits,images,release_dates,external_ids   movie/{id}/{credits|images|release_dates|external_ids}
-//   tv/{id}?language=&append_to_response=credits,images,external_ids                    tv/{id}/{credits|images|external_ids}
+//   tv/{id}?language=&append_to_response=credits,images,external_ids                    tv/{id}/{credits|images|external_ids|videos}
 //   tv/{id}/season/{n}[?append_to_response=images]   tv/{id}/season/{n}/images
 //   tv/{id}/season/{n}/episode/{m}[?append_to_response=images]   tv/{id}/season/{n}/episode/{m}/images
 //   collection/{id}?language=   collection/{id}/images
@@ -28,7 +28,7 @@
 //   "collections": [ { "id", "name", "overview", "posters", "backdrops", "translations": { "fr": { "name", "overview" } } } ],
 //   "tv": [ { "id", "imdb_id", "tvdb_id", "name", "original_name", "original_language", "overview", "first_air_date", "status",
 //             "vote_average", "vote_count", "popularity", "genre_ids", "networks": [ { "id", "name" } ], "posters", "backdrops",
-//             "cast", "translations": { "fr": { "name", "overview" } },
+//             "cast", "translations": { "fr": { "name", "overview" } }, "videos",
 //             "seasons": [ { "season_number", "id", "name", "overview", "air_date", "posters", "translations",
 //                            "episodes": [ { "episode_number", "id", "name", "overview", "air_date", "production_code", "runtime",
 //                                            "vote_average", "vote_count", "stills", "crew", "guest_stars", "translations" } ] } ] } ],
@@ -333,7 +333,7 @@ namespace Renvetec.StandIns
                     if (s.Count == 2)
                         return Appended(TvDetails(show, language), show, q, language, "credits", "images", "external_ids");
                     if (s.Count == 3)
-                        return Part(show, s[2], q, language, "credits", "images", "external_ids");
+                        return Part(show, s[2], q, language, "credits", "images", "external_ids", "videos");
                     if (s[2] != "season")
                         return null;
                     var season = Arr(show, "seasons").OfType<JsonObject>().FirstOrDefault(k => Int(k, "season_number")?.ToString(CultureInfo.InvariantCulture) == s[3]);

@@ -10,6 +10,7 @@ using Renvetec.Api.Common.Results;
 using Renvetec.BusinessLayer;
 using Renvetec.BusinessLayer.Tasks;
 using Renvetec.DataAccessLayer.Repositories;
+using Renvetec.ScraperIdsManagement;
 using Xunit;
 
 namespace Renvetec.Tests
@@ -33,18 +34,22 @@ namespace Renvetec.Tests
             using (var repository = new Repository(new UserPaths(_authKey, "Default")))
             {
                 repository.SettingsRepository.AddFolder(new Renvetec.Models.Folder { Id = Guid.NewGuid(), Path = ShareFolder, Host = Dns.GetHostName(), Type = Renvetec.Models.Common.FolderType.Movie });
+                repository.SettingsRepository.AddFolder(new Renvetec.Models.Folder { Id = Guid.NewGuid(), Path = ShareFolder + "-tv", Host = Dns.GetHostName(), Type = Renvetec.Models.Common.FolderType.TVShow });
                 repository.SaveChanges();
             }
             Directory.CreateDirectory(Path.Combine(MediaFolder, _authKey.ToString("N")));
+            Directory.CreateDirectory(Path.Combine(MediaFolder, _authKey.ToString("N") + "-tv"));
         }
 
         private string ShareFolder => @"\\" + Dns.GetHostName() + @"\RenvetecMedia\" + _authKey.ToString("N");
 
-        private NewMedia CopyMedia(string fileName, string hash)
+        /// <summary>A copy of Data/movie.mkv in the share: in the movie folder, or an episode in the TV show folder</summary>
+        private NewMedia CopyMedia(string fileName, string hash, MediaType type = MediaType.Movie)
         {
-            var path = Path.Combine(MediaFolder, _authKey.ToString("N"), fileName);
+            var folder = _authKey.ToString("N") + (type == MediaType.TVShowEpisode ? "-tv" : "");
+            var path = Path.Combine(MediaFolder, folder, fileName);
             File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", "movie.mkv"), path, true);
-            return new NewMedia { Path = ShareFolder + @"\" + fileName, Hash = hash, Size = new FileInfo(path).Length, Type = MediaType.Movie };
+            return new NewMedia { Path = @"\\" + Dns.GetHostName() + @"\RenvetecMedia\" + folder + @"\" + fileName, Hash = hash, Size = new FileInfo(path).Length, Type = type };
         }
 
         private void Scan(params NewMedia[] medias)
@@ -57,20 +62,77 @@ namespace Renvetec.Tests
                 Thread.Sleep(250);
         }
 
-        [Fact]
-        public void AMovieFileThatTheCloudDoesNotKnowLandsInTheScanErrors()
+        /// <summary>The movie of the scan of "The Matrix (1999)"</summary>
+        private Guid ScanTheMatrix()
         {
-            // TMDB finds the movie by the title of the file, but the cloud (the stand-in) knows no id for it
             Scan(CopyMedia("The Matrix (1999) 1080p VOSTFR.mkv", "0123456789abcdef"));
+            using (var repository = new Repository(new UserPaths(_authKey, "Default")))
+                return repository.Entities.Items.Single(k => k.Type == Renvetec.Models.Common.ItemType.Movie).Id;
+        }
+
+        [Fact]
+        public void ScannedMoviesAndEpisodesAreWrittenWithTheirDetailsAndAShowIsWrittenOnce()
+        {
+            var movie = ScanTheMatrix();
+            Scan(CopyMedia("The Office S01E01.mkv", "0123456789abcde1", MediaType.TVShowEpisode), CopyMedia("The.Office.1x02.mkv", "0123456789abcde2", MediaType.TVShowEpisode));
 
             Assert.Contains(_server.Tmdb.Requests, request => request.Contains("search/movie?query=the matrix&year=1999&"));
-            Assert.Equal(1, _server.Get<CountMediaScasErrorResult>("CountMediaScasError", _query).CountMedias);
-            var error = Assert.Single(_server.Get<ScasMediaErrorListResult>("ScasMediaErrorList", _query + "&Take=10").MediaScasErrors);
-            Assert.Equal("the matrix", error.Title);
-            Assert.Empty(_server.Get<MediaListResult>("MediaList", _query).Medias);
-
-            _server.Get<ErrorCodeResult>("ClearMediaScasError", _query);
             Assert.Equal(0, _server.Get<CountMediaScasErrorResult>("CountMediaScasError", _query).CountMedias);
+            Assert.Equal(3, _server.Get<MediaListResult>("MediaList", _query).Medias.Length);
+            Guid episode;
+            using (var repository = new Repository(new UserPaths(_authKey, "Default")))
+            {
+                Assert.Equal("The Matrix", repository.ItemRepository.GetItem(movie).Title);
+                Assert.NotEmpty(repository.Entities.ItemsCategories.Where(k => k.ItemId == movie));
+                var show = repository.Entities.Items.Single(k => k.Type == Renvetec.Models.Common.ItemType.TVShow);
+                Assert.NotNull(show.PosterHash);
+                var episodes = repository.Entities.Items.Where(k => k.Type == Renvetec.Models.Common.ItemType.TVShowEpisode).OrderBy(k => k.Position).ToArray();
+                Assert.Equal(new[] { "Pilot", "Diversity Day" }, episodes.Select(k => k.Title));
+                Assert.All(episodes, k => Assert.Equal(show.Id, repository.ItemRepository.GetTvShowIdFromEpisodeId(k.Id)));
+                episode = episodes[0].Id;
+            }
+
+            // The ids that the cloud links to the item's ZMediaDb id
+            var ids = _server.Get<GetIdsFromItemIdResult>("GetIdsFromItemId", _query + "&ItemId=" + movie + "&ItemType=Movie");
+            Assert.Equal("603", ids.TmdbId);
+            Assert.NotNull(ids.ZMediaDbId);
+            Assert.Equal("oFfIcEtRl01", Assert.Single(_server.Get<TrailersResult>("Trailers", _query + "&MediaId=" + episode + "&MediaType=TVShowEpisode").YoutubeTrailers).Key);
+        }
+
+        [Fact]
+        public void ARescrapedMovieIsIdentifiedAsAnotherEntry()
+        {
+            var movie = ScanTheMatrix();
+            var path = Assert.Single(_server.Get<MediaListResult>("MediaList", _query).Medias).Path;
+
+            var entry = Assert.Single(_server.Get<ScrapSearchResult>("ScrapSearch", _query + "&ItemType=Movie&ByTitle=Amelie").SearchEntities);
+            Assert.Equal(ErrorCode.Success, _server.Post<RescrapVideoResult>("RescrapVideo", new RescrapVideoRequest { ApiKey = Guid.Parse(ServerFixture.Unity), AuthKey = _authKey, Collection = "Default", Path = path, Type = ItemType.Movie, Item = entry, CurrentActiveMenus = new Guid[0] }).ErrorCode);
+
+            var media = Assert.Single(_server.Get<MediaListResult>("MediaList", _query).Medias.Where(k => !k.IsDisabled));
+            Assert.Equal(path, media.Path);
+            Assert.Equal("194", _server.Get<GetIdsFromItemIdResult>("GetIdsFromItemId", _query + "&ItemId=" + media.Id + "&ItemType=Movie").TmdbId);
+            using (var repository = new Repository(new UserPaths(_authKey, "Default")))
+                Assert.Equal("Amélie", repository.ItemRepository.GetItem(media.Id).Title);
+        }
+
+        [Fact]
+        public void AScannedMovieOfATmdbCollectionIsPutInItsSaga()
+        {
+            var movie = ScanTheMatrix();
+            Assert.Equal("The Matrix Collection", _server.Get<SagaNameResult>("SagaName", _query + "&ItemId=" + movie).SagaName);
+
+            Assert.Equal(ErrorCode.Success, _server.Get<CreateMissingSagaResult>("CreateMissingSaga", _query).ErrorCode);
+            Renvetec.Models.Item saga = null;
+            for (var i = 0; i < 120 && saga == null; i++, Thread.Sleep(250))
+                using (var repository = new Repository(new UserPaths(_authKey, "Default")))
+                    saga = repository.Entities.Items.FirstOrDefault(k => k.Type == Renvetec.Models.Common.ItemType.CustomGroup);
+            Assert.Equal("The Matrix Collection", saga.Title);
+            Assert.Equal(ErrorCode.Success, _server.Post<ErrorCodeResult>("SetGroupSaga", new SetGroupSagaRequest { ApiKey = Guid.Parse(ServerFixture.Unity), AuthKey = _authKey, Collection = "Default", ItemId = movie, GroupId = saga.Id }).ErrorCode);
+            using (var repository = new Repository(new UserPaths(_authKey, "Default")))
+            {
+                Assert.Equal(saga.Id, ScraperIdsController.Instance.GetSagaItemByRenvetecId(repository, "2344").Id);
+                Assert.Contains(repository.ItemRepository.GetActivatedGroupChilds(saga.Id), k => k.Id == movie);
+            }
         }
 
         [Fact]

@@ -5,6 +5,7 @@ using Renvetec.Api.Common.Results;
 using Renvetec.BusinessLayer.Api;
 using Renvetec.Common;
 using Renvetec.Plugin.TMDB;
+using Renvetec.ScraperIdsManagement;
 using Xunit;
 
 namespace Renvetec.Tests
@@ -32,7 +33,9 @@ namespace Renvetec.Tests
             Assert.Contains(details.Actors, actor => actor.Name == "Keanu Reeves");
 
             var show = scraper.SearchTvShowByTitleAsync("The Office", null, "en-US", false).Result.First();
-            var episodes = scraper.GetTVShowEpisodeDetailsIn(show.Id, "en-US", new SeasonEpisodeNumber("1", "2")).Result;
+            // The scan asks the episodes by the show's ZMediaDb id
+            var zMediaDbId = ScraperIdsController.Instance.GetScraperIds(show.Id, ItemType.TVShow, Renvetec.Models.Common.ScraperName.Tmdb).ZMediaDbId.ToString();
+            var episodes = scraper.GetTVShowEpisodeDetailsIn(zMediaDbId, "en-US", new SeasonEpisodeNumber("1", "2")).Result;
             Assert.Equal("2", Assert.Single(episodes).Episode.ToString());
         }
 

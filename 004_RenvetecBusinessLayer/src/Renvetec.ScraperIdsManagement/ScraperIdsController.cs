@@ -52,24 +52,32 @@ namespace Renvetec.ScraperIdsManagement
             }
 
             ScraperIdType idType;
+            var scraperIdsRepository = ServiceLocator.Current.GetInstance<IScraperIdsRepository>();
             if (!ids.ZMediaDbId.HasValue && TryGetScraperIdType(scraperName, out idType))
             {
-                var scraperIdsRepository = ServiceLocator.Current.GetInstance<IScraperIdsRepository>();
                 var zMediaDbId = scraperIdsRepository.GetScraperId(id, idType, ScraperIdType.ZMediaDb).GetAwaiter().GetResult();
                 long value;
                 if (zMediaDbId != null && zMediaDbId.ErrorCode == ErrorCode.Success && long.TryParse(zMediaDbId.ScraperIdValueResult, out value))
-                {
                     ids.ZMediaDbId = value;
-                    foreach (var other in new[] { ScraperName.Tmdb, ScraperName.Imdb, ScraperName.TheTvdb }.Where(k => GetId(ids, k) == null))
-                    {
-                        TryGetScraperIdType(other, out idType);
-                        var otherId = scraperIdsRepository.GetScraperId(value.ToString(), ScraperIdType.ZMediaDb, idType).GetAwaiter().GetResult();
-                        if (otherId != null && otherId.ErrorCode == ErrorCode.Success)
-                            SetId(ids, other, otherId.ScraperIdValueResult);
-                    }
-                }
             }
+            return CompleteFromCloud(ids, scraperIdsRepository);
+        }
 
+        /// <summary>
+        /// The ids of the other scrapers that the cloud links to the ZMediaDb id, when it is known
+        /// </summary>
+        private static IdsGenericItem CompleteFromCloud(IdsGenericItem ids, IScraperIdsRepository scraperIdsRepository)
+        {
+            if (!ids.ZMediaDbId.HasValue)
+                return ids;
+            ScraperIdType idType;
+            foreach (var other in new[] { ScraperName.Tmdb, ScraperName.Imdb, ScraperName.TheTvdb }.Where(k => GetId(ids, k) == null))
+            {
+                TryGetScraperIdType(other, out idType);
+                var otherId = scraperIdsRepository.GetScraperId(ids.ZMediaDbId.Value.ToString(), ScraperIdType.ZMediaDb, idType).GetAwaiter().GetResult();
+                if (otherId != null && otherId.ErrorCode == ErrorCode.Success)
+                    SetId(ids, other, otherId.ScraperIdValueResult);
+            }
             return ids;
         }
 
@@ -87,7 +95,7 @@ namespace Renvetec.ScraperIdsManagement
             {
                 SetId(ids, ScraperNameConverter.Instance.StringScraperNameToEnum(scraper.ScraperName), scraper.ScraperId);
             }
-            return ids;
+            return CompleteFromCloud(ids, ServiceLocator.Current.GetInstance<IScraperIdsRepository>());
         }
 
         public Scraper GetScraperByItemId(Repository repository, Guid itemId)
@@ -99,7 +107,12 @@ namespace Renvetec.ScraperIdsManagement
         {
             if (string.IsNullOrWhiteSpace(scraperId))
                 return null;
-            return repository.ItemRepository.ItemByScraperId(scraperId, scraperName.ToString(), itemType);
+            var item = repository.ItemRepository.ItemByScraperId(scraperId, scraperName.ToString(), itemType);
+            if (item != null || scraperName == ScraperName.Renvetec)
+                return item;
+            // The scan stores identified items under their ZMediaDb id (scraper Renvetec)
+            var zMediaDbId = GetScraperIds(scraperId, GetApiCommonItemTypeFromModelItemType(itemType), scraperName)?.ZMediaDbId;
+            return zMediaDbId == null ? null : repository.ItemRepository.ItemByScraperId(zMediaDbId.ToString(), ScraperName.Renvetec.ToString(), itemType);
         }
 
         /// <summary>
@@ -157,6 +170,7 @@ namespace Renvetec.ScraperIdsManagement
                     idType = ScraperIdType.TheTVDB;
                     return true;
                 case ScraperName.ZMediaDb:
+                case ScraperName.Renvetec:
                     idType = ScraperIdType.ZMediaDb;
                     return true;
                 default:
@@ -172,7 +186,8 @@ namespace Renvetec.ScraperIdsManagement
                 case ScraperName.Tmdb: return ids.TmdbId;
                 case ScraperName.Imdb: return ids.ImdbId;
                 case ScraperName.TheTvdb: return ids.TheTvdbId;
-                case ScraperName.ZMediaDb: return ids.ZMediaDbId?.ToString();
+                case ScraperName.ZMediaDb:
+                case ScraperName.Renvetec: return ids.ZMediaDbId?.ToString();
                 default: return null;
             }
         }
@@ -186,6 +201,7 @@ namespace Renvetec.ScraperIdsManagement
                 case ScraperName.Imdb: ids.ImdbId = id; break;
                 case ScraperName.TheTvdb: ids.TheTvdbId = id; break;
                 case ScraperName.ZMediaDb:
+                case ScraperName.Renvetec:
                     if (long.TryParse(id, out zMediaDbId))
                         ids.ZMediaDbId = zMediaDbId;
                     break;

@@ -272,7 +272,8 @@ namespace Renvetec.Plugin.TMDB
             if (seasonEpisodeNumbers == null || seasonEpisodeNumbers.Length == 0)
                 return result.ToArray();
 
-            var tmdbId = await ToTmdbId(id, ApiItemType.TVShow);
+            // The scan passes the TV show's ZMediaDb id
+            var tmdbId = await ResolveTmdbId(id, ApiItemType.TVShow, ScraperName.Renvetec);
             var seasons = new Dictionary<int, TmdbTvShowSeason>();
             var error = new TmdbTvShowEpisode();
 
@@ -314,7 +315,7 @@ namespace Renvetec.Plugin.TMDB
                     tmdbEpisode.SeasonNumber = season;
                 if (tmdbEpisode.EpisodeNumber == null)
                     tmdbEpisode.EpisodeNumber = episode;
-                result.Add(tmdbEpisode.toITvEpisode(NfoFactory, tmdbId));
+                result.Add(tmdbEpisode.toITvEpisode(NfoFactory, id));
             }
             return result.ToArray();
         }
