@@ -1,5 +1,5 @@
 // Starts the stand-ins of the outside servers for tries:
-//   dotnet run --project stubs -- cloud [port]
+//   dotnet run --project stubs -- cloud [port] [catalogue.json]
 //   dotnet run --project stubs -- tmdb <catalogue.json> [port]
 using System;
 using System.Threading;
@@ -13,7 +13,7 @@ namespace Renvetec.StandIns
         {
             if (args.Length >= 1 && args[0] == "cloud")
             {
-                var cloud = new CloudStandIn();
+                var cloud = new CloudStandIn(cataloguePath: args.Length > 2 ? args[2] : null);
                 Console.WriteLine("Cloud stand-in on " + cloud.Start(args.Length > 1 ? int.Parse(args[1]) : 0));
             }
             else if (args.Length >= 2 && args[0] == "tmdb")
@@ -23,7 +23,7 @@ namespace Renvetec.StandIns
             }
             else
             {
-                Console.WriteLine("usage: cloud [port] | tmdb <catalogue.json> [port]");
+                Console.WriteLine("usage: cloud [port] [catalogue.json] | tmdb <catalogue.json> [port]");
                 return 1;
             }
 

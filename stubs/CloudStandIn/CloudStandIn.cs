@@ -5,10 +5,17 @@
 // "not done" one ({"ErrorCode":"Failed"}).
 // But its id service (ScraperIdRequest), a small working replacement: a registry in memory that gives a TMDB, IMDB or
 // TheTVDB id its ZMediaDb id (a new number the first time, the same one after) and keeps the link; asked from ZMediaDb
-// to another kind, or from one kind to another, it answers the linked id, else NotFound.
+// to another kind, or from one kind to another, it answers the linked id, else NotFound. Started with the TMDB stand-in's
+// catalogue, it knows which ids stand for the same movie or TV show (TMDB "id", "imdb_id", "tvdb_id") and links them to
+// one ZMediaDb id, as the vendor's media database does.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Net;
+using System.Text.Json;
+using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using ServiceStack;
 using ServiceStack.Web;
@@ -18,15 +25,26 @@ namespace Renvetec.StandIns
     public class CloudStandIn : AppSelfHostBase
     {
         private readonly string _cloudVersion;
-        /// <summary>The id registry: "{kind}:{id}" -> ZMediaDb id, and "ZMediaDb:{id}" -> "{kind}:{id}" of each linked id</summary>
-        private readonly ConcurrentDictionary<string, string> _zMediaDbIds = new ConcurrentDictionary<string, string>();
-        private readonly ConcurrentDictionary<string, ConcurrentDictionary<string, string>> _linkedIds = new ConcurrentDictionary<string, ConcurrentDictionary<string, string>>();
+        /// <summary>The id registry: "{kind}:{id}" -> ZMediaDb id, and ZMediaDb id -> kind -> id of each linked id</summary>
+        private readonly Dictionary<string, string> _zMediaDbIds = new Dictionary<string, string>();
+        private readonly Dictionary<string, Dictionary<string, string>> _linkedIds = new Dictionary<string, Dictionary<string, string>>();
+        /// <summary>"{kind}:{id}" -> the "{kind}:{id}" of the same catalogue entry</summary>
+        private readonly Dictionary<string, string[]> _sameItem = new Dictionary<string, string[]>();
         private long _lastZMediaDbId;
 
-        public CloudStandIn(string cloudVersion = "4.27.278")
+        public CloudStandIn(string cloudVersion = "4.27.278", string cataloguePath = null)
             : base("Renvetec cloud stand-in")
         {
             _cloudVersion = cloudVersion;
+            if (cataloguePath == null)
+                return;
+            var catalogue = JsonNode.Parse(File.ReadAllText(cataloguePath), null, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true });
+            foreach (var entry in new[] { "movies", "tv" }.SelectMany(k => catalogue[k] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
+            {
+                var ids = new[] { "TMDB:" + entry["id"], "IMDB:" + entry["imdb_id"], "TheTVDB:" + entry["tvdb_id"] }.Where(k => !k.EndsWith(":")).ToArray();
+                foreach (var id in ids)
+                    _sameItem[id] = ids;
+            }
         }
 
         /// <summary>The address of the stand-in, ending with '/'</summary>
@@ -61,20 +79,27 @@ namespace Renvetec.StandIns
         {
             if (string.IsNullOrWhiteSpace(value) || string.IsNullOrWhiteSpace(typeRequest) || string.IsNullOrWhiteSpace(typeResult))
                 return null;
-            string zMediaDbId;
-            if (typeRequest == "ZMediaDb")
-                zMediaDbId = _linkedIds.ContainsKey(value) ? value : null;
-            else if (typeResult == "ZMediaDb")
+            lock (_linkedIds)
             {
-                zMediaDbId = _zMediaDbIds.GetOrAdd(typeRequest + ":" + value, key => System.Threading.Interlocked.Increment(ref _lastZMediaDbId).ToString());
-                _linkedIds.GetOrAdd(zMediaDbId, key => new ConcurrentDictionary<string, string>())[typeRequest] = value;
+                var key = typeRequest + ":" + value;
+                string zMediaDbId;
+                if (typeRequest == "ZMediaDb")
+                    zMediaDbId = _linkedIds.ContainsKey(value) ? value : null;
+                else if (!_zMediaDbIds.TryGetValue(key, out zMediaDbId) && (typeResult == "ZMediaDb" || _sameItem.ContainsKey(key)))
+                {
+                    zMediaDbId = (++_lastZMediaDbId).ToString();
+                    _linkedIds[zMediaDbId] = new Dictionary<string, string>();
+                    foreach (var id in _sameItem.TryGetValue(key, out var same) ? same : new[] { key })
+                    {
+                        _zMediaDbIds[id] = zMediaDbId;
+                        _linkedIds[zMediaDbId][id.Substring(0, id.IndexOf(':'))] = id.Substring(id.IndexOf(':') + 1);
+                    }
+                }
+                if (zMediaDbId == null || typeResult == "ZMediaDb")
+                    return zMediaDbId;
+                string result;
+                return _linkedIds[zMediaDbId].TryGetValue(typeResult, out result) ? result : null;
             }
-            else
-                _zMediaDbIds.TryGetValue(typeRequest + ":" + value, out zMediaDbId);
-            if (zMediaDbId == null || typeResult == "ZMediaDb")
-                return zMediaDbId;
-            string result;
-            return _linkedIds[zMediaDbId].TryGetValue(typeResult, out result) ? result : null;
         }
 
         private class CloudAnswers : IServiceStackHandler

@@ -95,6 +95,7 @@ namespace Renvetec.Tests
             // The ids that the cloud links to the item's ZMediaDb id
             var ids = _server.Get<GetIdsFromItemIdResult>("GetIdsFromItemId", _query + "&ItemId=" + movie + "&ItemType=Movie");
             Assert.Equal("603", ids.TmdbId);
+            Assert.Equal("tt0133093", ids.ImdbId);
             Assert.NotNull(ids.ZMediaDbId);
             Assert.Equal("oFfIcEtRl01", Assert.Single(_server.Get<TrailersResult>("Trailers", _query + "&MediaId=" + episode + "&MediaType=TVShowEpisode").YoutubeTrailers).Key);
         }

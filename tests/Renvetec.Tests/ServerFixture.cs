@@ -17,7 +17,7 @@ namespace Renvetec.Tests
     /// <summary>
     /// The server started as Program.Main starts it, with its data folder in a temporary folder, its port
     /// (in Configuration.xml) free on this machine, and the hosts of the outside servers pointing at the stand-ins
-    /// of stubs/ on loopback (the cloud, and TMDB with the catalogue Data/tmdb-catalogue.json).
+    /// of stubs/ on loopback (the cloud and TMDB, with the catalogue Data/tmdb-catalogue.json).
     /// One server for all the tests of the collection.
     /// </summary>
     public class ServerFixture : IDisposable
@@ -28,7 +28,7 @@ namespace Renvetec.Tests
         public string DataFolder { get; }
         public string BaseUrl { get; }
         public HttpClient Http { get; } = new HttpClient { Timeout = TimeSpan.FromSeconds(120) };
-        public CloudStandIn Cloud { get; } = new CloudStandIn();
+        public CloudStandIn Cloud { get; } = new CloudStandIn(cataloguePath: Path.Combine(AppContext.BaseDirectory, "Data", "tmdb-catalogue.json"));
         public TmdbStandIn Tmdb { get; }
 
         public ServerFixture()
