@@ -7,7 +7,8 @@
 // TheTVDB id its ZMediaDb id (a new number the first time, the same one after) and keeps the link; asked from ZMediaDb
 // to another kind, or from one kind to another, it answers the linked id, else NotFound. Started with the TMDB stand-in's
 // catalogue, it knows which ids stand for the same movie or TV show (TMDB "id", "imdb_id", "tvdb_id") and links them to
-// one ZMediaDb id, as the vendor's media database does.
+// one ZMediaDb id, as the vendor's media database does. GetImdbRegexRequest gives the expressions that read the title
+// page of the IMDb replacement (TmdbStandIn.ImdbRegex).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -130,6 +131,8 @@ namespace Renvetec.StandIns
                     body = "{\"ErrorCode\":\"InvalidLicence\"}";
                 else if (path.EndsWith("/BestTechnicalInfoRequest", StringComparison.OrdinalIgnoreCase))
                     body = "{\"ErrorCode\":\"NotFound\",\"TechnicalInfo\":{}}"; // nothing known of the hash: empty technical info
+                else if (path.EndsWith("/GetImdbRegexRequest", StringComparison.OrdinalIgnoreCase))
+                    body = JsonSerializer.Serialize(new { ErrorCode = "Success", Regex = TmdbStandIn.ImdbRegex });
                 else if (path.EndsWith("/ScraperIdRequest", StringComparison.OrdinalIgnoreCase))
                 {
                     var id = _cloud.ScraperId(httpReq.QueryString["ScraperIdValueRequest"], httpReq.QueryString["ScraperIdTypeRequest"], httpReq.QueryString["ScraperIdTypeResult"]);

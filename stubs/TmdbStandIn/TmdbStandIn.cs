@@ -11,6 +11,9 @@
 //   collection/{id}?language=   collection/{id}/images
 //   find/{external id}?external_source=imdb_id|tvdb_id
 //   images/{size}/{file path}: the bytes of a picture (TmdbImageUrl = "{base}images/")
+// and, from the same catalogue, the two IMDb web pages that Renvetec.Plugin.IMDB.ImdbScraper reads (ImdbUrl = "{base}imdb/"):
+//   imdb/find?q={title}[ ({year})]: the movies whose title matches, in rows "tr.findResult odd|even"
+//   imdb/title/{imdb_id}/: a movie's page, whose fields the expressions ImdbRegex (given by the cloud stand-in) read
 // Images calls take include_image_language (e.g. "fr,en,null"), else language, else give every picture.
 // When the catalogue has an "api_key", every API call must carry it (api_key=... or "Authorization: Bearer ..."), else 401.
 //
@@ -246,6 +249,9 @@ namespace Renvetec.StandIns
 
             if (segments.Count >= 3 && segments[0] == "images")
                 return Picture(segments[1], "/" + string.Join("/", segments.Skip(2)));
+            if (segments.Count >= 2 && segments[0] == "imdb")
+                lock (_sync)
+                    return Imdb(segments, query);
 
             if (!string.IsNullOrEmpty(_apiKey))
             {
@@ -905,6 +911,59 @@ namespace Renvetec.StandIns
             if (field == "overview")
                 return language == null || Two(language) == "en" ? english ?? "" : "";
             return english;
+        }
+
+        #endregion
+
+        #region IMDb pages
+
+        /// <summary>
+        /// The expressions that read the title page, in the order of the cloud's GetImdbRegexResult: title, rating,
+        /// release, runtime, actors, directors, plot
+        /// </summary>
+        public static readonly string[] ImdbRegex =
+        {
+            "<h1 data-testid=\"hero__title\">(?<Title>[^<]*)</h1>",
+            "<span data-testid=\"rating\">(?<Rating>[0-9.]+)</span>",
+            "<li data-testid=\"release-date\">(?<Release>[^<]*)</li>",
+            "<li data-testid=\"runtime\">(?<Runtime>[0-9]+) min</li>",
+            "<ul data-testid=\"cast\">(?:<li>(?<Name>[^<]*)</li>)*</ul>",
+            "<ul data-testid=\"directors\">(?:<li>(?<Name>[^<]*)</li>)*</ul>",
+            "<p data-testid=\"plot\">(?<Plot>[^<]*)</p>"
+        };
+
+        private Reply Imdb(List<string> s, Dictionary<string, string> q)
+        {
+            string html;
+            if (s.Count == 2 && s[1] == "find")
+            {
+                string text;
+                q.TryGetValue("q", out text);
+                var year = System.Text.RegularExpressions.Regex.Match(text ?? "", @"\(([0-9]{4})\)\s*$");
+                if (year.Success)
+                    text = text.Substring(0, year.Index);
+                var rows = Items("movies")
+                    .Where(m => Str(m, "imdb_id") != null && (!year.Success || YearOf(Str(m, "release_date")) == year.Groups[1].Value))
+                    .Where(m => Score(text, Titles(m, "title", "original_title")) > 0)
+                    .Select((m, i) => string.Format("<tr class=\"findResult {0}\"><td class=\"primary_photo\"><a href=\"/title/{1}/\"></a></td><td class=\"result_text\"><a href=\"/title/{1}/\">{2}</a> ({3})</td></tr>",
+                        i % 2 == 0 ? "odd" : "even", Str(m, "imdb_id"), WebUtility.HtmlEncode(Str(m, "title")), YearOf(Str(m, "release_date"))));
+                html = "<table class=\"findList\">" + string.Concat(rows) + "</table>";
+            }
+            else if (s.Count == 3 && s[1] == "title" && Items("movies").FirstOrDefault(k => Str(k, "imdb_id") == s[2]) is JsonObject movie)
+            {
+                string List(string testId, IEnumerable<JsonObject> people) =>
+                    "<ul data-testid=\"" + testId + "\">" + string.Concat(people.Select(k => "<li>" + WebUtility.HtmlEncode(Str(k, "name")) + "</li>")) + "</ul>";
+                html = "<h1 data-testid=\"hero__title\">" + WebUtility.HtmlEncode(Str(movie, "title")) + "</h1>"
+                    + "<span data-testid=\"rating\">" + Num(movie, "vote_average")?.ToString(CultureInfo.InvariantCulture) + "</span>"
+                    + "<ul><li data-testid=\"release-date\">" + Str(movie, "release_date") + "</li>"
+                    + "<li data-testid=\"runtime\">" + Int(movie, "runtime") + " min</li></ul>"
+                    + List("cast", Arr(movie, "cast").OfType<JsonObject>())
+                    + List("directors", Arr(movie, "crew").OfType<JsonObject>().Where(k => Str(k, "job") == "Director"))
+                    + "<p data-testid=\"plot\">" + WebUtility.HtmlEncode(Str(movie, "overview")) + "</p>";
+            }
+            else
+                return new Reply { Status = 404, ContentType = "text/html;charset=utf-8", Body = Encoding.UTF8.GetBytes("<html><body>404 Error</body></html>") };
+            return new Reply { ContentType = "text/html;charset=utf-8", Body = Encoding.UTF8.GetBytes("<!DOCTYPE html><html><body>" + html + "</body></html>") };
         }
 
         #endregion

@@ -137,20 +137,25 @@ namespace Renvetec.Tests
         }
 
         [Fact]
-        public void TheMovieScraperNamedByTheSettingsIsAsked()
+        public void AMovieScannedWithTheImdbSettingIsWrittenWithTheDetailsOfItsImdbPage()
         {
             using (var repository = new Repository(new UserPaths(_authKey, "Default")))
             {
                 repository.SettingsRepository.SetDictValue(Renvetec.Common.Database.DatabaseParameters.MovieInfoScraper, "IMDB");
                 repository.SaveChanges();
             }
-            var tmdbCalls = _server.Tmdb.Requests.Count;
 
-            Scan(CopyMedia("Alien (1979).mkv", "5555555555555555"));
+            Scan(CopyMedia("Amelie (2001).mkv", "5555555555555555"));
 
-            Assert.Contains(_server.Cloud.Requests, request => request.StartsWith("/imdb/find"));
-            Assert.Equal(tmdbCalls, _server.Tmdb.Requests.Count);
-            Assert.Equal(1, _server.Get<CountMediaScasErrorResult>("CountMediaScasError", _query).CountMedias);
+            Assert.Contains(_server.Tmdb.Requests, request => request.StartsWith("GET /imdb/title/tt0211915"));
+            var media = Assert.Single(_server.Get<MediaListResult>("MediaList", _query).Medias);
+            using (var repository = new Repository(new UserPaths(_authKey, "Default")))
+            {
+                Assert.Equal("Amélie", repository.ItemRepository.GetItem(media.Id).Title);
+                var video = repository.Entities.Videos.Single(k => k.Id == media.Id);
+                Assert.Equal(2001, video.Aired.Value.Year);
+                Assert.Contains("Jean-Pierre Jeunet", video.Directors);
+            }
         }
 
         [Fact]

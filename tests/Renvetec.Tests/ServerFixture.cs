@@ -17,7 +17,7 @@ namespace Renvetec.Tests
     /// <summary>
     /// The server started as Program.Main starts it, with its data folder in a temporary folder, its port
     /// (in Configuration.xml) free on this machine, and the hosts of the outside servers pointing at the stand-ins
-    /// of stubs/ on loopback (the cloud and TMDB, with the catalogue Data/tmdb-catalogue.json).
+    /// of stubs/ on loopback (the cloud, and TMDB and IMDb, with the catalogue Data/tmdb-catalogue.json).
     /// One server for all the tests of the collection.
     /// </summary>
     public class ServerFixture : IDisposable
@@ -49,7 +49,7 @@ namespace Renvetec.Tests
                 "<CloudServerHostFormat>" + cloudHost + "</CloudServerHostFormat><OldCloudServerHostFormat>" + cloudHost + "</OldCloudServerHostFormat>" +
                 "<CloudVersionUrl>" + cloud + "download/cloud-version.txt</CloudVersionUrl><SharingApiUrl>" + cloud + "api/1.1/json/app/</SharingApiUrl>" +
                 "<PictureCdnUrl>" + cloud + "pictures/</PictureCdnUrl><DownloadsUrl>" + cloud + "download/</DownloadsUrl>" +
-                "<TmdbApiUrl>" + tmdb + "</TmdbApiUrl><TmdbImageUrl>" + Tmdb.ImageBaseUrl + "</TmdbImageUrl><ImdbUrl>" + cloud + "imdb/</ImdbUrl></Configuration>");
+                "<TmdbApiUrl>" + tmdb + "</TmdbApiUrl><TmdbImageUrl>" + Tmdb.ImageBaseUrl + "</TmdbImageUrl><ImdbUrl>" + tmdb + "imdb/</ImdbUrl></Configuration>");
             BaseUrl = "http://127.0.0.1:" + port + "/";
 
             var main = typeof(LocalRenvetecController).Assembly.EntryPoint;
