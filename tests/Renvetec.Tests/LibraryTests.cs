@@ -12,7 +12,7 @@ using Xunit;
 namespace Renvetec.Tests
 {
     /// <summary>
-    /// The endpoints of a collection's library (jobs 6 to 12), over HTTP, on movies written by PutItem
+    /// The endpoints of a collection's library (jobs 6 to 12 and 21), over HTTP, on movies written by PutItem
     /// </summary>
     [Collection("Server")]
     public class LibraryTests
@@ -147,6 +147,41 @@ namespace Renvetec.Tests
             var edit = _server.Post<ErrorCodeResult>("EditCategoryLinks", new EditCategoryLinksRequest { ApiKey = _apiKey, AuthKey = _authKey, Collection = "Default", ItemId = _first, Categories = new[] { category.Id } });
             Assert.Equal(ErrorCode.Success, edit.ErrorCode);
             Assert.Equal(new[] { category.Id }, _server.Get<ItemCategoriesResult>("ItemCategories", _query + "&ItemId=" + _first + "&Type=Movie").AssociatedCategories);
+        }
+
+        [Fact]
+        public void ACategoryIsCreatedRenamedMovedLinkedToAnItemAndDeleted()
+        {
+            Assert.Equal(ErrorCode.Error, _server.Post<CreateCategoryResult>("CreateCategory", new CreateCategoryRequest { ApiKey = _apiKey, AuthKey = _authKey, Collection = "Default", NameCategory = "No icon" }).ErrorCode);
+            var created = _server.Post<CreateCategoryResult>("CreateCategory", new CreateCategoryRequest { ApiKey = _apiKey, AuthKey = _authKey, Collection = "Default", NameCategory = "Favourites", IconHashCategory = "icon" });
+            Assert.Equal(ErrorCode.Success, created.ErrorCode);
+            var id = created.CategoryId;
+
+            Assert.Equal(ErrorCode.Success, _server.Post<EditCategoryResult>("EditCategory", new EditCategoryRequest { ApiKey = _apiKey, AuthKey = _authKey, Collection = "Default", CategoryId = id, NewCategoryName = "Best of", NewCategoryIcon = "icon2" }).ErrorCode);
+            Assert.Equal("Best of", Assert.Single(_server.Get<CategoriesResult>("Categories", _query).ListOfCategories, k => k.Id == id).Name);
+            Assert.Equal(ErrorCode.Success, _server.Post<MoveCategoryResult>("MoveCategory", new MoveCategoryRequest { ApiKey = _apiKey, AuthKey = _authKey, Collection = "Default", ListCategoryMoved = new[] { new MoveCategory { Id = id, Position = 0 } } }).ErrorCode);
+            using (var repository = new Renvetec.DataAccessLayer.Repositories.Repository(new Renvetec.BusinessLayer.UserPaths(_authKey, "Default")))
+                Assert.Equal(0, repository.Entities.Categories.Single(k => k.Id == id).Position);
+            Assert.Equal(ErrorCode.Success, _server.Post<CreateLinkCategoryResult>("CreateLinkCategory", new CreateLinkCategoryRequest { ApiKey = _apiKey, AuthKey = _authKey, Collection = "Default", NewLinks = new LinkCategory { ItemId = _first, ListCategoryLinked = new[] { id } } }).ErrorCode);
+            Assert.Equal(new[] { id }, _server.Get<ItemCategoriesResult>("ItemCategories", _query + "&ItemId=" + _first + "&Type=Movie").AssociatedCategories);
+
+            Assert.Equal(ErrorCode.Success, _server.Post<DeleteCategoryResult>("DeleteCategory", new DeleteCategoryRequest { ApiKey = _apiKey, AuthKey = _authKey, Collection = "Default", CategoryId = id }).ErrorCode);
+            Assert.DoesNotContain(_server.Get<CategoriesResult>("Categories", _query).ListOfCategories, k => k.Id == id);
+        }
+
+        [Fact]
+        public void TheMenuOfMoviesListsThemAndAnItemGivesItsDetails()
+        {
+            _server.Get<CheckDatabaseResult>("CheckDatabase", _query + "&Email=user@example.org");
+            var menu = _server.Get<MenuResult>("Menu", _query + "&Type=Menu&ByName=Movies&Take=10");
+            Assert.Equal(ErrorCode.Success, menu.ErrorCode);
+            Assert.Equal(new[] { "Alien", "Aliens" }, menu.Menu.Buttons.Select(k => k.Text).OrderBy(k => k));
+            Assert.Equal(ErrorCode.WrongParameter, _server.Get<MenuResult>("Menu", _query + "&Type=Menu&ByName=Nothing").ErrorCode);
+
+            var media = _server.Get<MediaResult>("Media", _query + "&Id=" + _first);
+            Assert.Equal(ErrorCode.Success, media.ErrorCode);
+            Assert.Equal(@"\\nas\films\Alien.mkv", media.MediaInfo.Path);
+            Assert.Equal(ErrorCode.NotFound, _server.Get<MediaResult>("Media", _query + "&Id=" + Guid.NewGuid()).ErrorCode);
         }
 
         [Fact]

@@ -117,6 +117,26 @@ namespace Renvetec.Tests
         }
 
         [Fact]
+        public void AMovieFileMovedToTheTvShowFolderIsIdentifiedAsAnEpisode()
+        {
+            var movie = ScanTheMatrix();
+            var oldPath = Assert.Single(_server.Get<MediaListResult>("MediaList", _query).Medias).Path;
+            var episode = CopyMedia("The Matrix (1999) 1080p VOSTFR.mkv", "0123456789abcdef", MediaType.TVShowEpisode);
+
+            var result = _server.Post<RescrapTvShowEpisodeFromMovieResult>("RescrapTvShowEpisodeFromMovie", new RescrapTvShowEpisodeFromMovieRequest { ApiKey = Guid.Parse(ServerFixture.Unity), AuthKey = _authKey, Collection = "Default", Type = ItemType.TVShowEpisode, OldPath = oldPath, Path = episode.Path, Item = new SearchEntity { Id = "2316", Title = "The Office", SeasonAndEpisode = "1x1" }, Size = episode.Size, CurrentActiveMenus = new Guid[0] });
+
+            Assert.Equal(ErrorCode.Success, result.ErrorCode);
+            var media = Assert.Single(_server.Get<MediaListResult>("MediaList", _query).Medias);
+            Assert.Equal(episode.Path, media.Path);
+            using (var repository = new Repository(new UserPaths(_authKey, "Default")))
+            {
+                Assert.Equal("Pilot", repository.ItemRepository.GetItem(media.Id).Title);
+                Assert.Equal("The Office", repository.ItemRepository.GetItem(repository.ItemRepository.GetTvShowIdFromEpisodeId(media.Id)).Title);
+                Assert.Null(repository.ItemRepository.GetItem(movie));
+            }
+        }
+
+        [Fact]
         public void AScannedMovieOfATmdbCollectionIsPutInItsSaga()
         {
             var movie = ScanTheMatrix();

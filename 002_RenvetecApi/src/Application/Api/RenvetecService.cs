@@ -9,6 +9,7 @@ using Renvetec.Api.Common.Requests;
 using Renvetec.Api.Common.Results;
 using Renvetec.Api.Handlers;
 using Renvetec.BusinessLayer;
+using Renvetec.BusinessLayer.Scrap;
 using Renvetec.BusinessLayer.Tasks;
 using Renvetec.Common;
 using Renvetec.Common.Cloud;
@@ -422,6 +423,199 @@ namespace Renvetec.Api
                 log.Error("Unexpected Error", exception);
                 categoriesResult.ErrorCode = ErrorCode.Unknown;
                 return categoriesResult;
+            }
+        }
+
+        public CreateCategoryResult Any(CreateCategoryRequest createCategoryRequest)
+        {
+            CreateCategoryResult createCategoryResult = new CreateCategoryResult();
+            CategoriesRequestHandler categoryRequestHandler = new CategoriesRequestHandler();
+
+            try
+            {
+                createCategoryResult.ErrorCode = ApiKeyHelper.CheckApiKey(createCategoryRequest.ApiKey, ApiKeys.Unity);
+                if (createCategoryResult.ErrorCode != ErrorCode.None)
+                {
+                    return createCategoryResult;
+                }
+
+                return categoryRequestHandler.Create(createCategoryRequest);
+            }
+            catch (Exception exception)
+            {
+                ILog log = ServiceLocator.Current.GetInstance<ILog>();
+                log.Error("Unexpected Error", exception);
+                createCategoryResult.ErrorCode = ErrorCode.Unknown;
+                return createCategoryResult;
+            }
+        }
+
+        public EditCategoryResult Any(EditCategoryRequest editCategoryRequest)
+        {
+            EditCategoryResult editCategoryResult = new EditCategoryResult();
+            CategoriesRequestHandler categoryRequestHandler = new CategoriesRequestHandler();
+
+            try
+            {
+                editCategoryResult.ErrorCode = ApiKeyHelper.CheckApiKey(editCategoryRequest.ApiKey, ApiKeys.Unity);
+                if (editCategoryResult.ErrorCode != ErrorCode.None)
+                {
+                    return editCategoryResult;
+                }
+
+                return categoryRequestHandler.Edit(editCategoryRequest);
+            }
+            catch (Exception exception)
+            {
+                ILog log = ServiceLocator.Current.GetInstance<ILog>();
+                log.Error("Unexpected Error", exception);
+                editCategoryResult.ErrorCode = ErrorCode.Unknown;
+                return editCategoryResult;
+            }
+        }
+
+        public DeleteCategoryResult Any(DeleteCategoryRequest deleteCategoryRequest)
+        {
+            DeleteCategoryResult deleteCategoryResult = new DeleteCategoryResult();
+            CategoriesRequestHandler categoryRequestHandler = new CategoriesRequestHandler();
+
+            try
+            {
+                deleteCategoryResult.ErrorCode = ApiKeyHelper.CheckApiKey(deleteCategoryRequest.ApiKey, ApiKeys.Unity);
+                if (deleteCategoryResult.ErrorCode != ErrorCode.None)
+                {
+                    return deleteCategoryResult;
+                }
+
+                return categoryRequestHandler.Delete(deleteCategoryRequest);
+            }
+            catch (Exception exception)
+            {
+                ILog log = ServiceLocator.Current.GetInstance<ILog>();
+                log.Error("Unexpected Error", exception);
+                deleteCategoryResult.ErrorCode = ErrorCode.Unknown;
+                return deleteCategoryResult;
+            }
+        }
+
+        public ResetCategoryResult Any(ResetCategoryRequest resetCategoryRequest)
+        {
+            ResetCategoryResult resetCategoryResult = new ResetCategoryResult();
+            CategoriesRequestHandler categoryRequestHandler = new CategoriesRequestHandler();
+
+            try
+            {
+                resetCategoryResult.ErrorCode = ApiKeyHelper.CheckApiKey(resetCategoryRequest.ApiKey, ApiKeys.Unity);
+                if (resetCategoryResult.ErrorCode != ErrorCode.None)
+                {
+                    return resetCategoryResult;
+                }
+
+                return categoryRequestHandler.Reset(resetCategoryRequest);
+            }
+            catch (Exception exception)
+            {
+                ILog log = ServiceLocator.Current.GetInstance<ILog>();
+                log.Error("Unexpected Error", exception);
+                resetCategoryResult.ErrorCode = ErrorCode.Unknown;
+                return resetCategoryResult;
+            }
+        }
+
+        public MoveCategoryResult Any(MoveCategoryRequest moveCategoryRequest)
+        {
+            MoveCategoryResult moveCategoryResult = new MoveCategoryResult();
+            CategoriesRequestHandler categoryRequestHandler = new CategoriesRequestHandler();
+
+            try
+            {
+                moveCategoryResult.ErrorCode = ApiKeyHelper.CheckApiKey(moveCategoryRequest.ApiKey, ApiKeys.Unity);
+                if (moveCategoryResult.ErrorCode != ErrorCode.None)
+                {
+                    return moveCategoryResult;
+                }
+
+                return categoryRequestHandler.Move(moveCategoryRequest);
+            }
+            catch (Exception exception)
+            {
+                ILog log = ServiceLocator.Current.GetInstance<ILog>();
+                log.Error("Unexpected Error", exception);
+                moveCategoryResult.ErrorCode = ErrorCode.Unknown;
+                return moveCategoryResult;
+            }
+        }
+
+        public CreateLinkCategoryResult Any(CreateLinkCategoryRequest createLinkCategoryRequest)
+        {
+            CreateLinkCategoryResult createLinkCategoryResult = new CreateLinkCategoryResult();
+            CategoriesRequestHandler categoryRequestHandler = new CategoriesRequestHandler();
+
+            try
+            {
+                createLinkCategoryResult.ErrorCode = ApiKeyHelper.CheckApiKey(createLinkCategoryRequest.ApiKey, ApiKeys.Unity);
+                if (createLinkCategoryResult.ErrorCode != ErrorCode.None)
+                {
+                    return createLinkCategoryResult;
+                }
+
+                return categoryRequestHandler.CreateAndDeleteLink(createLinkCategoryRequest);
+            }
+            catch (Exception exception)
+            {
+                ILog log = ServiceLocator.Current.GetInstance<ILog>();
+                log.Error("Unexpected Error", exception);
+                createLinkCategoryResult.ErrorCode = ErrorCode.Unknown;
+                return createLinkCategoryResult;
+            }
+        }
+
+        public MenuResult Any(MenuRequest menuRequest)
+        {
+            MenuResult menuResult = new MenuResult();
+            MenuRequestHandler menuRequestHandler = new MenuRequestHandler();
+
+            try
+            {
+                menuResult.ErrorCode = ApiKeyHelper.CheckApiKey(menuRequest.ApiKey, ApiKeys.Unity);
+                if (menuResult.ErrorCode != ErrorCode.None)
+                {
+                    return menuResult;
+                }
+
+                // The request carries no parental control state: not active
+                return menuRequestHandler.Get(menuRequest, menuRequest.AuthKey, false);
+            }
+            catch (Exception exception)
+            {
+                ILog log = ServiceLocator.Current.GetInstance<ILog>();
+                log.Error("Unexpected Error", exception);
+                menuResult.ErrorCode = ErrorCode.Unknown;
+                return menuResult;
+            }
+        }
+
+        public async Task<MediaResult> Any(MediaRequest mediaRequest)
+        {
+            MediaResult mediaResult = new MediaResult();
+            MediaRequestHandler mediaRequestHandler = new MediaRequestHandler();
+
+            try
+            {
+                mediaResult.ErrorCode = ApiKeyHelper.CheckApiKey(mediaRequest.ApiKey, ApiKeys.Unity);
+                if (mediaResult.ErrorCode != ErrorCode.None)
+                {
+                    return mediaResult;
+                }
+
+                return await mediaRequestHandler.Get(mediaRequest, mediaRequest.AuthKey);
+            }
+            catch (Exception exception)
+            {
+                ILog log = ServiceLocator.Current.GetInstance<ILog>();
+                log.Error("Unexpected Error", exception);
+                mediaResult.ErrorCode = ErrorCode.Unknown;
+                return mediaResult;
             }
         }
 

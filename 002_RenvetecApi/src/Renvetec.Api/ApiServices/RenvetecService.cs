@@ -58,6 +58,31 @@ namespace Renvetec.Api
             }
         }
 
+        public async System.Threading.Tasks.Task<RescrapTvShowEpisodeFromMovieResult> Any(RescrapTvShowEpisodeFromMovieRequest rescrapTvShowEpisodeFromMovieRequest)
+        {
+            var scrapExecuteResult = new RescrapTvShowEpisodeFromMovieResult();
+
+            try
+            {
+                scrapExecuteResult.ErrorCode = ApiKeyHelper.CheckApiKey(rescrapTvShowEpisodeFromMovieRequest.ApiKey, ApiKeys.LocalServer, ApiKeys.Unity);
+
+                if (!scrapExecuteResult.ErrorCode.Equals(ErrorCode.Success))
+                    return scrapExecuteResult;
+
+                return await RescrapHelper.RescrapTvShowEpisodeFromMovie(rescrapTvShowEpisodeFromMovieRequest);
+            }
+            catch (Exception ex)
+            {
+                var log = ServiceLocator.Current.GetInstance<ServiceStack.Logging.ILog>();
+
+                log.Error("Unexpected Error", ex);
+
+
+                scrapExecuteResult.ErrorCode = ErrorCode.Unknown;
+                return scrapExecuteResult;
+            }
+        }
+
         public async System.Threading.Tasks.Task<RescrapVideoResult> Any(RescrapVideoRequest scrapExecuteRequest)
         {
             var scrapExecuteResult = new RescrapVideoResult();
