@@ -84,6 +84,17 @@ namespace Renvetec.Tests
         }
 
         [Fact]
+        public void AnEmptyDatabaseFileIsOpenedAsANewDatabase()
+        {
+            // As a failed download from the cloud leaves it
+            var paths = new UserPaths(_authKey, "Downloaded");
+            Directory.CreateDirectory(paths.CollectionPath);
+            File.WriteAllBytes(paths.DatabasePath, new byte[0]);
+
+            Assert.Equal(ErrorCode.Success, _server.Get<StateResult>("State", "ApiKey=" + ServerFixture.Unity + "&AuthKey=" + _authKey + "&Collection=Downloaded").ErrorCode);
+        }
+
+        [Fact]
         public void ARenamedCollectionKeepsItsDatabaseAndItsItems()
         {
             Assert.Equal(ErrorCode.Success, _server.Get<ErrorCodeResult>("RenameCollection", _query + "&NewAlias=Films").ErrorCode);

@@ -77,6 +77,11 @@ namespace Renvetec.Tests
             Assert.Equal(ErrorCode.Success, set.ErrorCode);
             Assert.Equal("HEVC", set.TechnicalInfo.VideoCodec);
             Assert.Equal("MKV", set.TechnicalInfo.Container);
+
+            // True info forced again replaces the one kept
+            foreach (var codec in new[] { "AVC", "AV1" })
+                _server.Post<ForceTechnicalInfoResult>("ForceTechnicalInfo", new ForceTechnicalInfoRequest { ApiKey = _apiKey, AuthKey = _authKey, Collection = "Default", Id = _first, TechnicalInfo = new TechnicalInfo { VideoCodec = codec, TechnicalInfoType = TechnicalInfoTypeEnum.TrueInfo } });
+            Assert.Equal("AV1", _server.Get<GetTrueMediaInfoResult>("GetTrueMediaInfo", _query + "&Id=" + _first).TechnicalInfo.VideoCodec);
         }
 
         private void PutTvItem(Guid id, string title, ItemType type, string path, params PutLink[] links)
@@ -147,6 +152,13 @@ namespace Renvetec.Tests
             var edit = _server.Post<ErrorCodeResult>("EditCategoryLinks", new EditCategoryLinksRequest { ApiKey = _apiKey, AuthKey = _authKey, Collection = "Default", ItemId = _first, Categories = new[] { category.Id } });
             Assert.Equal(ErrorCode.Success, edit.ErrorCode);
             Assert.Equal(new[] { category.Id }, _server.Get<ItemCategoriesResult>("ItemCategories", _query + "&ItemId=" + _first + "&Type=Movie").AssociatedCategories);
+
+            // The saga holding the item takes the categories of its movies
+            var group = _server.Post<PutGroupResult>("PutGroup", new PutGroupRequest { ApiKey = _apiKey, AuthKey = _authKey, Collection = "Default", Title = "Alien", ItemsToAdd = new[] { _first, _second }, ItemsToRemove = new Guid[0], CurrentActiveMenusGuids = new Guid[0] }).GroupId;
+            var other = categories.Last();
+            _server.Post<ErrorCodeResult>("EditCategoryLinks", new EditCategoryLinksRequest { ApiKey = _apiKey, AuthKey = _authKey, Collection = "Default", ItemId = _second, Categories = new[] { other.Id } });
+            using (var repository = new Renvetec.DataAccessLayer.Repositories.Repository(new Renvetec.BusinessLayer.UserPaths(_authKey, "Default")))
+                Assert.Contains(other.Id, repository.CategoryRepository.GetItemCategoryByItemId(group));
         }
 
         [Fact]

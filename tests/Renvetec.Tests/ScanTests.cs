@@ -218,6 +218,7 @@ namespace Renvetec.Tests
             var error = new MediaScasError { Path = media.Path, Type = ItemType.Movie, Hash = media.Hash };
             Assert.Equal(ErrorCode.Success, _server.Post<ErrorCodeResult>("SetScasError", new SetScasErrorRequest { ApiKey = Guid.Parse(ServerFixture.Unity), AuthKey = _authKey, Collection = "Default", Errors = new[] { error } }).ErrorCode);
             Assert.Equal(1, _server.Get<CountMediaScasErrorResult>("CountMediaScasError", _query).CountMedias);
+            Assert.NotEqual(0, _server.Get<StateResult>("State", _query).LastMediasScasErrorUpdate);
 
             var kept = _server.Post<RescrapToEmptyResult>("RescrapToEmpty", new RescrapToEmptyRequest { ApiKey = Guid.Parse(ServerFixture.Unity), AuthKey = _authKey, Collection = "Default", Path = media.Path, Hash = media.Hash, Type = ItemType.Movie, Title = "Amélie", FileSize = media.Size, CurrentActiveMenus = new Guid[0] });
             Assert.Equal(ErrorCode.Success, kept.ErrorCode);

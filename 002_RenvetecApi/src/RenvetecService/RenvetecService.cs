@@ -65,9 +65,11 @@ namespace Renvetec.Api
                     {
                         var trueMediaInfo = repository.VideoRepository.GetTrueMediaInfos(forceTechnicalInfoRequest.Id);
                         bool isAlreadyExists = trueMediaInfo != null;
-                        trueMediaInfo = NewTrueMediaInfo(forceTechnicalInfoRequest.Id, forceTechnicalInfoRequest.TechnicalInfo);
+                        var forcedTrueMediaInfo = NewTrueMediaInfo(forceTechnicalInfoRequest.Id, forceTechnicalInfoRequest.TechnicalInfo);
                         if (!isAlreadyExists)
-                            repository.VideoRepository.CreateTrueMediaInfo(trueMediaInfo);
+                            repository.VideoRepository.CreateTrueMediaInfo(forcedTrueMediaInfo);
+                        else
+                            repository.Entities.Entry(trueMediaInfo).CurrentValues.SetValues(forcedTrueMediaInfo);
                     }
                     repository.SaveChanges();
                 }

@@ -43,7 +43,7 @@ namespace Renvetec.Framework
             try
             {
                 var user = ImpersonateUser.Current;
-                var credentials = user == null || user.Password == null ? "-N" : "-U \"" + user.UserName + "%" + user.Password + "\"";
+                var credentials = user == null || user.Password == null ? "-N" : "-U \"" + user.UserName + "%" + user.Password + "\"" + (string.IsNullOrEmpty(user.Domain) ? "" : " -W \"" + user.Domain + "\"");
                 using (var process = Process.Start(new ProcessStartInfo("smbclient", "-g " + credentials + " -L \"" + host + "\"")
                 {
                     RedirectStandardOutput = true,

@@ -154,7 +154,7 @@ namespace Renvetec.Api
                         repository.MediaScasErrorRepository.AddMediaScasError(singleError.Path, itemType, singleError.Hash);
                     }
 
-                    repository.SettingsRepository.SetDictValue(DatabaseParameters.LastModificationDateTime, DateTime.UtcNow.Ticks);
+                    repository.SettingsRepository.SetDictValue(DatabaseParameters.LastMediasScasErrorUpdate, DateTime.UtcNow.Ticks);
                     repository.SaveChanges();
 
                     return resultarray;

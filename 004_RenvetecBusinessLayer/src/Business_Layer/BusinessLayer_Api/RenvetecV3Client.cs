@@ -20,7 +20,7 @@ namespace Renvetec.BusinessLayer.Api
             {
                 using (var client = new JsonServiceClient(SecurityCloudUrlJson))
                 {
-                    string url = string.Format("ShareWith?authKey={0}&email={1}&collection={2}", authKey, email, collection);
+                    string url = string.Format("ShareWith?authKey={0}&email={1}&collection={2}", authKey, Uri.EscapeDataString(email), Uri.EscapeDataString(collection));
                     var result = await client.GetAsync<ErrorCodeResult>(url);
                     return new ShareWithResult() { ErrorCode = result.ErrorCode };
                 }
@@ -74,7 +74,7 @@ namespace Renvetec.BusinessLayer.Api
             {
                 using (var client = new JsonServiceClient(SecurityCloudUrlJson))
                 {
-                    string url = string.Format("RemoveShare?authKey={0}&email={1}", authKey, email);
+                    string url = string.Format("RemoveShare?authKey={0}&email={1}", authKey, Uri.EscapeDataString(email));
                     var result = await client.GetAsync<ErrorCodeResult>(url);
                     return new RemoveShareResult() { ErrorCode = result.ErrorCode };
                 }

@@ -67,7 +67,8 @@ namespace Renvetec.DataAccessLayer.Repositories
             {
                 if (_entities == null)
                 {
-                    var preExist = File.Exists(UserPaths.DatabasePath);
+                    // A 0-byte file (a download that failed) is no database
+                    var preExist = File.Exists(UserPaths.DatabasePath) && new FileInfo(UserPaths.DatabasePath).Length > 0;
                     Directory.CreateDirectory(Path.GetDirectoryName(UserPaths.DatabasePath));
 
                     var sqlCacheRepository = ServiceLocator.Current.GetInstance<ISqlCacheRepository>();

@@ -123,7 +123,7 @@ namespace Renvetec.DataAccessLayer.Repositories
         {
             foreach (var parent in GetActivatedGroupeUnorderedParents(itemId))
             {
-                if (parent.Type == ItemType.List)
+                if (parent.Type == ItemType.CustomGroup)
                 {
                     if (!CategoryRepository.SetCategoriesFromChilds(parent))
                     {
