@@ -101,6 +101,20 @@ namespace Renvetec.Tests
         }
 
         [Fact]
+        public void AFileThatNoScraperIdentifiesLandsInTheScanErrors()
+        {
+            Scan(CopyMedia("Holiday at the beach (2003).mkv", "0123456789abcd00"));
+
+            Assert.Equal(1, _server.Get<CountMediaScasErrorResult>("CountMediaScasError", _query).CountMedias);
+            var error = Assert.Single(_server.Get<ScasMediaErrorListResult>("ScasMediaErrorList", _query + "&Take=10").MediaScasErrors);
+            Assert.Equal("holiday at the beach", error.Title);
+            Assert.Empty(_server.Get<MediaListResult>("MediaList", _query).Medias);
+
+            _server.Get<ErrorCodeResult>("ClearMediaScasError", _query);
+            Assert.Equal(0, _server.Get<CountMediaScasErrorResult>("CountMediaScasError", _query).CountMedias);
+        }
+
+        [Fact]
         public void ARescrapedMovieIsIdentifiedAsAnotherEntry()
         {
             var movie = ScanTheMatrix();
