@@ -51,25 +51,36 @@ namespace Renvetec.ScraperIdsManagement
                     Merge(ids, GetIdsByItemId(repository, item.Id));
             }
 
+            ids.ZMediaDbId = ids.ZMediaDbId ?? GetZMediaDbId(id, scraperName);
+            return CompleteFromCloud(ids);
+        }
+
+        /// <summary>
+        /// The ZMediaDb id of an id of a scraper: the id itself for a ZMediaDb (Renvetec) id, else the one the cloud gives
+        /// </summary>
+        private static long? GetZMediaDbId(string id, ScraperName scraperName)
+        {
+            var ids = new IdsGenericItem();
+            SetId(ids, scraperName, id);
             ScraperIdType idType;
-            var scraperIdsRepository = ServiceLocator.Current.GetInstance<IScraperIdsRepository>();
-            if (!ids.ZMediaDbId.HasValue && TryGetScraperIdType(scraperName, out idType))
-            {
-                var zMediaDbId = scraperIdsRepository.GetScraperId(id, idType, ScraperIdType.ZMediaDb).GetAwaiter().GetResult();
-                long value;
-                if (zMediaDbId != null && zMediaDbId.ErrorCode == ErrorCode.Success && long.TryParse(zMediaDbId.ScraperIdValueResult, out value))
-                    ids.ZMediaDbId = value;
-            }
-            return CompleteFromCloud(ids, scraperIdsRepository);
+            if (ids.ZMediaDbId.HasValue || !TryGetScraperIdType(scraperName, out idType))
+                return ids.ZMediaDbId;
+
+            var zMediaDbId = ServiceLocator.Current.GetInstance<IScraperIdsRepository>().GetScraperId(id, idType, ScraperIdType.ZMediaDb).GetAwaiter().GetResult();
+            long value;
+            if (zMediaDbId != null && zMediaDbId.ErrorCode == ErrorCode.Success && long.TryParse(zMediaDbId.ScraperIdValueResult, out value))
+                return value;
+            return null;
         }
 
         /// <summary>
         /// The ids of the other scrapers that the cloud links to the ZMediaDb id, when it is known
         /// </summary>
-        private static IdsGenericItem CompleteFromCloud(IdsGenericItem ids, IScraperIdsRepository scraperIdsRepository)
+        private static IdsGenericItem CompleteFromCloud(IdsGenericItem ids)
         {
             if (!ids.ZMediaDbId.HasValue)
                 return ids;
+            var scraperIdsRepository = ServiceLocator.Current.GetInstance<IScraperIdsRepository>();
             ScraperIdType idType;
             foreach (var other in new[] { ScraperName.Tmdb, ScraperName.Imdb, ScraperName.TheTvdb }.Where(k => GetId(ids, k) == null))
             {
@@ -95,7 +106,7 @@ namespace Renvetec.ScraperIdsManagement
             {
                 SetId(ids, ScraperNameConverter.Instance.StringScraperNameToEnum(scraper.ScraperName), scraper.ScraperId);
             }
-            return CompleteFromCloud(ids, ServiceLocator.Current.GetInstance<IScraperIdsRepository>());
+            return CompleteFromCloud(ids);
         }
 
         public Scraper GetScraperByItemId(Repository repository, Guid itemId)
@@ -111,7 +122,7 @@ namespace Renvetec.ScraperIdsManagement
             if (item != null || scraperName == ScraperName.Renvetec)
                 return item;
             // The scan stores identified items under their ZMediaDb id (scraper Renvetec)
-            var zMediaDbId = GetScraperIds(scraperId, GetApiCommonItemTypeFromModelItemType(itemType), scraperName)?.ZMediaDbId;
+            var zMediaDbId = GetZMediaDbId(scraperId, scraperName);
             return zMediaDbId == null ? null : repository.ItemRepository.ItemByScraperId(zMediaDbId.ToString(), ScraperName.Renvetec.ToString(), itemType);
         }
 
