@@ -189,6 +189,11 @@ namespace Renvetec.Tests
             Assert.Equal(ErrorCode.Success, menu.ErrorCode);
             Assert.Equal(new[] { "Alien", "Aliens" }, menu.Menu.Buttons.Select(k => k.Text).OrderBy(k => k));
             Assert.Equal(ErrorCode.WrongParameter, _server.Get<MenuResult>("Menu", _query + "&Type=Menu&ByName=Nothing").ErrorCode);
+            Assert.Equal(new[] { "Alien", "Aliens" }, _server.Get<MenuResult>("Menu", _query + "&Type=Letter&LetterName=A").Menu.Buttons.Select(k => k.Text).OrderBy(k => k));
+            var settings = _server.Get<SettingsResult>("Settings", _query).Settings;
+            settings.Recents = 30;
+            _server.Post<SetSettingsResult>("SetSettings", new SetSettingsRequest { ApiKey = _apiKey, AuthKey = _authKey, Collection = "Default", Settings = settings });
+            Assert.Equal(new[] { "Alien", "Aliens" }, _server.Get<MenuResult>("Menu", _query + "&Type=Menu&ByName=RecentsVideo").Menu.Buttons.Select(k => k.Text).OrderBy(k => k));
 
             var media = _server.Get<MediaResult>("Media", _query + "&Id=" + _first);
             Assert.Equal(ErrorCode.Success, media.ErrorCode);

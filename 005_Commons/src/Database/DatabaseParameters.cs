@@ -67,7 +67,6 @@ namespace Renvetec.Common.Database
 		FullRescanNeeded,
 		IsAccountConfigured,
 		IsExactNameMatchEnabled,
-		ItemRecency,
 		LanguageAccount,
 		LanguageChoosen,
 		LanguageScan,

@@ -23,7 +23,7 @@ namespace Renvetec.DataAccessLayer.Filters
 		{
 			if (!_nbDays.HasValue)
 			{
-				var nb = entity.KeyValueEntries.Where(k => k.Id == DatabaseParameters.ItemRecency.ToString()).Select(k => k.Value).FirstOrDefault();
+				var nb = entity.KeyValueEntries.Where(k => k.Id == DatabaseParameters.DurationRecentsDays.ToString()).Select(k => k.Value).FirstOrDefault();
 				var d = 30;
 				if (int.TryParse(nb, out d))
 				{

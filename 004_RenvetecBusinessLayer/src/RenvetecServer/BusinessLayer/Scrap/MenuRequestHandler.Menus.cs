@@ -111,7 +111,7 @@ namespace Renvetec.BusinessLayer.Scrap
             Filter<Item>[] filters =
             {
                 new ItemTypeFilter(ItemType.Movie, ItemType.Custom, ItemType.TVShow, ItemType.CustomGroup),
-                letterName == "#" ? (Filter<Item>)new StartWithNotLetterFilter() : new StartWithFirstLetterFilter { FirstLetter = letterName.ToUpperInvariant() },
+                letterName == "#" ? (Filter<Item>)new StartWithNotLetterFilter() : new StartWithFirstLetterFilter { FirstLetter = letterName.ToLowerInvariant() },
                 new IsEnabledFilter(),
                 new ParentalFilter(),
                 new OrderByGroupeTitle()
