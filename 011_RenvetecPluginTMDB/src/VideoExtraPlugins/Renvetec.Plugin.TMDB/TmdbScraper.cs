@@ -146,7 +146,7 @@ namespace Renvetec.Plugin.TMDB
                 return new SearchResultEntity[0];
             return new[]
             {
-                new TmdbSearchMovie { Id = movie.Id, Title = movie.Title, ReleaseDate = movie.ReleaseDate, PosterPath = movie.PosterPath }.toSearchResultEntity()
+                movie.toSearchResultEntity()
             };
         }
 

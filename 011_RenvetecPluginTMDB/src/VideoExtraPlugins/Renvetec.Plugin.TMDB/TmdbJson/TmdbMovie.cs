@@ -8,30 +8,12 @@ namespace Renvetec.Plugin.TMDB.TmdbJson
     /// <summary>
     /// Answer of movie/{id}?append_to_response=credits,release_dates
     /// </summary>
-    public class TmdbMovie
+    public class TmdbMovie : TmdbSearchMovie
     {
-        [JsonProperty("id")]
-        public int Id { get; set; }
         [JsonProperty("imdb_id")]
         public string ImdbId { get; set; }
-        [JsonProperty("title")]
-        public string Title { get; set; }
-        [JsonProperty("original_title")]
-        public string OriginalTitle { get; set; }
-        [JsonProperty("overview")]
-        public string Overview { get; set; }
-        [JsonProperty("release_date")]
-        public string ReleaseDate { get; set; }
         [JsonProperty("runtime")]
         public int? Runtime { get; set; }
-        [JsonProperty("vote_average")]
-        public decimal VoteAverage { get; set; }
-        [JsonProperty("poster_path")]
-        public string PosterPath { get; set; }
-        [JsonProperty("backdrop_path")]
-        public string BackdropPath { get; set; }
-        [JsonProperty("adult")]
-        public bool Adult { get; set; }
         [JsonProperty("genres")]
         public TmdbGenre[] Genres { get; set; }
         [JsonProperty("belongs_to_collection")]
