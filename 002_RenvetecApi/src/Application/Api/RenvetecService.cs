@@ -372,7 +372,7 @@ namespace Renvetec.Api
                 LogFormater.LogMessage(LogType.Error, taskListRequest?.AuthKey.ToString(), taskListRequest?.Collection, exception, new System.Collections.Generic.List<string> { "Erreur dans TaskListRequest"});
 
                 taskListResult.ErrorCode = ErrorCode.Unknown;
-                return null;
+                return taskListResult;
             }
         }
  
