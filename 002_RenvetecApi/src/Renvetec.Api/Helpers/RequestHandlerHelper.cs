@@ -68,7 +68,7 @@ namespace Renvetec.Api.Helpers
             catch (Exception e)
             {
 
-                LogFormater.LogMessage(typeof (LogFormater), LogType.Error, obj?.AuthKey.ToString(), obj?.Collection, e, new List<string> {"Erreur dans IsAllowedToRequest"});
+                LogFormater.LogMessage(typeof (LogFormater), LogType.Error, _object.GetType().GetProperty("AuthKey")?.GetValue(_object)?.ToString(), _object.GetType().GetProperty("Collection")?.GetValue(_object) as string, e, new List<string> {"Erreur dans IsAllowedToRequest"});
 
                 return false;
             }
