@@ -194,6 +194,8 @@ namespace Renvetec.Api
                     {
                         var posterHash = new PictureHash { Hash = perfect.PosterHash, Date = perfect.Date.Ticks, Type = PictureEnum.Poster, ItemType = (ItemType)Enum.Parse(typeof(ItemType), perfect.Item.ToString()) };
                         pictures.Add(posterHash);
+                        var backgroundHash = new PictureHash { Hash = perfect.BackgroundHash, Date = perfect.Date.Ticks, Type = PictureEnum.Background, ItemType = posterHash.ItemType };
+                        pictures.Add(backgroundHash);
                     }
 
                     result.Pictures = pictures.ToArray();
