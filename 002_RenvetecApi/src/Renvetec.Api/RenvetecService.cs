@@ -438,6 +438,10 @@ namespace Renvetec.Api
 					return change;
 				}
 
+				change.ErrorCode = ApiKeyHelper.CheckApiKey(restartRequest.ApiKey, ApiKeys.Unity, ApiKeys.Admin);
+				if (change.ErrorCode != ErrorCode.Success)
+					return change;
+
 				var currentPort = ConfigurationManager.Configuration.Port;
 
 				Task.Run(() =>
@@ -523,6 +527,10 @@ namespace Renvetec.Api
 					downloadVersionResult.ErrorCode = ErrorCode.NotAvailableOnEmulatedServerRuntimeType;
 					return downloadVersionResult;
 				}
+
+				downloadVersionResult.ErrorCode = ApiKeyHelper.CheckApiKey(downloadVersionRequest.ApiKey, ApiKeys.Unity, ApiKeys.Admin);
+				if (downloadVersionResult.ErrorCode != ErrorCode.Success)
+					return downloadVersionResult;
 
 				var checkVersion = new CheckVersion();
 
