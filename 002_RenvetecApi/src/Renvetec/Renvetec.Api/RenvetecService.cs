@@ -534,6 +534,8 @@ namespace Renvetec.Api
             try
             {
                 subtitleResult.ErrorCode = ApiKeyHelper.CheckApiKey(subtitleRequest.ApiKey, ApiKeys.Unity);
+                if (subtitleResult.ErrorCode != ErrorCode.Success)
+                    return subtitleResult;
                 var userPaths = new UserPaths(subtitleRequest.AuthKey, subtitleRequest.Collection);
                 using (var repository = new Repository(userPaths))
                 {
@@ -577,6 +579,8 @@ namespace Renvetec.Api
             try
             {
                 nextEpisodeResult.ErrorCode = ApiKeyHelper.CheckApiKey(nextEpisodeRequest.ApiKey, ApiKeys.Unity);
+                if (nextEpisodeResult.ErrorCode != ErrorCode.Success)
+                    return nextEpisodeResult;
                 var userPaths = new UserPaths(nextEpisodeRequest.AuthKey, nextEpisodeRequest.Collection);
                 using (var repository = new Repository(userPaths))
                 {
