@@ -15,7 +15,7 @@ namespace Renvetec.BusinessLayer.Migration
             get { return 14; }
         }
 
-        protected override async void DoWork()
+        protected override void DoWork()
         {
 
             CreateTable<RecurringTask>();
