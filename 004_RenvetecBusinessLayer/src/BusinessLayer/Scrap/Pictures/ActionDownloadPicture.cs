@@ -76,7 +76,7 @@ namespace Renvetec.BusinessLayer.Scrap.Pictures
             try
             {
                 var file = new FileInfo(path);
-                if (_extentionArray.Any(strExtensionType => strExtensionType == file.Extension))
+                if (_extentionArray.Any(strExtensionType => string.Equals(strExtensionType, file.Extension, StringComparison.OrdinalIgnoreCase)))
                 {
                     extentionValid = true;
                 }
