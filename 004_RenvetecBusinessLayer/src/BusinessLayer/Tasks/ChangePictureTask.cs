@@ -81,21 +81,30 @@ namespace Renvetec.BusinessLayer.Tasks
                     var scraper = ScraperIdsController.Instance.GetScraperByItemId(repository, itemGuid);
                     var video = repository.VideoRepository.GetVideo(itemGuid);
                     group.Path = video.Path;
-                    group.ScraperId = scraper.ScraperId;
-                    group.ScraperName = scraper.ScraperName;
+                    if (scraper != null)
+                    {
+                        group.ScraperId = scraper.ScraperId;
+                        group.ScraperName = scraper.ScraperName;
+                    }
                     break;
                 case ItemType.TVShow:
                     _scrapers = settingScrap.TvShowPictureScraper;
                     var scraper2 = ScraperIdsController.Instance.GetScraperByItemId(repository, itemGuid);
-                    group.ScraperId = scraper2.ScraperId;
-                    group.ScraperName = scraper2.ScraperName;
+                    if (scraper2 != null)
+                    {
+                        group.ScraperId = scraper2.ScraperId;
+                        group.ScraperName = scraper2.ScraperName;
+                    }
                     break;
                 case ItemType.TVShowSeason:
                     _scrapers = settingScrap.TvShowPictureScraper;
                     var link1 = repository.LinkRepository.GetLinkByChild(itemGuid, LinkType.TVShowToSeason);
                     var scraper3 = ScraperIdsController.Instance.GetScraperByItemId(repository, link1.ParentId);
-                    group.ScraperId = scraper3.ScraperId;
-                    group.ScraperName = scraper3.ScraperName;
+                    if (scraper3 != null)
+                    {
+                        group.ScraperId = scraper3.ScraperId;
+                        group.ScraperName = scraper3.ScraperName;
+                    }
                     group.Season = link1.Position;
                     break;
                 case ItemType.TVShowEpisode:
@@ -107,8 +116,11 @@ namespace Renvetec.BusinessLayer.Tasks
                     var scraper4 = ScraperIdsController.Instance.GetScraperByItemId(repository, link2.ParentId);
                     var video1 = repository.VideoRepository.GetVideo(itemGuid);
                     group.Path = video1.Path;
-                    group.ScraperId = scraper4.ScraperId;
-                    group.ScraperName = scraper4.ScraperName;
+                    if (scraper4 != null)
+                    {
+                        group.ScraperId = scraper4.ScraperId;
+                        group.ScraperName = scraper4.ScraperName;
+                    }
                     break;
             }
 
