@@ -90,6 +90,10 @@ namespace Renvetec.BusinessLayer.AnimatedBackgrounds
             if (RenvetecController.ServerRuntimeType == Renvetec.Api.Common.UdpMessage.ServerRuntimeType.MediaServer)
             {
                 var bytesAsArray = animatedBackgroundManager.ReadAllBytes(getAnimatedBackgroundRequest.AnimatedBackgroundId);
+                if (bytesAsArray == null)
+                {
+                    return getAnimatedBackgroundResult;
+                }
                 getAnimatedBackgroundResult.BytesInBase64 = System.Convert.ToBase64String(bytesAsArray);
                 getAnimatedBackgroundResult.ErrorCode = ErrorCode.Success;
                 return getAnimatedBackgroundResult;
