@@ -32,15 +32,21 @@ namespace Renvetec.BusinessLayer.Pictures
 
 		static ImageMagickPictureHelper()
 		{
-			switch (RenvetecController.ServerRuntimeType)
+			try
 			{
-				case ServerRuntimeType.WindowsDesktop:
-				case ServerRuntimeType.LinuxDesktop:
-				case ServerRuntimeType.OsxDesktop:
-					Wand.SetMagickCoderModulePath(Path.Combine(Path.GetDirectoryName(typeof(ImageMagickPictureHelper).Assembly.Location), "lib"));
-					break;
-				default:
-					break;
+				switch (RenvetecController.ServerRuntimeType)
+				{
+					case ServerRuntimeType.WindowsDesktop:
+					case ServerRuntimeType.LinuxDesktop:
+					case ServerRuntimeType.OsxDesktop:
+						Wand.SetMagickCoderModulePath(Path.Combine(Path.GetDirectoryName(typeof(ImageMagickPictureHelper).Assembly.Location), "lib"));
+						break;
+					default:
+						break;
+				}
+			}
+			catch (Exception)
+			{
 			}
 		}
 
