@@ -197,7 +197,7 @@ namespace Renvetec.BusinessLayer.Analyse
 
                 technicalInfo.VideoDefinition = GetDefinition(width, height, video.ScanType);
 
-                if (technicalInfo.VideoDefinition == "4k" && colorDepth >= 10)
+                if ((technicalInfo.VideoDefinition == "4k" || technicalInfo.VideoDefinition == "uhd") && colorDepth >= 10)
                 {
                     technicalInfo.HDR = "HDR";
                 }
