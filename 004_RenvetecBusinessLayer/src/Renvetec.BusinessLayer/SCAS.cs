@@ -1179,15 +1179,15 @@ namespace Renvetec.BusinessLayer
 
         private async Task ProcessWithTechnicalInfo(PutVideo putVideo)
         {
-            await this.ProcessWithTechnicalInfo(putVideo.Hash, putVideo.TechnicalInfo);
+            putVideo.TechnicalInfo = await this.ProcessWithTechnicalInfo(putVideo.Hash, putVideo.TechnicalInfo);
             
         }
 
-        private async Task ProcessWithTechnicalInfo( string hash, TechnicalInfo technicalInfo)
+        private async Task<TechnicalInfo> ProcessWithTechnicalInfo( string hash, TechnicalInfo technicalInfo)
         {
             if (string.IsNullOrWhiteSpace(hash) || hash == "0000000000000000")
             {
-                return;
+                return technicalInfo;
             }
 
             try
@@ -1196,7 +1196,7 @@ namespace Renvetec.BusinessLayer
 
                 if (info == null || info.TechnicalInfo == null)
                 {
-                    return;
+                    return technicalInfo;
                 }
 
                 info.TechnicalInfo.MergeTechnicalInformation(technicalInfo);
@@ -1205,6 +1205,8 @@ namespace Renvetec.BusinessLayer
             catch 
             {
             }
+
+            return technicalInfo;
         }
 
         private async Task<string> FolderPicture(Guid itemId, Renvetec.Common.Scrap.Scraper.Pictures.IScraperPictures<Renvetec.Common.Core.Group>[] scrapers, ItemType type, string scraperId, ScraperName scraperName, string path, string title = null, int? season = null)
