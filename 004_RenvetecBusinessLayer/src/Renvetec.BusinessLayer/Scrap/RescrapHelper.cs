@@ -103,11 +103,12 @@ namespace Renvetec.BusinessLayer.Scrap
 
         public static async Task<RescrapVideoResult> RescrapVideo(RescrapVideoRequest scrapExecuteRequest)
         {
-            var scrapExecuteResult = new RescrapVideoResult();
+            var scrapExecuteResult = new RescrapVideoResult {ErrorCode = ErrorCode.FatalError};
             var userPaths = new UserPaths(scrapExecuteRequest.AuthKey, scrapExecuteRequest.Collection);
             using (var repository = new Repository(userPaths))
             {
                 var scan = await RescrapVideoExecute(scrapExecuteRequest, repository, userPaths);
+                if (scan == null) return scrapExecuteResult;
                 if (scan != null && scan.ItemEdited != null)
                 {
                     scrapExecuteResult.ButtonToRefresh = RefreshHelper.GetButtonRefreshActionsForMenus(repository,
