@@ -45,6 +45,17 @@ namespace Renvetec.BusinessLayer.Tasks
         }
 
         /// <summary>
+        /// compare the field with the original value and set the different variable if there are differences, keeping it set otherwise
+        /// </summary>
+        private T UpdateIfDifferentKeep<T>(T originalValue, T newValue, ref bool different)
+        {
+            bool fieldDifferent;
+            T result = UpdateIfDifferent(originalValue, newValue, out fieldDifferent);
+            different |= fieldDifferent;
+            return result;
+        }
+
+        /// <summary>
         /// Edit one Video or one Episode
         /// </summary>
         public bool EditVideoOrEpisode()
@@ -79,19 +90,19 @@ namespace Renvetec.BusinessLayer.Tasks
             bool different = false;
             considerAllTechnicalsInfoRequest.TechnicalInfo = new TechnicalInfo
                                                         {
-                                                            Container = UpdateIfDifferent(entityVideo.Container, _mediaInfo.TechnicalInfo.Container, out different),
-                                                            Runtime = UpdateIfDifferent(entityVideo.Runtime, _mediaInfo.TechnicalInfo.Runtime, out different),
-                                                            Subtitles = UpdateIfDifferent(entityVideo.Subtitles, _mediaInfo.TechnicalInfo.Subtitles, out different),
-                                                            AudioChannels = UpdateIfDifferent(entityVideo.AudioChannels, _mediaInfo.TechnicalInfo.AudioChannels, out different),
-                                                            AudioCodec = UpdateIfDifferent(entityVideo.AudioCodec, _mediaInfo.TechnicalInfo.AudioCodec, out different),
-                                                            AudioFormatProfile = UpdateIfDifferent(entityVideo.AudioFormatProfile, _mediaInfo.TechnicalInfo.AudioFormatProfile, out different),
-                                                            AudioLanguages = UpdateIfDifferent(entityVideo.AudioLanguages, _mediaInfo.TechnicalInfo.AudioLanguages, out different),
-                                                            VideoAspectRatio = UpdateIfDifferent(entityVideo.VideoAspectRatio, _mediaInfo.TechnicalInfo.VideoAspectRatio, out different),
-                                                            VideoColorDepth = UpdateIfDifferent(entityVideo.VideoColorDepth, _mediaInfo.TechnicalInfo.VideoColorDepth, out different),
-                                                            VideoFramerate = UpdateIfDifferent(entityVideo.VideoFramerate, _mediaInfo.TechnicalInfo.VideoFramerate, out different),
-                                                            VideoCodec = UpdateIfDifferent(entityVideo.VideoCodec, _mediaInfo.TechnicalInfo.VideoCodec, out different),
-                                                            VideoDefinition = UpdateIfDifferent(entityVideo.VideoDefinition, _mediaInfo.TechnicalInfo.VideoDefinition, out different),
-                                                            HDR = UpdateIfDifferent(entityVideo.HDR, _mediaInfo.TechnicalInfo.HDR, out different),
+                                                            Container = UpdateIfDifferentKeep(entityVideo.Container, _mediaInfo.TechnicalInfo.Container, ref different),
+                                                            Runtime = UpdateIfDifferentKeep(entityVideo.Runtime, _mediaInfo.TechnicalInfo.Runtime, ref different),
+                                                            Subtitles = UpdateIfDifferentKeep(entityVideo.Subtitles, _mediaInfo.TechnicalInfo.Subtitles, ref different),
+                                                            AudioChannels = UpdateIfDifferentKeep(entityVideo.AudioChannels, _mediaInfo.TechnicalInfo.AudioChannels, ref different),
+                                                            AudioCodec = UpdateIfDifferentKeep(entityVideo.AudioCodec, _mediaInfo.TechnicalInfo.AudioCodec, ref different),
+                                                            AudioFormatProfile = UpdateIfDifferentKeep(entityVideo.AudioFormatProfile, _mediaInfo.TechnicalInfo.AudioFormatProfile, ref different),
+                                                            AudioLanguages = UpdateIfDifferentKeep(entityVideo.AudioLanguages, _mediaInfo.TechnicalInfo.AudioLanguages, ref different),
+                                                            VideoAspectRatio = UpdateIfDifferentKeep(entityVideo.VideoAspectRatio, _mediaInfo.TechnicalInfo.VideoAspectRatio, ref different),
+                                                            VideoColorDepth = UpdateIfDifferentKeep(entityVideo.VideoColorDepth, _mediaInfo.TechnicalInfo.VideoColorDepth, ref different),
+                                                            VideoFramerate = UpdateIfDifferentKeep(entityVideo.VideoFramerate, _mediaInfo.TechnicalInfo.VideoFramerate, ref different),
+                                                            VideoCodec = UpdateIfDifferentKeep(entityVideo.VideoCodec, _mediaInfo.TechnicalInfo.VideoCodec, ref different),
+                                                            VideoDefinition = UpdateIfDifferentKeep(entityVideo.VideoDefinition, _mediaInfo.TechnicalInfo.VideoDefinition, ref different),
+                                                            HDR = UpdateIfDifferentKeep(entityVideo.HDR, _mediaInfo.TechnicalInfo.HDR, ref different),
                                                         };
 
             var videoHashToTechnicalInfoRepository = ServiceLocator.Current.GetInstance<IVideoHashToTechnicalInfoRepository>();
