@@ -107,7 +107,10 @@ namespace Renvetec.BusinessLayer.Versioning
             {
                 Console.WriteLine("Upgrading server started");
 
-                if (!IsElevated)
+                var runtimeType = RenvetecController.ServerRuntimeType;
+                var isWindows = runtimeType == ServerRuntimeType.MicrosoftWindows || runtimeType == ServerRuntimeType.V4;
+
+                if (isWindows && !IsElevated)
                 {
                     Console.WriteLine("UAC Required");
 
@@ -118,6 +121,16 @@ namespace Renvetec.BusinessLayer.Versioning
                 if (checkVersion != CheckUpdateEnum.CanUpgrade)
                 {
                     return checkVersion;
+                }
+
+                if (runtimeType == ServerRuntimeType.Docker)
+                {
+                    return DockerLaunchInstall() ? CheckUpdateEnum.UpgradeStarted : CheckUpdateEnum.Failed;
+                }
+
+                if (!isWindows)
+                {
+                    return CheckUpdateEnum.Failed;
                 }
 
                 var path = Path.GetTempPath();
