@@ -51,7 +51,7 @@ namespace Renvetec.BusinessLayer.Saga
 
 		private async Task<Item> CreateGroupAsync(Repository repository, string title, params Guid[] itemsToAdd)
 		{
-			if (itemsToAdd.Length == 0)
+			if (itemsToAdd == null || itemsToAdd.Length == 0)
 				return null;
 
 			var result = repository.ItemRepository.CreateCustomGroup(title, itemsToAdd);
