@@ -35,9 +35,9 @@ namespace Renvetec.BusinessLayer.PathHelpers
                 {
                     currentShareName = line.Trim('[', ']');
                 }
-                else if (!string.IsNullOrEmpty(currentShareName) && line.Trim().StartsWith("path=/"))
+                else if (!string.IsNullOrEmpty(currentShareName) && line.Trim().Replace(" ", "").StartsWith("path=/"))
                 {
-                    string sharePath = line.Split(new char[] {'='}, StringSplitOptions.RemoveEmptyEntries).LastOrDefault();
+                    string sharePath = line.Split(new char[] {'='}, StringSplitOptions.RemoveEmptyEntries).LastOrDefault().Trim();
                     shares[currentShareName] = sharePath;
                     currentShareName = null;
                 }
@@ -199,6 +199,11 @@ namespace Renvetec.BusinessLayer.PathHelpers
             return null;
         }
 
+        private static bool IsMounted(string path)
+        {
+            return File.Exists("/proc/mounts") && File.ReadAllLines("/proc/mounts").Any(l => { string[] f = l.Split(' '); return f.Length > 1 && f[1] == path; });
+        }
+
         private string NasPathNetwork(Folder folder)
         {
             try
@@ -209,7 +214,7 @@ namespace Renvetec.BusinessLayer.PathHelpers
                 string mountPath = "/mnt/Renvetec/"+ pathDecomposed[0] + pathDecomposed[1];
      
 
-                if (!Directory.Exists(mountPath))
+                if (!IsMounted(mountPath))
                 {
                        MountPathNetwork(folder);
                 }
@@ -253,12 +258,12 @@ namespace Renvetec.BusinessLayer.PathHelpers
                         RedirectStandardError = true,
                         RedirectStandardOutput = true
                     };
-                    Process.Start(procStartInfo);
+                    Process.Start(procStartInfo).WaitForExit();
                 
                 
                 }
-                mountPath = string.Format("mount -t cifs {0}  /mnt/Renvetec/{1} -o username={2},password={4}",
-                                QuoteShellArgument(computerPath), QuoteShellArgument(pathMount), QuoteShellArgument(folder.UserName), folder.Host, QuoteShellArgument(Framework.CryptoHelper.Decrypt(folder.UserPassword, "CRYPTO_KEY_PLACEHOLDER")));
+                mountPath = string.Format("mount -t cifs {0}  /mnt/Renvetec/{1} -o username={2}",
+                                QuoteShellArgument(computerPath), QuoteShellArgument(pathMount), QuoteShellArgument(folder.UserName), folder.Host);
 
                 if (!Directory.Exists("/mnt/Renvetec/"+pathMount))
                 {
@@ -269,7 +274,7 @@ namespace Renvetec.BusinessLayer.PathHelpers
                         RedirectStandardError = true,
                         RedirectStandardOutput = true
                     };
-                    Process.Start(procStartInfo);
+                    Process.Start(procStartInfo).WaitForExit();
                 }
 
 
@@ -280,6 +285,7 @@ namespace Renvetec.BusinessLayer.PathHelpers
                     RedirectStandardError = true,
                     RedirectStandardOutput = true
                 };
+                procStartInfoMount.EnvironmentVariables["PASSWD"] = Framework.CryptoHelper.Decrypt(folder.UserPassword, "CRYPTO_KEY_PLACEHOLDER");
                 Process.Start(procStartInfoMount);   
 
                 
