@@ -186,7 +186,7 @@ namespace Renvetec.BusinessLayer.PathHelpers
                
                 process.WaitForExit();
                 
-                path = allLines.FirstOrDefault();
+                path = allLines.FirstOrDefault() ?? path;
                 path = path.Replace("%20"," ");
             
             }
