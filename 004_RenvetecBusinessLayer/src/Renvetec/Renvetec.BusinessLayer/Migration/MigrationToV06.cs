@@ -48,7 +48,7 @@ namespace Renvetec.BusinessLayer.Migration
 
             foreach (Folder fo in folders)
             {
-                if ((fo.StorageId != Guid.Empty) && oldPath.StartsWith(fo.Path))
+                if ((fo.StorageId != Guid.Empty) && oldPath != null && oldPath.StartsWith(fo.Path))
                 {
                     int length = fo.Path.Length;
                     if (maxLength < length)
