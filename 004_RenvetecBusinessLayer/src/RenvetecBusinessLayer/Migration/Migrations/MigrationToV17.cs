@@ -14,7 +14,7 @@ namespace Renvetec.BusinessLayer.Migration
             get { return 17; }
         }
 
-        protected override async void DoWork()
+        protected override void DoWork()
         {
             CreateTable<Renvetec.Models.Folder>();
             Repository.SaveChanges();
