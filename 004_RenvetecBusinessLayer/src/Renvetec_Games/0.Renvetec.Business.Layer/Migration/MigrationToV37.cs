@@ -14,8 +14,8 @@ namespace Renvetec.BusinessLayer.Migration
             CreateTable<Item>();
 
             LaunchSqlRequest("INSERT INTO LINKS\r\n" +
-                             "                             SELECT '{' || hex(randomblob(4)) || '-' || hex(randomblob(2)) || '-' || hex(randomblob(2)) ||  '-' || hex(randomblob(2)) || '-' || hex(randomblob(6)) || '}\r\n" +
-                             "                                        '  AS Id, serie.ParentId, saison.childId, serie.Position * 1000 + saison.Position, 3\r\n" +
+                             "                             SELECT '{' || hex(randomblob(4)) || '-' || hex(randomblob(2)) || '-' || hex(randomblob(2)) ||  '-' || hex(randomblob(2)) || '-' || hex(randomblob(6)) || '}'\r\n" +
+                             "                                          AS Id, serie.ParentId, saison.childId, serie.Position * 1000 + saison.Position, 3\r\n" +
                              "                                   FROM Links serie\r\n" +
                              "                                   JOIN Links saison ON saison.ParentId = serie.ChildId\r\n" +
                              "                                   WHERE serie.Type = 2\r\n" +
