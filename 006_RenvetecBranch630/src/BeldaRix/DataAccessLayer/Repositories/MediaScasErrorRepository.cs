@@ -33,7 +33,9 @@ namespace Renvetec.DataAccessLayer.Repositories
                 Entities.DeletedMedias.Remove(element);
             }
 
-            if (Entities.MediaScasError.Where(a => a.Path == path || a.Hash == hash).FirstOrDefault() != null)
+            var hasHash = !string.IsNullOrEmpty(hash) && hash != "0000000000000000";
+
+            if (Entities.MediaScasError.Where(a => a.Path == path || (hasHash && a.Hash == hash)).FirstOrDefault() != null)
             {
                 return;
             }
