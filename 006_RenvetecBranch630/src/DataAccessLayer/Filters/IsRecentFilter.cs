@@ -30,7 +30,7 @@ namespace Renvetec.DataAccessLayer.Filters
 					_nbDays = d;
 				}
 			}
-			return DateTime.UtcNow.AddDays(-_nbDays.GetValueOrDefault());
+			return DateTime.UtcNow.AddDays(-_nbDays.GetValueOrDefault(30));
 		}
 
 		#endregion
