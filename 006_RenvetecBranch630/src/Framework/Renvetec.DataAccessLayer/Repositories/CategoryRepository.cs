@@ -194,7 +194,7 @@ namespace Renvetec.DataAccessLayer.Repositories
             lock (LockCategories)
             {
                 var match = this.Entities.Categories.SingleOrDefault(k => k.Id == categoryId);
-                if (match == null || match.IsDisabled) 
+                if (match == null || match.IsDisabled == newIsDisabled) 
 				{
                     return false;
                 }
