@@ -76,9 +76,11 @@ namespace Renvetec.DataAccessLayer.Repositories
                            where l.ParentId == p.Id
                            select p).FirstOrDefault();
 
+            Guid seasonId = season != null ? season.Id : Guid.Empty;
+
             Item tvshow = (from l in Entities.Links
                            from p in Entities.Items
-                           where l.ChildId == childId && l.Type == LinkType.TVShowToSeason
+                           where l.ChildId == seasonId && l.Type == LinkType.TVShowToSeason
                            where l.ParentId == p.Id
                            select p).FirstOrDefault();
 
