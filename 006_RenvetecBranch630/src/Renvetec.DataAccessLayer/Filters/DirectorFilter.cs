@@ -14,7 +14,7 @@ namespace Renvetec.DataAccessLayer.Filters
 
         public override Expression<Func<Item, bool>> GetExpression(Entities entities, IQueryable<Item> source)
         {
-            return g => (from m in source join k in entities.Videos on m.Id equals k.Id select k.Directors).Contains(DirectorName);
+            return g => (from m in source join k in entities.Videos on m.Id equals k.Id where m.Id == g.Id select k.Directors).Contains(DirectorName);
         }
     }
 }
