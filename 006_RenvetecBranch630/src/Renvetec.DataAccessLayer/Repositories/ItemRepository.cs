@@ -97,6 +97,10 @@ namespace Renvetec.DataAccessLayer.Repositories
             var idList = new List<Guid>();
             Link seasonToEpisode = this.Entities.Links
                 .Where(link => link.Type == LinkType.SeasonToEpisode && link.ChildId == id).FirstOrDefault();
+            if (seasonToEpisode == null)
+            {
+                return idList.ToArray();
+            }
 
             idList.AddRange(this.Entities.Links
                 .Where(link => link.ParentId == seasonToEpisode.ParentId
