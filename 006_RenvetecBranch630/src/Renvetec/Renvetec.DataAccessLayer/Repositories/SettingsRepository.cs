@@ -39,7 +39,7 @@ namespace Renvetec.DataAccessLayer.Repositories
                 TvShowPictureScraper = GetDictValue(DatabaseParameters.TvShowPictureScraper),
                 ExcludedWords = GetDictValue<string>(DatabaseParameters.ExcludedWords),
                 IsExcludeAtFirstFind = GetDictValue<bool>(DatabaseParameters.IsExcludeAtFirstFind),
-                Email = GetDictValue<string>(DatabaseParameters.UserEmail).ToLowerInvariant(),
+                Email = GetDictValue<string>(DatabaseParameters.UserEmail)?.ToLowerInvariant(),
                 AddToSagaOnScrap = GetDictValue<bool>(DatabaseParameters.AddToSagaOnScrap),
                 ParentalControlCode = GetDictValue<string>(DatabaseParameters.ParentalControlCode),
                 AutoTagAllowedForChildrenInGroups = GetDictValue<bool>(DatabaseParameters.AutoTagAllowedForChildrenInGroups),
