@@ -97,7 +97,9 @@ namespace Renvetec.DataAccessLayer.Repositories
             {
                 string tempString = "";
                 //Path season
-                tempString = path_season[season_episodes[a.item.Id].ParentId].item.Title + " (" + a.item.Position + ") : " + a.item.Title + ";";
+                tempString = (season_episodes.ContainsKey(a.item.Id) && path_season.ContainsKey(season_episodes[a.item.Id].ParentId))
+                    ? path_season[season_episodes[a.item.Id].ParentId].item.Title + " (" + a.item.Position + ") : " + a.item.Title + ";"
+                    : (String.IsNullOrEmpty(a.item.Title) ? ";" : a.item.Title + ";");
 
                 tempString = tempString + (String.IsNullOrEmpty(a.video.Actors) ? ";" : a.video.Actors.Replace("\r", "").Replace("\n", "") + ";");
                 tempString = tempString + (String.IsNullOrEmpty(a.video.Directors) ? ";" : a.video.Directors.Replace("\r", "").Replace("\n", "") + ";");
