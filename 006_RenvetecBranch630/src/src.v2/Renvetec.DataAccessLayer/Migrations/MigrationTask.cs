@@ -168,10 +168,16 @@ namespace Renvetec.DataAccessLayer.Migrations
 					continue;
 				}
 
-				string constraints = string.Empty;
-				if (data.Constraints != null && data.Constraints.Length > 0)
+				string[] addConstraints = data.Constraints;
+				if (addConstraints != null && !addConstraints.Any(k => k.StartsWith("DEFAULT(")))
 				{
-					constraints = string.Join(" ", data.Constraints);
+					addConstraints = addConstraints.Where(k => k != "NOT NULL" && k != "PRIMARY KEY").ToArray();
+				}
+
+				string constraints = string.Empty;
+				if (addConstraints != null && addConstraints.Length > 0)
+				{
+					constraints = string.Join(" ", addConstraints);
 				}
 
 				sql = $"ALTER TABLE [{table}] ADD COLUMN [{data.Column}] {data.Type} {constraints};";
