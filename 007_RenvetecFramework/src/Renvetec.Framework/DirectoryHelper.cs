@@ -46,7 +46,7 @@ namespace Renvetec.Framework
             var files = new string[0];
             try
             {
-                files = Directory.GetFiles(folder);
+                files = Directory.GetFiles(folder, filter);
             }
             catch (Exception ex)
             {
