@@ -11,7 +11,7 @@ namespace Renvetec.Framework
     {
         public static IFirewallHelper Create()
         {
-            if (Environment.OSVersion.Version == new Version(6, 0))
+            if (Environment.OSVersion.Version.Major >= 6)
             {
                 return new FirewallHelperVista();
             }
