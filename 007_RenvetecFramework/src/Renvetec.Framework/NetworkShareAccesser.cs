@@ -9,7 +9,7 @@ namespace Renvetec.Framework
     /// </summary>
     public class NetworkShareAccesser : IDisposable
     {
-        [StructLayout(LayoutKind.Sequential)]
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
         private class NetResource
         {
             public int Scope;
