@@ -29,7 +29,7 @@ namespace Renvetec.Models
         }
     }
 
-    public abstract class Entities : DbContext
+    public abstract class Entities : DbContext, IDisposable
     {
         public ISqlCacheRepository SqlCacheRepository { get; private set; }
 
