@@ -155,8 +155,9 @@ namespace Renvetec.Plugin.TheTVDB
         {
             var result = new List<ITvEpisode>();
 
-            foreach (var episode in Data)
-                result.Add(episode.toITvEpisode(nfoFactory));
+            if (Data != null)
+                foreach (var episode in Data)
+                    result.Add(episode.toITvEpisode(nfoFactory));
             
             return result;
         }
