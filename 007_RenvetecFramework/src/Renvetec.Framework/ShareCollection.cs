@@ -43,13 +43,16 @@ namespace Renvetec.Framework
             try
             {
                 var user = ImpersonateUser.Current;
-                var credentials = user == null || user.Password == null ? "-N" : "-U \"" + user.UserName + "%" + user.Password + "\"" + (string.IsNullOrEmpty(user.Domain) ? "" : " -W \"" + user.Domain + "\"");
-                using (var process = Process.Start(new ProcessStartInfo("smbclient", "-g " + credentials + " -L \"" + host + "\"")
+                var credentials = user == null || user.Password == null ? "-N" : "-U \"" + user.UserName + "\"" + (string.IsNullOrEmpty(user.Domain) ? "" : " -W \"" + user.Domain + "\"");
+                var startInfo = new ProcessStartInfo("smbclient", "-g " + credentials + " -L \"" + host + "\"")
                 {
                     RedirectStandardOutput = true,
                     RedirectStandardError = true,
                     UseShellExecute = false
-                }))
+                };
+                if (user != null && user.Password != null)
+                    startInfo.EnvironmentVariables["PASSWD"] = user.Password;
+                using (var process = Process.Start(startInfo))
                 {
                     var output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
                     process.WaitForExit();
