@@ -44,6 +44,7 @@ namespace Renvetec.Tests
             // The monitoring and admin keys are the cloud's: a NAS has none
             Assert.Equal(ErrorCode.BadApiKey, _server.Get<MonitoringResult>("Monitoring", _query).ErrorCode);
 
+            Assert.Equal(ErrorCode.BadApiKey, _server.Get<RestartResult>("Restart", "Port=" + diagnostic.Port).ErrorCode);
             Assert.Equal(ErrorCode.Success, _server.Get<RestartResult>("Restart", _query + "&Port=" + diagnostic.Port).ErrorCode);
             Thread.Sleep(3500);
             for (var i = 0; i < 40 && !_server.IsAlive(); i++)

@@ -54,6 +54,9 @@ namespace Renvetec.Tests
         public void PlaybackGivesThePathAndKeepsThePositionAndTheSeenState()
         {
             Assert.Equal(@"\\nas\films\Alien.mkv", _server.Get<PathMediaResult>("PathMedia", _query + "&Id=" + _first).Path);
+            var subtitle = _server.Get<SubtitleResult>("Subtitle", "ApiKey=" + Guid.NewGuid() + "&AuthKey=" + _authKey + "&Collection=Default&ItemType=Movie&ItemId=" + _first);
+            Assert.Equal(ErrorCode.BadApiKey, subtitle.ErrorCode);
+            Assert.Null(subtitle.Path);
             var position = _server.Post<ErrorCodeResult>("SetPlaybackPosition", new SetPlaybackPositionRequest { ApiKey = _apiKey, AuthKey = _authKey, Collection = "Default", MediaId = _first, Position = 1234 });
             Assert.Equal(ErrorCode.None, position.ErrorCode);
 
@@ -65,6 +68,11 @@ namespace Renvetec.Tests
                 Assert.Equal(Renvetec.Models.Common.SeenState.Seen, item.SeenState);
                 Assert.Equal(1234, repository.ItemRepository.GetPlayInfo(_first, _authKey).Position);
             }
+
+            // A movie has no previous episodes to mark with it
+            var recursive = _server.Post<SetSeenStateResult>("SetSeenState", new SetSeenStateRequest { ApiKey = _apiKey, AuthKey = _authKey, Collection = "Default", ItemId = _second, SeenState = SeenState.Seen, State = SeenState.Seen, Recursive = true, CurrentActiveMenus = new Guid[0] });
+            Assert.Equal(ErrorCode.Success, recursive.ErrorCode);
+            Assert.Equal(SeenState.Seen, Assert.Single(recursive.ButtonsToRefresh).Button.SeenState);
         }
 
         [Fact]
@@ -131,6 +139,9 @@ namespace Renvetec.Tests
                 Assert.Equal(50u, resized.Height);
             }
             Assert.Equal(HttpStatusCode.BadRequest, _server.Http.GetAsync(_server.BaseUrl + "api/1.2/Picture?ApiKey=" + Guid.NewGuid() + "&AuthKey=" + _authKey + "&Collection=Default&Hash=poster").Result.StatusCode);
+
+            var hashes = _server.Get<PicturesHashResult>("PicturesHash", _query + "&RecentDate=0").Pictures;
+            Assert.Equal(new[] { PictureEnum.Background, PictureEnum.Background, PictureEnum.Poster, PictureEnum.Poster }, hashes.Select(k => k.Type).OrderBy(k => k));
         }
 
         [Fact]

@@ -240,6 +240,11 @@ namespace Renvetec.Tests
             Assert.Equal(ButtonType.Unknown, button.Type);
             Assert.Equal("Amélie", button.Text);
             Assert.Equal(0, _server.Get<CountMediaScasErrorResult>("CountMediaScasError", _query).CountMedias);
+
+            // Files whose hash is not known yet are told apart by their paths
+            foreach (var fileName in new[] { @"\a.mkv", @"\b.mkv" })
+                _server.Post<ErrorCodeResult>("SetScasError", new SetScasErrorRequest { ApiKey = Guid.Parse(ServerFixture.Unity), AuthKey = _authKey, Collection = "Default", Errors = new[] { new MediaScasError { Path = ShareFolder + fileName, Type = ItemType.Movie, Hash = "0000000000000000" } } });
+            Assert.Equal(2, _server.Get<CountMediaScasErrorResult>("CountMediaScasError", _query).CountMedias);
         }
 
         [Fact]
