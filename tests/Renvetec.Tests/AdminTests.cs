@@ -13,7 +13,7 @@ using Xunit;
 namespace Renvetec.Tests
 {
     /// <summary>
-    /// Server admin, sign-in, collections, settings and background tasks (jobs 1, 2, 3, 16 and 19) over HTTP
+    /// Server admin, sign-in, collections, settings and background tasks over HTTP
     /// </summary>
     [Collection("Server")]
     public class AdminTests

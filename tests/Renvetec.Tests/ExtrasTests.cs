@@ -12,7 +12,7 @@ using Xunit;
 namespace Renvetec.Tests
 {
     /// <summary>
-    /// Soundtracks, animated backgrounds, trailers, source folders and sharing (jobs 13, 14, 15, 17 and 18) over HTTP
+    /// Soundtracks, animated backgrounds, trailers, source folders and sharing over HTTP
     /// </summary>
     [Collection("Server")]
     public class ExtrasTests

@@ -12,7 +12,7 @@ using Xunit;
 namespace Renvetec.Tests
 {
     /// <summary>
-    /// The endpoints of a collection's library (jobs 6 to 12 and 21), over HTTP, on movies written by PutItem
+    /// The endpoints of a collection's library, over HTTP, on movies written by PutItem
     /// </summary>
     [Collection("Server")]
     public class LibraryTests
