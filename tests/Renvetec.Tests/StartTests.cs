@@ -69,7 +69,7 @@ namespace Renvetec.Tests
             var dir = new System.IO.DirectoryInfo(AppContext.BaseDirectory);
             while (!System.IO.File.Exists(System.IO.Path.Combine(dir.FullName, "Renvetec.sln")))
                 dir = dir.Parent;
-            return System.IO.Directory.GetFiles(System.IO.Path.Combine(dir.FullName, "001_RenvetecServerNAS"), fileName, System.IO.SearchOption.AllDirectories).First();
+            return System.IO.Directory.GetFiles(System.IO.Path.Combine(dir.FullName, "src", "Renvetec.Server.NAS"), fileName, System.IO.SearchOption.AllDirectories).First();
         }
     }
 }
