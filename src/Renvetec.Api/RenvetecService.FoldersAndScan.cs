@@ -22,7 +22,7 @@ using Renvetec.Framework;
 using Renvetec.BusinessLayer.PathHelpers;
 using Renvetec.Models;
 using ErrorCode = Renvetec.Api.Common.ErrorCode;
-using LogManager = Microsoft.Practices.ServiceLocation.ServiceLocator;
+using Microsoft.Practices.ServiceLocation;
 
 namespace Renvetec.Api
 {
@@ -43,7 +43,7 @@ namespace Renvetec.Api
             }
             catch (Exception exception)
             {
-                var myLog = LogManager.Current.GetInstance<ILog>();
+                var myLog = ServiceLocator.Current.GetInstance<ILog>();
                 myLog.Error("Unexpected Error", exception);
                 allFiltersResult.ErrorCode = ErrorCode.SystemError;
             }
@@ -109,7 +109,7 @@ namespace Renvetec.Api
             }
             catch (Exception exception)
             {
-                var myLog = LogManager.Current.GetInstance<ILog>();
+                var myLog = ServiceLocator.Current.GetInstance<ILog>();
                 myLog.Error("Unexpected Error", exception);
                 folderInfoResult.ErrorCode = ErrorCode.SystemError;
             }
@@ -147,7 +147,7 @@ namespace Renvetec.Api
             }
             catch (Exception exception)
             {
-                var myLog = LogManager.Current.GetInstance<ILog>();
+                var myLog = ServiceLocator.Current.GetInstance<ILog>();
                 myLog.Error("Unexpected Error", exception);
                 folderResult.ErrorCode = ErrorCode.SystemError;
                 return folderResult;
@@ -194,7 +194,7 @@ namespace Renvetec.Api
             }
             catch (Exception exception)
             {
-                var myLog = LogManager.Current.GetInstance<ILog>();
+                var myLog = ServiceLocator.Current.GetInstance<ILog>();
                 myLog.Error("Unexpected Error", exception);
                 filesResult.ErrorCode = ErrorCode.SystemError;
                 return filesResult;
@@ -210,7 +210,7 @@ namespace Renvetec.Api
             }
             catch (Exception exception)
             {
-                var myLog = LogManager.Current.GetInstance<ILog>();
+                var myLog = ServiceLocator.Current.GetInstance<ILog>();
                 myLog.Error("Unexpected Error", exception);
                 share.ErrorCode = ErrorCode.SystemError;
             }
@@ -229,7 +229,7 @@ namespace Renvetec.Api
             }
             catch (Exception exception)
             {
-                var myLog = LogManager.Current.GetInstance<ILog>();
+                var myLog = ServiceLocator.Current.GetInstance<ILog>();
                 myLog.Error("Unexpected Error", exception);
                 share.ErrorCode = ErrorCode.SystemError;
 
@@ -248,7 +248,7 @@ namespace Renvetec.Api
             }
             catch (Exception exception)
             {
-                var myLog = LogManager.Current.GetInstance<ILog>();
+                var myLog = ServiceLocator.Current.GetInstance<ILog>();
                 myLog.Error("Unexpected Error", exception);
                 share.ErrorCode = ErrorCode.SystemError;
                 return share;
@@ -267,7 +267,7 @@ namespace Renvetec.Api
             if (result.ErrorCode != ErrorCode.Success)
                 return result;
 
-            var pathHelper = LogManager.Current.GetInstance<IPathHelper>();
+            var pathHelper = ServiceLocator.Current.GetInstance<IPathHelper>();
             try
             {
                 var res = pathHelper.Mount(new Renvetec.Models.Folder
@@ -302,7 +302,7 @@ namespace Renvetec.Api
                 return result;
 
             sharedFoldersRequest.Password = CryptoHelper.Decrypt(sharedFoldersRequest.Password, "CRYPTO_KEY_PLACEHOLDER");
-            var browsingHelper = LogManager.Current.GetInstance<IBrowsingHelper>();
+            var browsingHelper = ServiceLocator.Current.GetInstance<IBrowsingHelper>();
             try
             {
                 result.Folders = browsingHelper.GetSmbShares(sharedFoldersRequest.Path, sharedFoldersRequest.Username, sharedFoldersRequest.Password, sharedFoldersRequest.Workgroup);
@@ -329,7 +329,7 @@ namespace Renvetec.Api
 
             testCredentialRequest.Password = CryptoHelper.Decrypt(testCredentialRequest.Password,
                 "CRYPTO_KEY_PLACEHOLDER");
-            var browsingHelper = LogManager.Current.GetInstance<IBrowsingHelper>();
+            var browsingHelper = ServiceLocator.Current.GetInstance<IBrowsingHelper>();
             try
             {
                result.IsValid = await browsingHelper.TestCredential(testCredentialRequest.FolderInfo,  testCredentialRequest.Username, testCredentialRequest.Password);
@@ -346,7 +346,7 @@ namespace Renvetec.Api
         public StateResult Any(StateRequest stateRequest)
         {
             var stateResult = new StateResult();
-            var taskManager = LogManager.Current.GetInstance<ITaskManager>();
+            var taskManager = ServiceLocator.Current.GetInstance<ITaskManager>();
 
             try
             {
@@ -410,7 +410,7 @@ namespace Renvetec.Api
             catch (Exception exception)
             {
                 allGroupResult.ErrorCode = ErrorCode.SystemError;
-                var myLog = LogManager.Current.GetInstance<ILog>();
+                var myLog = ServiceLocator.Current.GetInstance<ILog>();
                 myLog.Error("Unexpected Error", exception);
                 return allGroupResult;
             }
@@ -460,7 +460,7 @@ namespace Renvetec.Api
             }
             catch (Exception exception)
             {
-                var myLog = LogManager.Current.GetInstance<ILog>();
+                var myLog = ServiceLocator.Current.GetInstance<ILog>();
                 myLog.Error("Unexpected Error", exception);
 
                 regardeAlaTeleAsGroup.ErrorResult = ErrorCode.SystemError;
@@ -484,7 +484,7 @@ namespace Renvetec.Api
             catch (Exception exception)
             {
                 result.ErrorCode = ErrorCode.SystemError;
-                var myLog = LogManager.Current.GetInstance<ILog>();
+                var myLog = ServiceLocator.Current.GetInstance<ILog>();
                 myLog.Error("Unexpected Error", exception);
             }
             
@@ -513,7 +513,7 @@ namespace Renvetec.Api
             catch (Exception exception)
             {
                 errorResult = ErrorCode.SystemError;
-                var myLog = LogManager.Current.GetInstance<ILog>();
+                var myLog = ServiceLocator.Current.GetInstance<ILog>();
                 myLog.Error("Unexpected Error", exception);
             }
 
@@ -550,7 +550,7 @@ namespace Renvetec.Api
             catch (Exception exception)
             {
                 errorResult = ErrorCode.SystemError;
-                var myLog = LogManager.Current.GetInstance<ILog>();
+                var myLog = ServiceLocator.Current.GetInstance<ILog>();
                 myLog.Error("Unexpected Error", exception);
             }
 
@@ -579,7 +579,7 @@ namespace Renvetec.Api
             }
             catch (Exception exception)
             {
-                var myLog = LogManager.Current.GetInstance<ILog>();
+                var myLog = ServiceLocator.Current.GetInstance<ILog>();
                 myLog.Error("Unexpected Error", exception);
                 countMediaScasErrorResult.ErrorCode = ErrorCode.SystemError;
             }
