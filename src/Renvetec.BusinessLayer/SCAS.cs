@@ -583,9 +583,9 @@ namespace Renvetec.BusinessLayer
             ScanAnalyseResult scanAnalyseResult = new ScanAnalyseResult();
 
             //NFO
-            var bck = new ActionScrapMovie(mediaScrappedHistory, _settingScrap.MovieScraper, this);
+            var scrapMovieAction = new ActionScrapMovie(mediaScrappedHistory, _settingScrap.MovieScraper, this);
 
-            var newMovie = await bck.Execute();
+            var newMovie = await scrapMovieAction.Execute();
             //END NFO
 
             if (newMovie == null)
@@ -758,8 +758,8 @@ namespace Renvetec.BusinessLayer
 
         private async Task<Item> ScanAnalyseSaveTvShow(MediaScrappedHistory mediaScrappedHistory, Repository repository)
         {
-            var bck = new ActionScrapTVShow(mediaScrappedHistory, _settingScrap.TvShowScraper, this);
-            var newSerie = await bck.Execute();
+            var scrapTvShowAction = new ActionScrapTVShow(mediaScrappedHistory, _settingScrap.TvShowScraper, this);
+            var newSerie = await scrapTvShowAction.Execute();
 
             if (newSerie == null)
             {

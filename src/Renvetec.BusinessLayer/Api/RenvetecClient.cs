@@ -31,8 +31,8 @@ namespace Renvetec.BusinessLayer.Api
                 return _cloudVersion;
 
             Version versionFromWebsite;
-            var wbf = ServiceLocator.Current.GetInstance<IWebRequestHelper>();
-            string versionString = wbf.GetStringUtf8(Configuration.ConfigurationManager.Configuration.CloudVersionUrl, null, null, 30000, null, null);
+            var webRequestHelper = ServiceLocator.Current.GetInstance<IWebRequestHelper>();
+            string versionString = webRequestHelper.GetStringUtf8(Configuration.ConfigurationManager.Configuration.CloudVersionUrl, null, null, 30000, null, null);
             if (Version.TryParse(versionString, out versionFromWebsite))
             {
                 Version currentServerVersion = ServerVersion.GetVersion();

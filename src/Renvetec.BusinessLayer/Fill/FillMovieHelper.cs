@@ -142,9 +142,9 @@ namespace Renvetec.BusinessLayer.Fill
         {
             var itemId = Guid.NewGuid();
 
-            Api.PutScraper newScray;
-            var putItem = FillItemMovie(itemId, mediaScrappedHistory, newMovie, DateTime.UtcNow.Ticks, DateTime.UtcNow.Ticks, movieScraper, out newScray);
-            putItem.ItemScraper = newScray;
+            Api.PutScraper newScraper;
+            var putItem = FillItemMovie(itemId, mediaScrappedHistory, newMovie, DateTime.UtcNow.Ticks, DateTime.UtcNow.Ticks, movieScraper, out newScraper);
+            putItem.ItemScraper = newScraper;
             var putVideo = FillVideo(itemId, mediaScrappedHistory, newMovie);
 
             var categories = new List<Api.PutItemCategory>();

@@ -30,7 +30,6 @@ namespace Renvetec.BusinessLayer.Migration
                 exclusionString.Split(new[] {" "}, System.StringSplitOptions.RemoveEmptyEntries).ToArray();
             titleCleaner.AddExclusionList(exclusionList);
 
-            var setdon = titleCleaner.GetExclusionListInString();
             Repository.SettingsRepository.SetDictValue(DatabaseParameters.ExcludedWords,
                 titleCleaner.GetExclusionListInString());
 

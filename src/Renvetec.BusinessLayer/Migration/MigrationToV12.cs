@@ -21,13 +21,13 @@ namespace Renvetec.BusinessLayer.Migration
             CreateTable<Video>();
             Repository.SaveChanges();
 
-            var videois = Repository.Entities.Videos
+            var videos = Repository.Entities.Videos
                 .Select(k => new {k, container = k.Container.ToLower()})
                 .Where(h => h.container == "m2ts" || h.container == "vob" || h.container == "blu-ray 3d" ||
                             h.container == "blu-ray")
                 .Select(h => h.k);
 
-            foreach (var video in videois)
+            foreach (var video in videos)
             {
                 switch (video.Container.ToLower())
                 {

@@ -163,21 +163,17 @@ namespace Renvetec.DataAccessLayer.Repositories
 
         public Item ItemByScraperId(string scraperId, string scraperName, ItemType type)
         {
-            var fda =
-                Entities.Scrapers.Join(Entities.Items, g => g.ItemId, item => item.Id, (g, item) => new {g, item})
+            return Entities.Scrapers.Join(Entities.Items, g => g.ItemId, item => item.Id, (g, item) => new {g, item})
                     .Where(g => g.g.ScraperId == scraperId && g.g.ScraperName.ToLower() == scraperName.ToLower() && g.item.Type == type)
                     .Select(g => g.item)
                     .FirstOrDefault();
-            return fda;
         }
         public Item ItemByScraperId(string scraperId, string scraperName)
         {
-            var fda =
-                Entities.Scrapers.Join(Entities.Items, g => g.ItemId, item => item.Id, (g, item) => new { g, item })
+            return Entities.Scrapers.Join(Entities.Items, g => g.ItemId, item => item.Id, (g, item) => new { g, item })
                     .Where(g => g.g.ScraperId == scraperId && g.g.ScraperName == scraperName)
                     .Select(g => g.item)
                     .FirstOrDefault();
-            return fda;
         }
 
         public DeletedMedia[] GetAllDeletedMedias()
