@@ -391,7 +391,7 @@ namespace Renvetec.Api
                 using (var repository = new Repository(userPaths))
                 {
                     if (pathMediaRequest.ButtonType == ButtonType.TVShow)
-                        result.Path = repository.ItemRepository.GetRandomEpisodeNameFromTvShow(pathMediaRequest.Id);
+                        result.Path = repository.ItemRepository.GetAnyEpisodePathFromTvShow(pathMediaRequest.Id);
                     else
                         result.Path = repository.ItemRepository.GetItemPath(pathMediaRequest.Id);
 

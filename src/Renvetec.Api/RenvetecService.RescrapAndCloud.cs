@@ -235,7 +235,7 @@ namespace Renvetec.Api
                     using (var repository = new Repository(userPaths))
                     {
                         float memory = 0;
-                        var hashes = repository.ItemRepository.GetPosterandBackgroundHash2(DateTime.MinValue).ToList();
+                        var hashes = repository.ItemRepository.GetAllPosterAndBackgroundHashes(DateTime.MinValue).ToList();
 
                         var webRequestHelper = ServiceLocator.Current.GetInstance<IWebRequestHelper>();
 

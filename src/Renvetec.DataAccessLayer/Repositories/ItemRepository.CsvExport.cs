@@ -19,19 +19,19 @@ namespace Renvetec.DataAccessLayer.Repositories
                         .Where(i => (i.Type == ItemType.Movie || i.Type == ItemType.Custom) && i.IsDisabled == false && !this.Entities.Links.Where(l => l.Type == LinkType.Favorite).Select(l => l.ChildId).Contains(i.Id))
                         .ToList()
                 ;
-            var series = Entities.Items.Where(i => i.Type == ItemType.TVShowSeason && !i.IsDisabled).ToList();
+            var seasons = Entities.Items.Where(i => i.Type == ItemType.TVShowSeason && !i.IsDisabled).ToList();
             var tvshow = Entities.Items.Where(i => i.Type == ItemType.TVShow && !i.IsDisabled).ToList();
 
             if (IsParentalControlActive)
             {
                 movies = movies.Where(i => i.IsAllowedForChildren).ToList();
-                series = series.Where(i => i.IsAllowedForChildren).ToList();
+                seasons = seasons.Where(i => i.IsAllowedForChildren).ToList();
                 tvshow = tvshow.Where(i => i.IsAllowedForChildren).ToList();
             }
 
             var allItemsList = new List<Item>();
             allItemsList.AddRange(movies);
-            allItemsList.AddRange(series);
+            allItemsList.AddRange(seasons);
             allItemsList.AddRange(tvshow);
 
             var allTitleList = allItemsList.Select(i => i.TitleWithoutDiacritics).ToList();
@@ -52,27 +52,27 @@ namespace Renvetec.DataAccessLayer.Repositories
         public string GenerateCsv()
         {
 
-            var epsiodes =
+            var movies =
                  (from item in Entities.Items
                   from video in Entities.Videos
                   where item.Id == video.Id && (item.Type == ItemType.Movie || item.Type == ItemType.Custom) && item.IsDisabled == false
                   select new { video, item }
                  ).ToArray();
 
-            var series =
+            var episodes =
                 (from item in Entities.Items
                  from video in Entities.Videos
                  where item.Id == video.Id && item.Type == ItemType.TVShowEpisode && item.IsDisabled == false
                  select new { video, item }
                 ).ToArray();
 
-            var path_season = Entities.Items.Where(item => item.Type == ItemType.TVShowSeason && item.IsDisabled == false).Select(item => new { item }).ToDictionary(k => k.item.Id);
+            var seasons = Entities.Items.Where(item => item.Type == ItemType.TVShowSeason && item.IsDisabled == false).Select(item => new { item }).ToDictionary(k => k.item.Id);
             var season_episodes = Entities.Links.Where(a => a.Type == LinkType.SeasonToEpisode).Select(a => new { a.ChildId, a.ParentId }).ToDictionary(k => k.ChildId);
 
             StringBuilder stringBuilder = new StringBuilder();
             stringBuilder.Append("TITLE;ACTORS;DIRECTORS;RUNTIME;PATH;VIDEOASPECTRATIO;VIDEODEFINITION;VIDEOCODEC;VIDEOFRAMERATE;VIDEOCOLORDEPTH;AUDIOCHANNELS;AUDIOCODEC;AUDIOFORMATPROFILE;AUDIOLANGUAGES"  + Environment.NewLine);
 
-            foreach (var a in epsiodes)
+            foreach (var a in movies)
             {
                 string tempString = "";                            
                 tempString = tempString + (String.IsNullOrEmpty(a.item.Title)?         ";" : a.item.Title +  ";");
@@ -93,12 +93,12 @@ namespace Renvetec.DataAccessLayer.Repositories
                 stringBuilder.Append(tempString);
             }
 
-            foreach (var a in series)
+            foreach (var a in episodes)
             {
                 string tempString = "";
                 //Path season
-                tempString = (season_episodes.ContainsKey(a.item.Id) && path_season.ContainsKey(season_episodes[a.item.Id].ParentId))
-                    ? path_season[season_episodes[a.item.Id].ParentId].item.Title + " (" + a.item.Position + ") : " + a.item.Title + ";"
+                tempString = (season_episodes.ContainsKey(a.item.Id) && seasons.ContainsKey(season_episodes[a.item.Id].ParentId))
+                    ? seasons[season_episodes[a.item.Id].ParentId].item.Title + " (" + a.item.Position + ") : " + a.item.Title + ";"
                     : (String.IsNullOrEmpty(a.item.Title) ? ";" : a.item.Title + ";");
 
                 tempString = tempString + (String.IsNullOrEmpty(a.video.Actors) ? ";" : a.video.Actors.Replace("\r", "").Replace("\n", "") + ";");

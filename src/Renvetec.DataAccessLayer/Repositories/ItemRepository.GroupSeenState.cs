@@ -22,9 +22,9 @@ namespace Renvetec.DataAccessLayer.Repositories
 
         public Item[] GetItemByPath(string path)
         {
-             return (from link in this.Entities.Videos
-                where link.Path == path
-                join item in this.Entities.Items on link.Id equals item.Id
+             return (from video in this.Entities.Videos
+                where video.Path == path
+                join item in this.Entities.Items on video.Id equals item.Id
                 select item).ToArray();
         }
 
@@ -34,9 +34,9 @@ namespace Renvetec.DataAccessLayer.Repositories
             {
                 return new Item[0];
             }
-            return (from link in this.Entities.Videos
-                where link.Hash == hash
-                join item in this.Entities.Items on link.Id equals item.Id
+            return (from video in this.Entities.Videos
+                where video.Hash == hash
+                join item in this.Entities.Items on video.Id equals item.Id
                 select item).ToArray();
         }
 
@@ -245,26 +245,26 @@ namespace Renvetec.DataAccessLayer.Repositories
                 default:
                     throw new InvalidOperationException("Type non valide");
             }
-            Item[] parentChild = GetActivatedGroupChilds(group.Id, childToSearch);
+            Item[] children = GetActivatedGroupChilds(group.Id, childToSearch);
 
-            return UpdateGroupState(group, ref itemIgnored, parentChild);
+            return UpdateGroupState(group, ref itemIgnored, children);
         }
 
 
-        public List<Guid> UpdateGroupState(Item group, ref List<Guid> itemIgnored, Item[] parentchild)
+        public List<Guid> UpdateGroupState(Item group, ref List<Guid> itemIgnored, Item[] children)
         {
             var idToRefresh = new List<Guid>();
             int seen = 0, unseen = 0;
-            int numberChildInGroup = parentchild.Count();
+            int numberChildInGroup = children.Count();
             
-            foreach (Item parent in parentchild)
+            foreach (Item child in children)
             {
-                if (itemIgnored.Contains(parent.Id))
+                if (itemIgnored.Contains(child.Id))
                 {
                     numberChildInGroup--;
                     continue;
                 }
-                switch (parent.SeenState)
+                switch (child.SeenState)
                 {
                     case SeenState.Seen: seen++; continue;
                     case SeenState.Unseen:

@@ -57,28 +57,24 @@ namespace Renvetec.DataAccessLayer.Repositories
 
         public string GetItemPath(Guid id)
         {
-            var i = Entities.Videos.Where(a => a.Id == id).Select(a => a.Path).FirstOrDefault();
-            return i;
+            return Entities.Videos.Where(a => a.Id == id).Select(a => a.Path).FirstOrDefault();
         }
 
-        public string GetRandomEpisodeNameFromTvShow(Guid tvShowId)
+        public string GetAnyEpisodePathFromTvShow(Guid tvShowId)
         {
-            var i = Entities.Links.Where(a => a.ParentId == tvShowId && a.Type == LinkType.TVShowToEpisode)
+            return Entities.Links.Where(a => a.ParentId == tvShowId && a.Type == LinkType.TVShowToEpisode)
                 .Join(Entities.Videos
                     , a => a.ChildId
                     , b => b.Id
                     , (a, b) => b.Path
                 )
                 .FirstOrDefault();
-            return i;
         }
 
         public string GetTvShowNameFromEpisode(Guid id)
         {
             var serieId = LinkRepository.GetParentId(id, LinkType.TVShowToEpisode);
-            var i = Entities.Items.Where(vid => vid.Id == serieId).Select(vid => vid.Title).FirstOrDefault();
-
-            return i;
+            return Entities.Items.Where(item => item.Id == serieId).Select(item => item.Title).FirstOrDefault();
         }
 
         public Guid GetTvShowIdFromSeasonId(Guid seasonId)
@@ -93,7 +89,7 @@ namespace Renvetec.DataAccessLayer.Repositories
             return tvShowId;
         }
 
-        public List<string> GetPosterandBackgroundHash2(DateTime date)
+        public List<string> GetAllPosterAndBackgroundHashes(DateTime date)
         {
             List<string> result = new List<string>();
             List<string> poster = Entities.Items.Select(a => a.PosterHash).ToList();
@@ -105,7 +101,7 @@ namespace Renvetec.DataAccessLayer.Repositories
 
         public PicturePerfect[] GetPosterandBackgroundHash(DateTime date)
         {
-            PicturePerfect[] poster = Entities.Items
+            return Entities.Items
                 .Where(a => a.Modification >= date).OrderBy(a=>a.Modification)
                 .Select(a => new PicturePerfect
                 {
@@ -116,7 +112,6 @@ namespace Renvetec.DataAccessLayer.Repositories
                 })
                 .Take(250)
                 .ToArray();
-            return poster;
         }
 
         public bool RefreshParentCategories(Guid itemId)

@@ -147,10 +147,9 @@ namespace Renvetec.DataAccessLayer.Repositories
             return result;
         }
 
-        public int GetAllItems(ItemType itemType)
+        public int CountItems(ItemType itemType)
         {
-            var results = Entities.Items.Where(a => a.Type == itemType).Select(a => a.Title).Count();
-            return results;
+            return Entities.Items.Where(a => a.Type == itemType).Select(a => a.Title).Count();
         }
 
         public string[] GetAllItemsTitle()
