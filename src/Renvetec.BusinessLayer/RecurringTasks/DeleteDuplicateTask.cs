@@ -61,23 +61,23 @@ namespace Renvetec.BusinessLayer.RecurringTasks
 			{
 				taskItem.CurrentValue++;
 				taskItem.Info = d.Key;
-				var itemToKeepUnused = d.Value.OrderBy(k => k.Item.Creation).FirstOrDefault();
-				var itemToKeepModety = d.Value.OrderByDescending(k => k.Item.Modification).FirstOrDefault();
+				var itemToKeep = d.Value.OrderBy(k => k.Item.Creation).FirstOrDefault();
+				var lastModifiedItem = d.Value.OrderByDescending(k => k.Item.Modification).FirstOrDefault();
 
-				if (itemToKeepUnused != null && itemToKeepModety != null)
+				if (itemToKeep != null && lastModifiedItem != null)
 				{
-					if (!string.IsNullOrWhiteSpace(itemToKeepModety.Video.Hash))
+					if (!string.IsNullOrWhiteSpace(lastModifiedItem.Video.Hash))
 					{
-						itemToKeepUnused.Video.Hash = itemToKeepModety.Video.Hash;
+						itemToKeep.Video.Hash = lastModifiedItem.Video.Hash;
 					}
 
-					foreach (var itemToUpdateUnused in d.Value)
+					foreach (var duplicateItem in d.Value)
 					{
-						if (itemToUpdateUnused != itemToKeepUnused)
+						if (duplicateItem != itemToKeep)
 						{
 							repository.MediaScasErrorRepository.DeleteMediaScasErrorByPath(
-								itemToUpdateUnused.Video.Path);
-							repository.Entities.Items.Remove(itemToUpdateUnused.Item);
+								duplicateItem.Video.Path);
+							repository.Entities.Items.Remove(duplicateItem.Item);
 						}
 					}
 

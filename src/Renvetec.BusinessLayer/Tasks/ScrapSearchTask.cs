@@ -112,18 +112,16 @@ namespace Renvetec.BusinessLayer.Tasks
             return null;
         }
 
-        private async Task<SearchResultEntity[]> ReAnalyseMovie(MediaScrappedHistory mediaScrappedHistory, IMovieScraper scrapperId)
+        private async Task<SearchResultEntity[]> ReAnalyseMovie(MediaScrappedHistory mediaScrappedHistory, IMovieScraper scraper)
         {
-            ActionScrapMovie actionMovieScrap = new ActionScrapMovie(mediaScrappedHistory, scrapperId, this);
-            SearchResultEntity[] replacementTest = await actionMovieScrap.GetEntitiesAsync(_isRescrap);
-            return replacementTest;
+            ActionScrapMovie actionMovieScrap = new ActionScrapMovie(mediaScrappedHistory, scraper, this);
+            return await actionMovieScrap.GetEntitiesAsync(_isRescrap);
         }
 
-        private async Task<SearchResultEntity[]> ReAnalyseTvShow(MediaScrappedHistory mediaScrappedHistory, ITvShowScraper scrapperId)
+        private async Task<SearchResultEntity[]> ReAnalyseTvShow(MediaScrappedHistory mediaScrappedHistory, ITvShowScraper scraper)
         {
-            ActionScrapTVShow actionTvScrap = new ActionScrapTVShow(mediaScrappedHistory, scrapperId, this);
-            SearchResultEntity[] replacementTest = await actionTvScrap.GetEntitiesAsync(true, _isRescrap);
-            return replacementTest;
+            ActionScrapTVShow actionTvScrap = new ActionScrapTVShow(mediaScrappedHistory, scraper, this);
+            return await actionTvScrap.GetEntitiesAsync(true, _isRescrap);
         }
     }
 }

@@ -45,11 +45,11 @@ namespace Renvetec.BusinessLayer.Tasks
             if(!_isDisposed)
             {
                 _isDisposed = true;
-                var repository = ServiceLocator.Current.GetInstance<ITaskManager>();
-                repository.Remove(this);
+                var taskManager = ServiceLocator.Current.GetInstance<ITaskManager>();
+                taskManager.Remove(this);
                 if(!PreventNotification)
                 {
-                    repository.EnqueueNotification(UserId,
+                    taskManager.EnqueueNotification(UserId,
                     Collection,
                     "black",
                     3, Type);

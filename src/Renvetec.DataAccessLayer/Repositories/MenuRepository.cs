@@ -74,8 +74,7 @@ namespace Renvetec.DataAccessLayer.Repositories
 
 		public string GetFilters(Guid menuId)
 		{
-			var menu = Entities.Menus.Where(b => b.Id == menuId).Select(b => b.Filters).SingleOrDefault();
-			return menu;
+			return Entities.Menus.Where(b => b.Id == menuId).Select(b => b.Filters).SingleOrDefault();
 		}
 
 

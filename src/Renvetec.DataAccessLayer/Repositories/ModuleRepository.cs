@@ -30,7 +30,7 @@ namespace Renvetec.DataAccessLayer.Repositories
         /// <summary>
         /// Create a Module and associate it to the nextPosition. The position is added after the creation of the module
         /// </summary>
-        public void CreateOrResetModule(Guid id, DateTime isDefault, ref short position, bool isDisabled, bool isLegacy, bool canBeInShowcase, ModuleActionType action)
+        public void CreateOrResetModule(Guid id, DateTime defaultDate, ref short position, bool isDisabled, bool isLegacy, bool canBeInShowcase, ModuleActionType action)
         {
             var module = (from mod in Entities.Modules where mod.Id == id select mod).SingleOrDefault();
 
@@ -41,7 +41,7 @@ namespace Renvetec.DataAccessLayer.Repositories
                 Entities.Modules.Add(module);
             }
 
-            module.Default        = isDefault;
+            module.Default        = defaultDate;
             module.Position       = position;
             module.IsDisabled     = isDisabled;
             module.IsLegacy       = isLegacy;
@@ -53,7 +53,7 @@ namespace Renvetec.DataAccessLayer.Repositories
 
 
 
-        public void CreateIfNotExistModule(Guid id, DateTime isDefault, ref short position, bool isDisabled, bool isLegacy, bool canBeInShowcase, ModuleActionType action)
+        public void CreateIfNotExistModule(Guid id, DateTime defaultDate, ref short position, bool isDisabled, bool isLegacy, bool canBeInShowcase, ModuleActionType action)
         {
             var module = (from mod in Entities.Modules where mod.Id == id select mod).SingleOrDefault();
 
@@ -62,7 +62,7 @@ namespace Renvetec.DataAccessLayer.Repositories
                 // The module does not exist - create it
                 module = new Module { 
                    Id                 = id,
-                   Default            = isDefault,
+                   Default            = defaultDate,
                    Position           = position,
                    IsDisabled         = isDisabled,
                    IsLegacy           = isLegacy,
