@@ -66,16 +66,16 @@ namespace Renvetec.Api
 
         public override object OnServiceException(IRequest httpReq, object request, Exception ex)
         {
-            var ai = ServiceLocator.Current.GetInstance<ILog>();
+            var log = ServiceLocator.Current.GetInstance<ILog>();
             
-            ai.Error("Service exception", ex);
+            log.Error("Service exception", ex);
             return base.OnServiceException(httpReq, request, ex);
         }
 
         public override void OnUncaughtException(IRequest httpReq, IResponse httpRes, string operationName, Exception ex)
         {
-            var ai = ServiceLocator.Current.GetInstance<ILog>();
-            ai.Error("Uncaught exception", ex);
+            var log = ServiceLocator.Current.GetInstance<ILog>();
+            log.Error("Uncaught exception", ex);
             base.OnUncaughtException(httpReq, httpRes, operationName, ex);
         }
 

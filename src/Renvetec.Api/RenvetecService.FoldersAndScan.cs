@@ -419,7 +419,7 @@ namespace Renvetec.Api
 #if RENVETEC_DUPLICATE_ENDPOINTS // the fuller copy of this endpoint is built (README)
         public async Task<AllActivatedGroupResult> Any(AllActivatedGroupRequest allActivatedGroupRequest)
         {
-            var regardeAlaTeleAsGroup = new AllActivatedGroupResult();
+            var allActivatedGroupResult = new AllActivatedGroupResult();
             try
             {
                 var userPaths = new UserPaths(allActivatedGroupRequest.AuthKey, allActivatedGroupRequest.Collection);
@@ -430,8 +430,8 @@ namespace Renvetec.Api
 
                     if (groupsActivated == null || groupsActivated.Length == 0)
                     {
-                        regardeAlaTeleAsGroup.ErrorResult = ErrorCode.Success;
-                        return regardeAlaTeleAsGroup;
+                        allActivatedGroupResult.ErrorResult = ErrorCode.Success;
+                        return allActivatedGroupResult;
                     }
 
                     foreach (var group in groupsActivated)
@@ -441,7 +441,7 @@ namespace Renvetec.Api
                         if(haveHorsSeries == null)
                             continue;
 
-                        var regardeTV = new Common.Group
+                        var showGroup = new Common.Group
                         {
                             Id = haveHorsSeries.Id,
                             Title = group.Title,
@@ -449,12 +449,12 @@ namespace Renvetec.Api
                             NumberOfSeasonZero = haveHorsSeries.NumberOfSeasonZero.HasValue ? haveHorsSeries.NumberOfSeasonZero.Max() : 0,
                         };
 
-                        regardeAlaTeleAsGroup.List = regardeAlaTeleAsGroup.List.Concat(new[] { regardeTV }).ToArray();
+                        allActivatedGroupResult.List = allActivatedGroupResult.List.Concat(new[] { showGroup }).ToArray();
                     }
 
-                    regardeAlaTeleAsGroup.ErrorResult = ErrorCode.Success;
+                    allActivatedGroupResult.ErrorResult = ErrorCode.Success;
 
-                    return regardeAlaTeleAsGroup;
+                    return allActivatedGroupResult;
 
                 }
             }
@@ -463,8 +463,8 @@ namespace Renvetec.Api
                 var myLog = ServiceLocator.Current.GetInstance<ILog>();
                 myLog.Error("Unexpected Error", exception);
 
-                regardeAlaTeleAsGroup.ErrorResult = ErrorCode.SystemError;
-                return regardeAlaTeleAsGroup;
+                allActivatedGroupResult.ErrorResult = ErrorCode.SystemError;
+                return allActivatedGroupResult;
             }
         }
 #endif

@@ -106,9 +106,8 @@ namespace Renvetec.Api
                 {
                     try
                     {
-                        var fileFromFriend = pictureManager.ReadAllBytes(pictureRequest.Hash, extention);
-                        var http = new HttpResult(fileFromFriend, "image/jpeg");
-                        return http;
+                        var resizedPicture = pictureManager.ReadAllBytes(pictureRequest.Hash, extention);
+                        return new HttpResult(resizedPicture, "image/jpeg");
                     }
                     catch (Exception exception)
                     {

@@ -643,8 +643,8 @@ namespace Renvetec.BusinessLayer
             newPutItemRequest.PutItem.Background = await this.BackdropPicture(newPutItemRequest.PutItem.Id, _settingScrap.MoviePictureScraper, ItemType.Movie, newMovie.Id, ScraperName.Renvetec, mediaScrappedHistory.MediaToScrap.ContextualPath);
             newPutItemRequest.PutItem.Poster = await this.FolderPicture(newPutItemRequest.PutItem.Id, _settingScrap.MoviePictureScraper, ItemType.Movie, newMovie.Id, ScraperName.Renvetec, mediaScrappedHistory.MediaToScrap.ContextualPath);
 
-            var aniatedManager = Renvetec.BusinessLayer.AnimatedBackgrounds.AnimatedBackgroundManagerFactory.Create(repository.UserPaths.UserId, repository.UserPaths.Collection);
-            newPutItemRequest.PutItem.AnimatedBackgroundId = AnimatedBackgroundHelper.GetAnimatedBackgroundId(aniatedManager , ItemType.Movie, scraperIds.ZMediaDbId.ToString());
+            var animatedBackgroundManager = Renvetec.BusinessLayer.AnimatedBackgrounds.AnimatedBackgroundManagerFactory.Create(repository.UserPaths.UserId, repository.UserPaths.Collection);
+            newPutItemRequest.PutItem.AnimatedBackgroundId = AnimatedBackgroundHelper.GetAnimatedBackgroundId(animatedBackgroundManager , ItemType.Movie, scraperIds.ZMediaDbId.ToString());
             mediaScrappedHistory.AddLog(string.Format("Images : Background={0} Poster={1}", newPutItemRequest.PutItem.Background, newPutItemRequest.PutItem.Poster));
             await _thumbnailPictureHelper.GeneratePictureTheme(newPutItemRequest.PutItem.Background, newPutItemRequest.PutItem.Poster, _usedTheme, ItemType.Movie);
 
@@ -862,8 +862,8 @@ namespace Renvetec.BusinessLayer
             newTvShow.Poster = await this.FolderPicture(newTvShow.Id, _settingScrap.TvShowPictureScraper, ItemType.TVShow, newSerie.Id, ScraperName.Renvetec, mediaScrappedHistory.MediaToScrap.ContextualPath);
             mediaScrappedHistory.AddLog(string.Format("Images de série Background={0} Poster={1}", newTvShow.Background, newTvShow.Poster));
 
-            var aniatedManager = Renvetec.BusinessLayer.AnimatedBackgrounds.AnimatedBackgroundManagerFactory.Create(repository.UserPaths.UserId, repository.UserPaths.Collection);
-            newTvShow.AnimatedBackgroundId = AnimatedBackgroundHelper.GetAnimatedBackgroundId(aniatedManager, ItemType.TVShow, newSerie.Id);
+            var animatedBackgroundManager = Renvetec.BusinessLayer.AnimatedBackgrounds.AnimatedBackgroundManagerFactory.Create(repository.UserPaths.UserId, repository.UserPaths.Collection);
+            newTvShow.AnimatedBackgroundId = AnimatedBackgroundHelper.GetAnimatedBackgroundId(animatedBackgroundManager, ItemType.TVShow, newSerie.Id);
 
             await _thumbnailPictureHelper.GeneratePictureTheme(newTvShow.Background, newTvShow.Poster, _usedTheme, ItemType.TVShow);
 

@@ -203,12 +203,10 @@ namespace Renvetec.BusinessLayer.Tasks
 
             if (File.Exists(url) && !forceDownload)
             {
-                var picture = await down.GetHashFromPath(url);
-                return picture;
+                return await down.GetHashFromPath(url);
             }
 
-            var hash = await down.GetHashFromUrl(url);
-            return hash;
+            return await down.GetHashFromUrl(url);
         }
 
         public static string GetHash(UserPaths userPaths, byte[] bytes)

@@ -4,7 +4,7 @@ namespace Renvetec.Common.Const
 {
 	public static class DefaultArticlesFilter
 	{
-		private static readonly Dictionary<string, string> test = new Dictionary<string, string>()
+		private static readonly Dictionary<string, string> articlesByLanguage = new Dictionary<string, string>()
 			{
 				{ "bn-BD", "" },
 				{ "bn-IN", "" },
@@ -50,8 +50,8 @@ namespace Renvetec.Common.Const
 
 		public static string GetDefaultArticlesFiltersForLanguage(string language)
 		{
-			if (language != null && test.ContainsKey(language))
-				return test[language];
+			if (language != null && articlesByLanguage.ContainsKey(language))
+				return articlesByLanguage[language];
 
 			return "";
 		}
