@@ -409,8 +409,8 @@ namespace Renvetec.Api
 
 			try
 			{
-				isAliveResult.ServerVersion = "4.27.278";
-				isAliveResult.UnityVersionRequired = "4.27.278";
+				isAliveResult.ServerVersion = ServerVersion.SERVER_VERSION;
+				isAliveResult.UnityVersionRequired = ServerVersion.UNITY_VERSION_REQUIRED;
 
 				isAliveResult.ErrorCode = ApiKeyHelper.CheckApiKey(isAliveRequest.ApiKey, ApiKeys.CloudServer, ApiKeys.Unity, ApiKeys.Monitoring);
 
@@ -487,8 +487,8 @@ namespace Renvetec.Api
 				var currentVersion = ServerVersion.GetVersion();
 
 				change.CloudUrl = RenvetecClient.CloudUrl;
-				change.CurrentServerVersion = "4.27.278";
-				change.MinimumUnityVersion = "4.27.278";
+				change.CurrentServerVersion = ServerVersion.SERVER_VERSION;
+				change.MinimumUnityVersion = ServerVersion.UNITY_VERSION_REQUIRED;
 
 				var checkVersion = new CheckVersion();
 				checkVersion.CheckUpdates(checkVersionRequest.Channel);

@@ -145,7 +145,7 @@ namespace Renvetec.BusinessLayer
                     new MigrationToV74(),
                     new MigrationToV75(),
                     new MigrationToV76(),
-                }, "4.27.278");
+                }, Versioning.ServerVersion.UNITY_VERSION_REQUIRED);
         }
 
         protected void LogInit()

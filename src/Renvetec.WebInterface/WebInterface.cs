@@ -20,15 +20,15 @@ namespace Renvetec.WebInterface
                         using (var reader = new StreamReader(stream)) {
                             _indexHtml = reader.ReadToEnd();
 
-                            var builtDate = "4.27.278";
+                            var cacheToken = Renvetec.BusinessLayer.Versioning.ServerVersion.SERVER_VERSION;
 
                             if (System.Diagnostics.Debugger.IsAttached)
                             {
-                                builtDate = Guid.NewGuid().ToString();
+                                cacheToken = Guid.NewGuid().ToString();
                             }
 
-                            _indexHtml = _indexHtml.Replace(".js\"", ".js?v=" + builtDate + "\"");
-                            _indexHtml = _indexHtml.Replace(".css\"", ".css?v=" + builtDate + "\"");
+                            _indexHtml = _indexHtml.Replace(".js\"", ".js?v=" + cacheToken + "\"");
+                            _indexHtml = _indexHtml.Replace(".css\"", ".css?v=" + cacheToken + "\"");
                         }
                     }
                 }
