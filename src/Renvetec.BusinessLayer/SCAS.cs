@@ -174,7 +174,7 @@ namespace Renvetec.BusinessLayer
 
                             try
                             {
-                                mediaScrappedHistory.MediaToScrap = mediaScrappedHistory.MediaToScrap = new MediaToScrap(null, null, null, null, newMedias[i].Path, mountedPath, newMedias[i].Type.To<ItemType>(), newMedias[i].Hash, newMedias[i].Size, _titleCleaner, newMedias[i].TechnicalInfo);
+                                mediaScrappedHistory.MediaToScrap = new MediaToScrap(null, null, null, null, newMedias[i].Path, mountedPath, newMedias[i].Type.To<ItemType>(), newMedias[i].Hash, newMedias[i].Size, _titleCleaner, newMedias[i].TechnicalInfo);
                                 var result = await ScrapItem(mediaScrappedHistory, repository, mount );
 
                                 if (result != null && result.HasBeenRelocated)

@@ -99,7 +99,7 @@ namespace Renvetec.DataAccessLayer.Filters
             Entities entities,
             IQueryable<Item> source)
         {
-            return g => entities.Links.Where(link => link.ChildId == g.Id && (int) link.Type == 0).Select(link => 1).Take(1).Any() == IsInGroup;
+            return g => entities.Links.Where(link => link.ChildId == g.Id && link.Type == Renvetec.Models.Common.LinkType.GroupToItem).Select(link => 1).Take(1).Any() == IsInGroup;
         }
     }
 }

@@ -42,7 +42,7 @@ namespace Renvetec.DataAccessLayer.Filters
         {
             if (this.IsParentalControlActive)
             {
-                return g => g.IsAllowedForChildren || ((int)g.Type == 5 && (from link in entities.Links
+                return g => g.IsAllowedForChildren || (g.Type == Renvetec.Models.Common.ItemType.CustomGroup && (from link in entities.Links
                                                                             where g.Id == link.ParentId
                                                                             from item in entities.Items
                                                                             where link.ChildId == item.Id && item.IsAllowedForChildren

@@ -179,7 +179,7 @@ namespace Renvetec.DataAccessLayer.Repositories
         public DeletedMedia[] GetAllDeletedMedias()
         {
             return
-                Entities.DeletedMedias.Select(g => g)
+                Entities.DeletedMedias
                     .ToArray();
         }
 

@@ -184,7 +184,7 @@ namespace Renvetec.DataAccessLayer.Repositories
             {
                 itemTitle = itemTitle.Select(i => i.Replace("~", "")).ToList();
                 itemTitle = itemTitle.Where(IsNotTitleCjkIdeographLanguage).ToList();
-                itemTitle = itemTitle.Select(s => s.Substring(0,1).ToString().ToUpper()).Distinct().ToList();
+                itemTitle = itemTitle.Select(s => s.Substring(0,1).ToUpper()).Distinct().ToList();
                 itemTitle = itemTitle.Where(s => !Char.IsDigit(s.FirstOrDefault())).ToList();
                 itemTitle.Sort();
             }

@@ -35,7 +35,7 @@ namespace Renvetec.DataAccessLayer.Repositories
                         join item in Entities.Items on g.ItemId equals item.Id
                         where g.ScraperId == scraperId
                         && g.ScraperName == scraperName
-                        && (int)item.Type == (int)itemType
+                        && item.Type == itemType
                         select g;
 
             var result = query.ToList();
@@ -89,7 +89,7 @@ namespace Renvetec.DataAccessLayer.Repositories
         public Tuple<Guid, string>[] GetItemIdWithoutCategories(ItemType itemType)
         {
             var unorderedCategoryQuery = from item in Repository.Entities.Items
-                                         where (int)item.Type == (int)itemType
+                                         where item.Type == itemType
                                                 && Repository.Entities.ItemsCategories.Any(itemCategory => itemCategory.ItemId == item.Id) == false
                                          select new { Id = item.Id, Title = item.Title };
 
@@ -175,7 +175,7 @@ namespace Renvetec.DataAccessLayer.Repositories
                         join item in Entities.Items on link.ChildId equals item.Id
                         where link.ParentId == id
                         && item.IsDisabled == false
-                        && (int)link.Type == (int)childWanted
+                        && link.Type == childWanted
                         select link.Id;
 
             if (query == null)
@@ -192,7 +192,7 @@ namespace Renvetec.DataAccessLayer.Repositories
                         join child in Entities.Items on k.ChildId equals child.Id
                         where k.ParentId == id
                         && child.IsDisabled == false
-                        && (int)k.Type == (int)childWanted
+                        && k.Type == childWanted
                         select k.ChildId;
 
             return query.ToArray();

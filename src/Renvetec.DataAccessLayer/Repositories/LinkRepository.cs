@@ -99,7 +99,7 @@ namespace Renvetec.DataAccessLayer.Repositories
             foreach (var oneDup in duplicateLink)
             {
                 Link dupLink = Entities.Links.FirstOrDefault(links => (links.ParentId == oneDup.ParentId) &&
-                    (links.ChildId == oneDup.ChildId) && ((int)links.Type == (int)oneDup.Type));
+                    (links.ChildId == oneDup.ChildId) && (links.Type == oneDup.Type));
                 res.Add(dupLink);
             }
             return res.ToArray();

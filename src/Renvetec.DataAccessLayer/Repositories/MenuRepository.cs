@@ -249,7 +249,7 @@ namespace Renvetec.DataAccessLayer.Repositories
         /// </summary>
         public IQueryable<Menu> GetMenus()
         {
-            return Entities.Menus.Select(k => k);
+            return Entities.Menus;
         }
 
         public void CreateMenuToFactory(Guid id, string menuCode, string name, string menufilters)
