@@ -100,13 +100,13 @@ namespace Renvetec.Api
                     return new HttpResult(HttpStatusCode.BadRequest);
 
                 var pictureManager = PictureManagerFactory.Create(pictureRequest.AuthKey, pictureRequest.Collection);
-                var extention = pictureManager.Concatenate(pictureRequest.Width, pictureRequest.Height);
+                var sizeFolder = pictureManager.SizeFolder(pictureRequest.Width, pictureRequest.Height);
 
-                if (pictureManager.Exists(pictureRequest.Hash, extention))
+                if (pictureManager.Exists(pictureRequest.Hash, sizeFolder))
                 {
                     try
                     {
-                        var resizedPicture = pictureManager.ReadAllBytes(pictureRequest.Hash, extention);
+                        var resizedPicture = pictureManager.ReadAllBytes(pictureRequest.Hash, sizeFolder);
                         return new HttpResult(resizedPicture, "image/jpeg");
                     }
                     catch (Exception exception)
@@ -136,11 +136,11 @@ namespace Renvetec.Api
 
                             if (size.Equals(originalSize) && bytes.Length >= file.Length)
                             {
-                                pictureManager.UseOriginal(pictureRequest.Hash, extention);
+                                pictureManager.UseOriginal(pictureRequest.Hash, sizeFolder);
                                 return new HttpResult(file, "image/jpeg");
                             }
 
-                            pictureManager.WriteAllBytes(pictureRequest.Hash, bytes, extention);
+                            pictureManager.WriteAllBytes(pictureRequest.Hash, bytes, sizeFolder);
                             return new HttpResult(bytes, "image/jpeg");
                         }
                         return new HttpResult(file, "image/jpeg");

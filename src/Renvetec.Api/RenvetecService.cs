@@ -428,19 +428,19 @@ namespace Renvetec.Api
 
 		public RestartResult Any(RestartRequest restartRequest)
 		{
-			var change = new RestartResult();
+			var restartResult = new RestartResult();
 
 			try
 			{
 				if (RenvetecController.ServerRuntimeType == ServerRuntimeType.Emulator)
 				{
-					change.ErrorCode = ErrorCode.NotAvailableOnEmulatedServerRuntimeType;
-					return change;
+					restartResult.ErrorCode = ErrorCode.NotAvailableOnEmulatedServerRuntimeType;
+					return restartResult;
 				}
 
-				change.ErrorCode = ApiKeyHelper.CheckApiKey(restartRequest.ApiKey, ApiKeys.Unity, ApiKeys.Admin);
-				if (change.ErrorCode != ErrorCode.Success)
-					return change;
+				restartResult.ErrorCode = ApiKeyHelper.CheckApiKey(restartRequest.ApiKey, ApiKeys.Unity, ApiKeys.Admin);
+				if (restartResult.ErrorCode != ErrorCode.Success)
+					return restartResult;
 
 				var currentPort = ConfigurationManager.Configuration.Port;
 
@@ -457,7 +457,7 @@ namespace Renvetec.Api
 					}
 					catch (Exception)
 					{
-						change.ErrorCode = ErrorCode.UnexpectedError;
+						restartResult.ErrorCode = ErrorCode.UnexpectedError;
 
 						ConfigurationManager.Configuration.Port = currentPort;
 						ConfigurationManager.SaveConfiguration();
@@ -466,53 +466,53 @@ namespace Renvetec.Api
 					}
 				});
 				
-				return change;
+				return restartResult;
 			}
 			catch (Exception ex)
 			{
 				var log = ServiceLocator.Current.GetInstance<ILog>();
 				log.Error("Unexpected Error", ex);
 
-				change.ErrorCode = ErrorCode.UnexpectedError;
-				return change;
+				restartResult.ErrorCode = ErrorCode.UnexpectedError;
+				return restartResult;
 			}
 		}
 
 		public CheckVersionResult Any(CheckVersionRequest checkVersionRequest)
 		{
-			var change = new CheckVersionResult();
+			var checkVersionResult = new CheckVersionResult();
 
 			try
 			{
 				var currentVersion = ServerVersion.GetVersion();
 
-				change.CloudUrl = RenvetecClient.CloudUrl;
-				change.CurrentServerVersion = ServerVersion.SERVER_VERSION;
-				change.MinimumUnityVersion = ServerVersion.UNITY_VERSION_REQUIRED;
+				checkVersionResult.CloudUrl = RenvetecClient.CloudUrl;
+				checkVersionResult.CurrentServerVersion = ServerVersion.SERVER_VERSION;
+				checkVersionResult.MinimumUnityVersion = ServerVersion.UNITY_VERSION_REQUIRED;
 
 				var checkVersion = new CheckVersion();
 				checkVersion.CheckUpdates(checkVersionRequest.Channel);
 				if (checkVersion.Uri != null)
 				{
-					change.AvailableServerVersion = checkVersion.Version.ToString();
-					change.IsCurrentServerBeta = checkVersion.Version < currentVersion;
+					checkVersionResult.AvailableServerVersion = checkVersion.Version.ToString();
+					checkVersionResult.IsCurrentServerBeta = checkVersion.Version < currentVersion;
 				}
 
 				if (RenvetecController.ServerRuntimeType != ServerRuntimeType.Emulator)
-					change.CanUpgrade = checkVersion.Version > currentVersion;
+					checkVersionResult.CanUpgrade = checkVersion.Version > currentVersion;
 
-				change.ErrorCode = ErrorCode.Success;
+				checkVersionResult.ErrorCode = ErrorCode.Success;
 
-				return change;
+				return checkVersionResult;
 			}
 			catch (Exception ex)
 			{
 				var log = ServiceLocator.Current.GetInstance<ILog>();
 				log.Error("Unexpected Error", ex);
 
-				change.ErrorCode = ErrorCode.UnexpectedError;
+				checkVersionResult.ErrorCode = ErrorCode.UnexpectedError;
 
-				return change;
+				return checkVersionResult;
 			}
 		}
 

@@ -7,7 +7,7 @@ namespace Renvetec.BusinessLayer.Pictures
 {
 	public static class PictureManagerExtension
 	{
-		public static string Concatenate(this IPictureManager me, int width, int height)
+		public static string SizeFolder(this IPictureManager me, int width, int height)
 		{
 			return $"{width}x{height}_{100}";
 		}

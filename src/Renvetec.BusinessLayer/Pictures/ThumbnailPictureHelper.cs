@@ -119,7 +119,7 @@ namespace Renvetec.BusinessLayer.Pictures
 
 					var pictureManager = PictureManagerFactory.Create(_userPath.UserId, _userPath.Collection);
 
-					var concatenates = sizes.Select(k => new { k, folder = pictureManager.Concatenate(k.Width, k.Height) })
+					var concatenates = sizes.Select(k => new { k, folder = pictureManager.SizeFolder(k.Width, k.Height) })
 						.Where(a => a.k.Width != 0 && a.k.Height != 0 && !pictureManager.Exists(hash, a.folder))
 						.Select(a => new { Size = a.k, Folder = a.folder }).ToArray();
 

@@ -154,26 +154,26 @@ namespace Renvetec.DataAccessLayer.Repositories
 
         public string[] GetAllItemsTitle()
         {
-            var moviesTitle = Entities.Items.Where(a => (a.Type == ItemType.Movie || a.Type == ItemType.MovieEpisode) 
+            var movies = Entities.Items.Where(a => (a.Type == ItemType.Movie || a.Type == ItemType.MovieEpisode) 
                 && !a.IsDisabled).ToArray();
 
-            var episodesTitle = Entities.Items.Where(a => a.Type == ItemType.TVShowEpisode && !a.IsDisabled)
+            var episodes = Entities.Items.Where(a => a.Type == ItemType.TVShowEpisode && !a.IsDisabled)
                 .ToArray();
-            var moviesTitleResult = new List<string>();
-            foreach (var ep in moviesTitle)
+            var titles = new List<string>();
+            foreach (var movie in movies)
             {
-                var title = ep.Title;
-                moviesTitleResult.Add(title);
+                var title = movie.Title;
+                titles.Add(title);
 
             }
-            moviesTitleResult.Add("----------------------------------------");
-            foreach (var ep in episodesTitle)
+            titles.Add("----------------------------------------");
+            foreach (var episode in episodes)
             {
-                var title = GetTitleTvShowfromEpisode(ep.Id) + " (" + ep.Position + ") : " + ep.Title;
-                moviesTitleResult.Add(title);
+                var title = GetTitleTvShowfromEpisode(episode.Id) + " (" + episode.Position + ") : " + episode.Title;
+                titles.Add(title);
 
             }
-            return moviesTitleResult.ToArray();
+            return titles.ToArray();
 
         }
 
