@@ -163,10 +163,10 @@ namespace Renvetec.BusinessLayer.SearchEngine
                     searchObjects.Add(searchObj);
             }
 
-            var listIdForEpisode = searchItems.Select(s => s.Value).Where(s => s.ButtonType == ButtonType.TVShowEpisode).ToList();
-            var titleOfTvShows = repository.ItemRepository.GetTitleTvShowsfromEpisodes(listIdForEpisode.Select(s => s.Id));
+            var episodeItems = searchItems.Select(s => s.Value).Where(s => s.ButtonType == ButtonType.TVShowEpisode).ToList();
+            var titleOfTvShows = repository.ItemRepository.GetTitleTvShowsfromEpisodes(episodeItems.Select(s => s.Id));
 
-            foreach (var searchItem in listIdForEpisode)
+            foreach (var searchItem in episodeItems)
             {
                 if (titleOfTvShows.ContainsKey(searchItem.Id))
                     searchItem.Title = titleOfTvShows[searchItem.Id] + searchItem.Title;

@@ -236,11 +236,11 @@ namespace Renvetec.DataAccessLayer.Repositories
 
         private void RemoveItemFromMediaScasError(Guid id)
         {
-            var movie = (from a in Entities.Items
+            var path = (from a in Entities.Items
                 join b in Entities.Videos on a.Id equals b.Id
                 where a.Id == id
                 select b.Path).FirstOrDefault();
-            MediaScasErrorRepository.DeleteMediaScasErrorByPath(movie);
+            MediaScasErrorRepository.DeleteMediaScasErrorByPath(path);
         }
 
         private HashSet<Guid> Delete(Item item)

@@ -37,11 +37,11 @@ namespace Renvetec.DataAccessLayer.Repositories
         /// <returns>An array containing the orphan item ids</returns>
         public Guid[] GetOrphanItems()
         {
-            var orphanProducUserItems = from i in Entities.Links
+            var orphanLinks = from i in Entities.Links
                             where !(from j in Entities.Items select j.Id).Contains(i.ParentId)
                             select i;
 
-            return orphanProducUserItems.ToArray().Select(i => i.ChildId).ToArray();
+            return orphanLinks.ToArray().Select(i => i.ChildId).ToArray();
         }
 
         private int FormatTitleInInteger(string title)

@@ -33,11 +33,11 @@ namespace Renvetec.DataAccessLayer.Repositories
                 where typeWanted.Contains(l.Type)
                 select new { Id = id, ParentId = l.ParentId };
             var dicoParentIds = new Dictionary<Guid, Guid>();
-            foreach (var testModel in parentIds)
+            foreach (var childAndParent in parentIds)
             {
-                if (!dicoParentIds.ContainsKey(testModel.Id))
+                if (!dicoParentIds.ContainsKey(childAndParent.Id))
                 {
-                    dicoParentIds.Add(testModel.Id, testModel.ParentId);
+                    dicoParentIds.Add(childAndParent.Id, childAndParent.ParentId);
                 }
             }
             return dicoParentIds;
