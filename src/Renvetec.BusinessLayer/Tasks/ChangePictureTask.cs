@@ -58,6 +58,7 @@ namespace Renvetec.BusinessLayer.Tasks
             };
 
             var settingScrap = SettingScrapFactory.Create(repository);
+            Renvetec.Models.Scraper scraper = null;
 
             switch (item.Type)
             {
@@ -78,33 +79,18 @@ namespace Renvetec.BusinessLayer.Tasks
                     break;
                 case ItemType.Movie:
                     _scrapers = settingScrap.MoviePictureScraper;
-                    var scraper = ScraperIdsController.Instance.GetScraperByItemId(repository, itemGuid);
+                    scraper = ScraperIdsController.Instance.GetScraperByItemId(repository, itemGuid);
                     var video = repository.VideoRepository.GetVideo(itemGuid);
                     group.Path = video.Path;
-                    if (scraper != null)
-                    {
-                        group.ScraperId = scraper.ScraperId;
-                        group.ScraperName = scraper.ScraperName;
-                    }
                     break;
                 case ItemType.TVShow:
                     _scrapers = settingScrap.TvShowPictureScraper;
-                    var scraper2 = ScraperIdsController.Instance.GetScraperByItemId(repository, itemGuid);
-                    if (scraper2 != null)
-                    {
-                        group.ScraperId = scraper2.ScraperId;
-                        group.ScraperName = scraper2.ScraperName;
-                    }
+                    scraper = ScraperIdsController.Instance.GetScraperByItemId(repository, itemGuid);
                     break;
                 case ItemType.TVShowSeason:
                     _scrapers = settingScrap.TvShowPictureScraper;
                     var link1 = repository.LinkRepository.GetLinkByChild(itemGuid, LinkType.TVShowToSeason);
-                    var scraper3 = ScraperIdsController.Instance.GetScraperByItemId(repository, link1.ParentId);
-                    if (scraper3 != null)
-                    {
-                        group.ScraperId = scraper3.ScraperId;
-                        group.ScraperName = scraper3.ScraperName;
-                    }
+                    scraper = ScraperIdsController.Instance.GetScraperByItemId(repository, link1.ParentId);
                     group.Season = link1.Position;
                     break;
                 case ItemType.TVShowEpisode:
@@ -113,15 +99,16 @@ namespace Renvetec.BusinessLayer.Tasks
                     group.Episode = link3.Position;
                     var link2 = repository.LinkRepository.GetLinkByChild(link3.ParentId, LinkType.TVShowToSeason);
                     group.Season = link2.Position;
-                    var scraper4 = ScraperIdsController.Instance.GetScraperByItemId(repository, link2.ParentId);
+                    scraper = ScraperIdsController.Instance.GetScraperByItemId(repository, link2.ParentId);
                     var video1 = repository.VideoRepository.GetVideo(itemGuid);
                     group.Path = video1.Path;
-                    if (scraper4 != null)
-                    {
-                        group.ScraperId = scraper4.ScraperId;
-                        group.ScraperName = scraper4.ScraperName;
-                    }
                     break;
+            }
+
+            if (scraper != null)
+            {
+                group.ScraperId = scraper.ScraperId;
+                group.ScraperName = scraper.ScraperName;
             }
 
             _group = group;
