@@ -109,7 +109,7 @@ namespace Renvetec.BusinessLayer.Scrap
             {
                 var scan = await RescrapVideoExecute(scrapExecuteRequest, repository, userPaths);
                 if (scan == null) return scrapExecuteResult;
-                if (scan != null && scan.ItemEdited != null)
+                if (scan.ItemEdited != null)
                 {
                     scrapExecuteResult.ButtonToRefresh = RefreshHelper.GetButtonRefreshActionsForMenus(repository,
                         scan.ItemEdited, scrapExecuteRequest.CurrentActiveMenus);
