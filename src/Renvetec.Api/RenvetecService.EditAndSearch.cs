@@ -105,6 +105,10 @@ namespace Renvetec.Api
             var result = new SearchResult();
             try
             {
+                result.ErrorCode = ApiKeyHelper.CheckApiKey(searchDatabaseRequest.ApiKey, ApiKeys.Unity);
+                if (result.ErrorCode != ErrorCode.Success)
+                    return result;
+
                 var userPaths = new UserPaths(searchDatabaseRequest.AuthKey, searchDatabaseRequest.Collection);
                 using (var repository = new Repository(userPaths))
                 {

@@ -408,6 +408,10 @@ namespace Renvetec.Api
             var r = new ErrorCodeResult();
             try
             {
+                r.ErrorCode = ApiKeyHelper.CheckApiKey(removeCollectionRequest.ApiKey, ApiKeys.CloudServer, ApiKeys.Unity);
+                if (r.ErrorCode != ErrorCode.Success)
+                    return r;
+
                 ICollectionManager collectionManager = ServiceLocator.Current.GetInstance<ICollectionManager>();
                 var result = collectionManager.Remove(removeCollectionRequest.AuthKey, removeCollectionRequest.Collection);
                 if (!result)
@@ -429,6 +433,10 @@ namespace Renvetec.Api
             var r = new ErrorCodeResult();
             try
             {
+                r.ErrorCode = ApiKeyHelper.CheckApiKey(renameCollectionRequest.ApiKey, ApiKeys.CloudServer, ApiKeys.Unity);
+                if (r.ErrorCode != ErrorCode.Success)
+                    return r;
+
                 ICollectionManager collectionManager = ServiceLocator.Current.GetInstance<ICollectionManager>();
                 var result = collectionManager.Rename(renameCollectionRequest.AuthKey, renameCollectionRequest.Collection, renameCollectionRequest.NewAlias);
                 if (!result)

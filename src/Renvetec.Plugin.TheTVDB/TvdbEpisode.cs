@@ -83,7 +83,7 @@ namespace Renvetec.Plugin.TheTVDB
         public ITvEpisode toITvEpisode(INfoFactory nfoFactory)
         {
             var episodeInfo = nfoFactory.CreateEpisode();
-            episodeInfo.TvShowId = SeriesId.ToString();
+            episodeInfo.TvShowId = SeriesId;
             episodeInfo.Title = EpisodeName;
             episodeInfo.Season = AiredSeason.ToString();
             episodeInfo.Episode = AiredEpisodeNumber.ToString();

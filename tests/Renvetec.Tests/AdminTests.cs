@@ -98,6 +98,9 @@ namespace Renvetec.Tests
         [Fact]
         public void ARenamedCollectionKeepsItsDatabaseAndItsItems()
         {
+            var withoutApiKey = "AuthKey=" + _authKey + "&Collection=Default";
+            Assert.Equal(ErrorCode.BadApiKey, _server.Get<ErrorCodeResult>("RemoveCollection", withoutApiKey).ErrorCode);
+            Assert.Equal(ErrorCode.BadApiKey, _server.Get<ErrorCodeResult>("RenameCollection", withoutApiKey + "&NewAlias=Films").ErrorCode);
             Assert.Equal(ErrorCode.Success, _server.Get<ErrorCodeResult>("RenameCollection", _query + "&NewAlias=Films").ErrorCode);
             Assert.Equal("Films", _server.Get<CollectionsFromCloudResult>("CollectionsFromCloud", _query).ArrayCollections.Single().Alias);
 

@@ -83,6 +83,9 @@ namespace Renvetec.Tests
             {
                 foreach (var title in new[] { "Alien", "Brazil", "2001" })
                     repository.ItemRepository.CreateItem(new Item { Id = Guid.NewGuid(), Title = title, TitleWithoutDiacritics = title, Type = ItemType.Movie, Creation = DateTime.UtcNow, Modification = DateTime.UtcNow });
+                var person = new Person { Id = Guid.NewGuid(), Name = "Terry Gilliam" };
+                repository.Entities.Peoples.Add(person);
+                repository.Entities.Roles.Add(new Role { Id = Guid.NewGuid(), Type = RoleType.Director, ItemId = repository.Entities.Items.Local.Single(k => k.Title == "Brazil").Id, PersonId = person.Id });
                 repository.SaveChanges();
 
                 string[] Titles(params Filter<Item>[] filters) => repository.MenuRepository.Queryable(filters, repository.Entities.Items, Renvetec.Api.Common.QueryableCallType.Classic).Select(k => k.Item.Title).ToArray();
@@ -91,6 +94,7 @@ namespace Renvetec.Tests
                 Assert.Equal(new[] { "2001" }, Titles(new StartWithNotLetterFilter()));
                 Assert.Equal(new[] { "2001" }, Titles(new StartWithNumberFilter(), new ItemTypeFilter(ItemType.Movie)));
                 Assert.Empty(Titles(new ItemTypeFilter(ItemType.TVShow)));
+                Assert.Equal(new[] { "Brazil" }, Titles(new WithPerson(person.Id)));
             }
         }
     }

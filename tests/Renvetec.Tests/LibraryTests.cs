@@ -7,6 +7,8 @@ using ImageMagick;
 using Renvetec.Api.Common;
 using Renvetec.Api.Common.Requests;
 using Renvetec.Api.Common.Results;
+using Renvetec.BusinessLayer;
+using Renvetec.DataAccessLayer.Repositories;
 using Xunit;
 
 namespace Renvetec.Tests
@@ -44,10 +46,14 @@ namespace Renvetec.Tests
             Assert.Equal(ErrorCode.Success, edit.ErrorCode);
             var search = _server.Get<SearchResult>("Search", _query + "&Type=Movie&Word=huitième");
             Assert.Contains(search.Items.SelectMany(k => k.values), k => k.Id == _first);
+            Assert.Empty(_server.Get<SearchResult>("Search", _query + "&Type=Playlists&Word=lien").Items);
+            Assert.Equal(ErrorCode.BadApiKey, _server.Get<SearchResult>("Search", "AuthKey=" + _authKey + "&Collection=Default&Type=Movie&Word=huitième").ErrorCode);
 
             var delete = _server.Post<DeleteItemResult>("DeleteItem", new DeleteItemRequest { ApiKey = _apiKey, AuthKey = _authKey, Collection = "Default", Id = _second, CurrentActiveMenus = new Guid[0] });
             Assert.Equal(ErrorCode.Success, delete.ErrorCode);
             Assert.Equal(_first, Assert.Single(Medias()).Id);
+            using (var repository = new Repository(new UserPaths(_authKey, "Default")))
+                Assert.Equal(@"\\nas\films\Aliens.mkv", Assert.Single(repository.ItemRepository.GetAllDeletedMedias()).Path);
         }
 
         [Fact]

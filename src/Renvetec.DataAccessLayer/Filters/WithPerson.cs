@@ -17,7 +17,7 @@ namespace Renvetec.DataAccessLayer.Filters
 		}
         public override Expression<Func<Item, bool>> GetExpression(Entities entities, IQueryable<Item> source)
 		{
-			return g => source.Where(item => item.Id == g.Id).Join(entities.Peoples, item => item.Id, person => person.Id, (item, person) => item.Id).Contains(_personId);
+			return g => source.Where(item => item.Id == g.Id).Join(entities.Roles, item => item.Id, role => role.ItemId, (item, role) => role.PersonId).Contains(_personId);
 		}
 	}
 }

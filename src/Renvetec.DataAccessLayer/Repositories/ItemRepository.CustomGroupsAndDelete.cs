@@ -4,6 +4,7 @@ using System.Data.SQLite;
 using System.Linq;
 using Renvetec.Common;
 using Renvetec.DataAccessLayer.DataAccessObjects;
+using Renvetec.Framework;
 using Renvetec.Models;
 using Renvetec.Models.Common;
 
@@ -197,6 +198,15 @@ namespace Renvetec.DataAccessLayer.Repositories
 
             var itemsToRefresh = new List<Guid>();
             var deletedChilds = Delete(item).ToList();
+            if (addToDeletedMedia)
+            {
+                foreach (var path in Entities.Videos.Where(video => deletedChilds.Contains(video.Id)).Select(video => video.Path).ToArray())
+                {
+                    var pathHash = Sha1Helper.ComputeSHA1FromUnicode(path);
+                    var deletedMedia = Entities.DeletedMedias.Find(pathHash) ?? Entities.DeletedMedias.Add(new DeletedMedia { Id = pathHash, Path = path });
+                    deletedMedia.DateTime = DateTime.UtcNow;
+                }
+            }
             itemsToRefresh.AddRange(deletedChilds);
             itemsToRefresh.AddRange(GetItemsToUpdateAfterDeleteOperation(item, deletedChilds));
             return itemsToRefresh.ToArray();
@@ -332,7 +342,7 @@ namespace Renvetec.DataAccessLayer.Repositories
         public List<ResultSearchDb> SearchPlaylist(string searchName)
         {
             var items =
-                Entities.Items.Where(a => a.Title.Contains(searchName) && a.IsDisabled == false).ToArray();
+                Entities.Items.Where(a => a.Title.Contains(searchName) && a.Type == ItemType.Playlist && a.IsDisabled == false).ToArray();
 
             var queryResult = new List<ResultSearchDb>();
             foreach (var item in items)
